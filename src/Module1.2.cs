@@ -495,7 +495,7 @@ internal partial class Module1
     
     internal static unsafe int dlj(CDialog* a, uint nIDTemplate, CWnd* pParentWnd)
     {
-        return dlj(a, (ushort)nIDTemplate, pParentWnd);
+        return dlj(a, (char*)(ushort)nIDTemplate, pParentWnd);
     }
     
     internal static unsafe void dln(CAddNewLayerDlg* a, CDataExchange* pDX)
@@ -525,6 +525,7 @@ internal partial class Module1
     
     internal static unsafe void dlu(CAddNewLayerDlg* a, int nIDCtl, tagDRAWITEMSTRUCT* lpDrawItemStruct)
     {
+        evf((CWnd*)a, nIDCtl, lpDrawItemStruct);
     }
     
     internal static unsafe ATL.CString* dlv(CStringArray* a, int nIndex)
@@ -574,6 +575,7 @@ internal partial class Module1
     
     internal static unsafe void dmi(CAddNewTempDlg* a, int nIDCtl, tagDRAWITEMSTRUCT* lpDrawItemStruct)
     {
+        evf((CWnd*)a, nIDCtl, lpDrawItemStruct);
     }
     
     /// <summary>
@@ -661,6 +663,7 @@ internal partial class Module1
     
     internal static unsafe void dsl(CCustomMsgBoxDlg* a, int nIDCtl, tagDRAWITEMSTRUCT* lpDrawItemStruct)
     {
+        evf((CWnd*)a, nIDCtl, lpDrawItemStruct);
     }
     
     internal static unsafe void dsm(CCustomMsgBoxDlg* a)
@@ -915,6 +918,7 @@ internal partial class Module1
     
     internal static unsafe void dvg(CEvaluationDlg* a, int nIDCtl, tagDRAWITEMSTRUCT* lpDrawItemStruct)
     {
+        evf((CWnd*)a, nIDCtl, lpDrawItemStruct);
     }
     
     internal static unsafe void dvi(CEvaluationDlg* a)

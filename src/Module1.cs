@@ -82,22 +82,22 @@ internal unsafe partial class Module1
         markup->nNodeFlags /* @0x1c */ = flags;
     }
 
-    internal static void csj(CMarkup* markup, int nLeft, int nReplace, ATL.al* strInsert)
-        => x_StrInsertReplace((ATL.al*)markup, nLeft, nReplace, strInsert);
+    internal static void csj(CMarkup* markup, int nLeft, int nReplace, ATL.CString* strInsert)
+        => x_StrInsertReplace((ATL.CString*)markup, nLeft, nReplace, strInsert);
 
     /// <summary>
     /// True when epr returns 0; both ctf overloads return the opposite of this test.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool cte(ATL.al* str1, char* psz2)
+    internal static bool cte(ATL.CString* str1, char* psz2)
         => epr(str1, psz2) == 0;
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool ctf(ATL.al* str1, ATL.al* str2)
-        => epr(str1, epb((ATL.am*)str2)) != 0;
+    internal static bool ctf(ATL.CString* str1, ATL.CString* str2)
+        => epr(str1, epb((ATL.CSimpleString*)str2)) != 0;
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool ctf(ATL.al* str1, char* psz2)
+    internal static bool ctf(ATL.CString* str1, char* psz2)
         => epr(str1, psz2) != 0;
 
     /// <summary>
@@ -538,14 +538,22 @@ internal unsafe partial class Module1
 
     internal static void* cvq(uint in_size) => GdipAlloc(in_size);
 
-    internal static void cvz(TextDesigner.OutlineText* outline, Gdiplus.Color clrText, Gdiplus.Color clrOutline, int nThickness) { }
-    internal static void cvz(TextDesigner.OutlineText* outline, Gdiplus.Brush* pbrushText, Gdiplus.Color clrOutline, int nThickness) { }
-    internal static void cwa(TextDesigner.OutlineText* outline, Gdiplus.Color clrText, Gdiplus.Color clrOutline, int nThickness) { }
-    internal static void cwa(TextDesigner.OutlineText* outline, Gdiplus.Brush* pbrushText, Gdiplus.Color clrOutline, int nThickness) { }
-    internal static void cwb(TextDesigner.OutlineText* outline, Gdiplus.Color clrText, Gdiplus.Color clrOutline1, Gdiplus.Color clrOutline2, int nThickness1, int nThickness2) { }
-    internal static void cwb(TextDesigner.OutlineText* outline, Gdiplus.Brush* pbrushText, Gdiplus.Color clrOutline1, Gdiplus.Color clrOutline2, int nThickness1, int nThickness2) { }
-    internal static void cwc(TextDesigner.OutlineText* outline, Gdiplus.Color color, int nThickness, Gdiplus.Point* ptOffset) { }
-    internal static void cwe(TextDesigner.OutlineText* outline, Gdiplus.Color color, int nThickness, Gdiplus.Point* ptOffset) { }
+    internal static void cvz(TextDesigner.OutlineText* outline, Gdiplus.Color clrText, Gdiplus.Color clrOutline, int nThickness) => OutlineTextSetEffect(outline, EffectGlow, null, clrText, clrOutline, clrOutline, nThickness, 0);
+    internal static void cvz(TextDesigner.OutlineText* outline, Gdiplus.Brush* pbrushText, Gdiplus.Color clrOutline, int nThickness) => OutlineTextSetEffect(outline, EffectGlow, pbrushText, default, clrOutline, clrOutline, nThickness, 0);
+    internal static void cwa(TextDesigner.OutlineText* outline, Gdiplus.Color clrText, Gdiplus.Color clrOutline, int nThickness) => OutlineTextSetEffect(outline, EffectOutline, null, clrText, clrOutline, clrOutline, nThickness, 0);
+    internal static void cwa(TextDesigner.OutlineText* outline, Gdiplus.Brush* pbrushText, Gdiplus.Color clrOutline, int nThickness) => OutlineTextSetEffect(outline, EffectOutline, pbrushText, default, clrOutline, clrOutline, nThickness, 0);
+    internal static void cwb(TextDesigner.OutlineText* outline, Gdiplus.Color clrText, Gdiplus.Color clrOutline1, Gdiplus.Color clrOutline2, int nThickness1, int nThickness2) => OutlineTextSetEffect(outline, EffectDoubleOutline, null, clrText, clrOutline1, clrOutline2, nThickness1, nThickness2);
+    internal static void cwb(TextDesigner.OutlineText* outline, Gdiplus.Brush* pbrushText, Gdiplus.Color clrOutline1, Gdiplus.Color clrOutline2, int nThickness1, int nThickness2) => OutlineTextSetEffect(outline, EffectDoubleOutline, pbrushText, default, clrOutline1, clrOutline2, nThickness1, nThickness2);
+    internal static void cwc(TextDesigner.OutlineText* outline, Gdiplus.Color color, int nThickness, Gdiplus.Point* ptOffset)
+    {
+        OutlineTextSetEffect(outline, EffectShadow, outline->pbrushText, outline->clrText, color, color, nThickness, 0);
+        outline->ptOffset = *ptOffset;
+    }
+    internal static void cwe(TextDesigner.OutlineText* outline, Gdiplus.Color color, int nThickness, Gdiplus.Point* ptOffset)
+    {
+        OutlineTextSetEffect(outline, EffectDiffusedShadow, outline->pbrushText, outline->clrText, color, color, nThickness, 0);
+        outline->ptOffset = *ptOffset;
+    }
 
     internal static void cwh(TextDesigner.OutlineText* outline, Gdiplus.Bitmap* pBitmap) => outline->_Bitmap /* @0x1c */ = pBitmap;
     internal static void cwj(TextDesigner.OutlineText* outline, [MarshalAs(UnmanagedType.U1)] bool bEnable) => outline->bEnableAntiAlias /* @0x20 */ = bEnable;
@@ -764,7 +772,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// The title string sits 12 bytes into the dialog.
     /// </summary>
-    internal static void cyl(CFolderDlg* dialog, ATL.al* Title) => epl((ATL.al*)((byte*)dialog + 12), Title);
+    internal static void cyl(CFolderDlg* dialog, ATL.CString* Title) => epl((ATL.CString*)((byte*)dialog + 12), Title);
 
     internal static uint GetCurrentDirectory(uint nBufferLength, char* lpBuffer) => GetCurrentDirectoryW(nBufferLength, lpBuffer);
 

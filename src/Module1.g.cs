@@ -71,12 +71,12 @@ internal unsafe partial class Module1
         bool inside = value < last && (tagCONTROL**)fields[0] <= value;
         if (inside)
         {
-            uint index = (uint)(value - (tagCONTROL**)fields[0]);
+            uint index = (uint)((int*)value - (int*)fields[0]);
             if (last == (tagCONTROL**)fields[2])
             {
                 dyo(vector, 1u);
             }
-            ConstructElementFromInside(allocator, (tagCONTROL**)fields[1], (tagCONTROL**)fields[0] + index);
+            ConstructElementFromInside(allocator, (tagCONTROL**)fields[1], (tagCONTROL**)((int*)fields[0] + index));
         }
         else
         {
@@ -453,6 +453,7 @@ internal unsafe partial class Module1
 
     internal static void QuickStartDlgOnDrawItem(CQuickStartDlg* dialog, int nIDCtl, tagDRAWITEMSTRUCT* lpDrawItemStruct)
     {
+        evf((CWnd*)dialog, nIDCtl, lpDrawItemStruct);
     }
 
     internal static void QuickStartDlgOnDestroy(CQuickStartDlg* dialog)
@@ -631,7 +632,7 @@ internal unsafe partial class Module1
 
     internal static tagCONTROL** ControlVectorAt(std.qj* vector, uint position)
     {
-        return *(tagCONTROL***)vector + position;
+        return (tagCONTROL**)((int*)*(int*)vector + position);
     }
 
     internal static int WndEnableScrollBar(CWnd* window, int nSBFlags, uint nArrowFlags)
@@ -861,7 +862,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.ImageAttributes* ImageAttributesConstruct(Gdiplus.ImageAttributes* attributes)
     {
         *(void**)attributes = null;
-        *(int*)((byte*)attributes + 4) = (int)GdipCreateImageAttributes((Gdiplus.GpImageAttributes**)attributes);
+        *(int*)((byte*)attributes + sizeof(void*)) = (int)GdipCreateImageAttributes((Gdiplus.GpImageAttributes**)attributes);
         return attributes;
     }
 
@@ -876,7 +877,7 @@ internal unsafe partial class Module1
         Gdiplus.Status status = GdipSetImageAttributesColorMatrix(*(Gdiplus.GpImageAttributes**)attributes, type, 1, colorMatrix, null, mode);
         if (status != Gdiplus.Status.Ok)
         {
-            *(int*)((byte*)attributes + 4) = (int)status;
+            *(int*)((byte*)attributes + sizeof(void*)) = (int)status;
             return status;
         }
         return Gdiplus.Status.Ok;
@@ -886,7 +887,7 @@ internal unsafe partial class Module1
     {
         if (status != Gdiplus.Status.Ok)
         {
-            *(int*)((byte*)attributes + 4) = (int)status;
+            *(int*)((byte*)attributes + sizeof(void*)) = (int)status;
             return status;
         }
         return Gdiplus.Status.Ok;
@@ -895,7 +896,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.StringFormat* StringFormatConstruct(Gdiplus.StringFormat* format, Gdiplus.StringFormat* source)
     {
         *(void**)format = null;
-        *(int*)((byte*)format + 4) = (int)GdipCloneStringFormat(*(Gdiplus.GpStringFormat**)source, (Gdiplus.GpStringFormat**)format);
+        *(int*)((byte*)format + sizeof(void*)) = (int)GdipCloneStringFormat(*(Gdiplus.GpStringFormat**)source, (Gdiplus.GpStringFormat**)format);
         return format;
     }
 
@@ -904,7 +905,7 @@ internal unsafe partial class Module1
         Gdiplus.Status status = GdipResetPath(*(Gdiplus.GpPath**)path);
         if (status != Gdiplus.Status.Ok)
         {
-            *(int*)((byte*)path + 4) = (int)status;
+            *(int*)((byte*)path + sizeof(void*)) = (int)status;
             return status;
         }
         return Gdiplus.Status.Ok;
@@ -920,7 +921,7 @@ internal unsafe partial class Module1
         Gdiplus.Status status = GdipResetWorldTransform(*(Gdiplus.GpGraphics**)graphics);
         if (status != Gdiplus.Status.Ok)
         {
-            *(int*)((byte*)graphics + 4) = (int)status;
+            *(int*)((byte*)graphics + sizeof(void*)) = (int)status;
             return status;
         }
         return Gdiplus.Status.Ok;
@@ -931,7 +932,7 @@ internal unsafe partial class Module1
         Gdiplus.Status status = GdipTranslateWorldTransform(*(Gdiplus.GpGraphics**)graphics, dx, dy, order);
         if (status != Gdiplus.Status.Ok)
         {
-            *(int*)((byte*)graphics + 4) = (int)status;
+            *(int*)((byte*)graphics + sizeof(void*)) = (int)status;
             return status;
         }
         return Gdiplus.Status.Ok;
@@ -942,7 +943,7 @@ internal unsafe partial class Module1
         Gdiplus.Status status = GdipRotateWorldTransform(*(Gdiplus.GpGraphics**)graphics, angle, order);
         if (status != Gdiplus.Status.Ok)
         {
-            *(int*)((byte*)graphics + 4) = (int)status;
+            *(int*)((byte*)graphics + sizeof(void*)) = (int)status;
             return status;
         }
         return Gdiplus.Status.Ok;
@@ -950,11 +951,11 @@ internal unsafe partial class Module1
 
     internal static Gdiplus.Status GraphicsDrawImage(Gdiplus.Graphics* graphics, Gdiplus.Image* image, int x, int y)
     {
-        Gdiplus.GpImage* nativeImage = image != null ? *(Gdiplus.GpImage**)((byte*)image + 4) : null;
+        Gdiplus.GpImage* nativeImage = image != null ? *(Gdiplus.GpImage**)((byte*)image + sizeof(void*)) : null;
         Gdiplus.Status status = GdipDrawImageI(*(Gdiplus.GpGraphics**)graphics, nativeImage, x, y);
         if (status != Gdiplus.Status.Ok)
         {
-            *(int*)((byte*)graphics + 4) = (int)status;
+            *(int*)((byte*)graphics + sizeof(void*)) = (int)status;
             return status;
         }
         return Gdiplus.Status.Ok;
