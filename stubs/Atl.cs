@@ -66,6 +66,16 @@ internal unsafe partial class Module1
 
     internal static string CStringText(ATL.CString* str) => new string(epb((ATL.CSimpleString*)str));
 
-    /// <summary>Releases the managed class factories: this program registers none.</summary>
-    internal static void egq() { }
+    /// <summary>The class factories the module holds until exit.</summary>
+    internal static readonly System.Collections.Generic.List<System.IntPtr> s_managedClassFactories = new System.Collections.Generic.List<System.IntPtr>();
+
+    /// <summary>Releases every class factory the module holds.</summary>
+    internal static void egq()
+    {
+        lock (s_managedClassFactories)
+        {
+            foreach (var factory in s_managedClassFactories) delete((void*)factory);
+            s_managedClassFactories.Clear();
+        }
+    }
 }

@@ -148,7 +148,7 @@ internal unsafe partial class Module1
                 case 0x0414: w.TicFrequency = item; return 0;                                        // TBM_SETTICFREQ
                 case 0x0432: w.Tools.Add((uint)record[3]); return 1;                                 // TTM_ADDTOOLW: uId at 12
                 case 0x046F: w.RangeMin = item; w.RangeMax = (int)lParam; return 0;                  // UDM_SETRANGE32
-                case 0x1008: goto case 0x0144;                                                       // LVM_DELETEITEM
+                case 0x1008: return DefWindowProcW(hWnd, 0x0144, wParam, lParam) >= 0 ? 1 : 0;      // LVM_DELETEITEM
                 case 0x1009: goto case 0x014B;                                                       // LVM_DELETEALLITEMS
                 case 0x100C:                                                                         // LVM_GETNEXTITEM
                     for (int i = item + 1; i < w.Items.Count; i++)
