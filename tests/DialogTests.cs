@@ -1,0 +1,109 @@
+using Xunit;
+
+public unsafe class DialogTests
+{
+    [Fact]
+    public void TheTemplateEditorSwitchesBetweenItsTextAndImagePages()
+    {
+        H.Settings();
+        var editor = H.Dialog(Module1.Classes.EditTemplateDlg);
+        var text = H.Window(Module1.g_CpTextEditTempDlg);
+        var image = H.Window(Module1.g_CpImgEditTempDlg);
+        Assert.True(text.Visible); Assert.False(image.Visible);
+        Assert.Equal(H.Hwnd(editor), text.Parent);
+        Module1.TabCtrlSetCurFocus((CTabCtrl*)((byte*)editor + 264), 1);
+        Assert.False(text.Visible); Assert.True(image.Visible);
+        Assert.Equal(9, H.Child(Module1.g_CpImgEditTempDlg, 1088).Items.Count);
+        Module1.TabCtrlSetCurFocus((CTabCtrl*)((byte*)editor + 264), 0);
+        Assert.True(text.Visible); Assert.False(image.Visible);
+        Assert.Equal("WM", H.Child(Module1.g_CpTextEditTempDlg, 1086).Items[0]);
+        Module1.WndDestroyWindow((CWnd*)editor);
+    }
+
+    [Fact]
+    public void ThePreferencesShowOnePageAndItsButtonsEnableTheirControls()
+    {
+        var prefs = (byte*)H.Dialog(Module1.Classes.PreferenceDlg);
+        int[] offsets = { 268, 1112, 1956, 2464 };
+        Module1.TabCtrlSetCurFocus((CTabCtrl*)(prefs + 152), 3);
+        for (int i = 0; i < 4; i++) Assert.Equal(i == 3, H.Window(prefs + offsets[i]).Visible);
+        var resizing = prefs + 2464;
+        H.Command(resizing, 1168);
+        Assert.True(H.Child(resizing, 1171).Enabled); Assert.False(H.Child(resizing, 1172).Enabled);
+        H.Command(resizing, 1169);
+        Assert.False(H.Child(resizing, 1171).Enabled); Assert.True(H.Child(resizing, 1172).Enabled);
+        Module1.TabCtrlSetCurFocus((CTabCtrl*)(prefs + 152), 0);
+        Assert.True(H.Window(prefs + 268).Visible);
+        var general = prefs + 268;
+        Assert.False(H.Child(general, 1021).Enabled);
+        H.Command(general, 1020);
+        Assert.True(H.Child(general, 1021).Enabled);
+        H.Command(general, 1022);
+        Assert.False(H.Child(general, 1025).Enabled);
+        var escape = new tagMSG { hwnd = H.Hwnd(general), message = 0x0100, wParam = 27 };
+        Assert.Equal(1, Module1.AfxPreTranslate(&escape));
+        Assert.False(H.Window(prefs).Ended);
+        Module1.WndDestroyWindow((CWnd*)prefs);
+    }
+
+    [Fact]
+    public void TheAboutBoxIsAPopupOrAChildWithoutCaption()
+    {
+        var popup = H.Dialog(Module1.Classes.AboutDlg);
+        Assert.Equal(0x00C00000, H.Window(popup).Style & 0x00C00000);
+        var about = Module1.AfxNew(Module1.Classes.AboutDlg);
+        Module1.dlf((CAboutDlg*)about, 1);
+        Module1.dlj((CDialog*)about, null, (CWnd*)popup);
+        int style = H.Window(about).Style;
+        Assert.Equal(0x40000000, style & unchecked((int)0xC0C00000));
+        Assert.Equal(Module1.GetStockObject(0), (int)H.Send(about, 0x0138, 77, H.Child(about, 1158).Handle));
+        Assert.NotEqual(Module1.GetStockObject(0), (int)H.Send(popup, 0x0138, 78, H.Child(popup, 1158).Handle));
+        Assert.Equal(1, Module1.epu((CDC*)Module1.eta(77), 2));
+        Module1.WndDestroyWindow((CWnd*)popup);
+    }
+
+    [Fact]
+    public void TheNameDialogsTakeTheirTitleFromTheirString()
+    {
+        foreach (int cls in new[] { Module1.Classes.AddNewLayerDlg, Module1.Classes.AddNewTempDlg })
+        {
+            var dialog = Module1.AfxNew(cls);
+            Module1.CStringSet((ATL.CString*)((byte*)dialog + 264), "Layer 2");
+            Module1.dlj((CDialog*)dialog, 0, null);
+            Assert.Equal("Layer 2", H.Window(dialog).Text);
+            Assert.NotNull(H.Child(dialog, 1));
+            Module1.WndDestroyWindow((CWnd*)dialog);
+        }
+    }
+
+    [Fact]
+    public void TheSmallDialogsFilterKeysEndAndFreeTheirObjects()
+    {
+        var evaluation = H.Dialog(Module1.Classes.EvaluationDlg);
+        int brush = Module1.dvj((CBrush*)((byte*)evaluation + 504), 0x0000FF) == 1 ? *(int*)((byte*)evaluation + 508) : 0;
+        *(int*)((byte*)evaluation + 500) = (int)Module1.CreateSolidBrush(0xFF);
+        int raw = *(int*)((byte*)evaluation + 500);
+        H.Command(evaluation, 1133);
+        Assert.True(H.Window(evaluation).Ended); Assert.Equal(10, H.Window(evaluation).Result);
+        Module1.WndDestroyWindow((CWnd*)evaluation);
+        Assert.False(Module1.GdiObjectExists(brush)); Assert.False(Module1.GdiObjectExists(raw));
+
+        var register = H.Dialog(Module1.Classes.RegisterDlg);
+        var enter = new tagMSG { hwnd = H.Child(register, 1009).Handle, message = 0x0100, wParam = 13 };
+        Assert.Equal(1, Module1.AfxPreTranslate(&enter));
+        Assert.False(H.Window(register).Ended);
+        var message = H.Dialog(Module1.Classes.CustomMsgBoxDlg);
+        Assert.Equal(1, Module1.AfxPreTranslate(&enter) & Module1.etd((CDialog*)message, &enter));
+        Assert.True(H.Window(message).Ended);
+        foreach (void* d in new[] { message, H.Dialog(Module1.Classes.QuickStartDlg) })
+        {
+            Module1.dvj((CBrush*)((byte*)d + (H.Window(d).Object == (int)message ? 612 : 264)), 0xFF);
+            int h = *(int*)((byte*)d + (H.Window(d).Object == (int)message ? 616 : 268));
+            Module1.WndDestroyWindow((CWnd*)d);
+            Assert.False(Module1.GdiObjectExists(h));
+        }
+        Assert.Equal(6, Module1.dlx((CWnd*)register, Module1.epb((ATL.CSimpleString*)H.Str("Saved")), null, 4));
+        Assert.Equal("Saved", Module1.s_lastMessageBox);
+        Module1.WndDestroyWindow((CWnd*)register);
+    }
+}
