@@ -37,7 +37,8 @@ namespace Gdiplus
     internal struct Size { public int Width, Height; }
     internal struct RectF { public float X, Y, Width, Height; }
     internal unsafe struct PathData { public int Count; public PointF* Points; public byte* Types; }
-    internal unsafe struct BitmapData { public int Width, Height, Stride, PixelFormat; public void* Scan0; public void* Reserved; }
+    /// <summary>GDI+'s BitmapData; libgdiplus writes its own fields (palette, resolution, region) past Reserved.</summary>
+    internal unsafe struct BitmapData { public int Width, Height, Stride, PixelFormat; public void* Scan0; public void* Reserved; fixed byte libgdiplusFields[96]; }
     internal unsafe struct ColorMatrix { public fixed float m[25]; }
     internal unsafe struct GdiplusStartupInput { public int GdiplusVersion; public void* DebugEventCallback; public int SuppressBackgroundThread, SuppressExternalCodecs; }
 }

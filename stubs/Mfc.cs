@@ -61,7 +61,8 @@ internal unsafe partial class Module1
 {
     static readonly List<AfxClass> s_classes = new List<AfxClass> { null };
     static readonly Dictionary<int, IntPtr> s_temporaryWindows = new Dictionary<int, IntPtr>();
-    static int s_programThreads, s_modalDepth;
+    internal static int s_programThreads;
+    static int s_modalDepth;
     static void* s_moduleState;
     [ThreadStatic] static int s_currentHwnd;
     [ThreadStatic] static uint s_currentMessage, s_currentWParam;
