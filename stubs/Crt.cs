@@ -123,8 +123,8 @@ internal unsafe partial class Module1
         UninitializedMoveControls((tagCONTROL**)fields[0], (tagCONTROL**)fields[1], storage, null);
         ControlVectorRelease(vector);
         fields[0] = (int)storage;
-        fields[1] = (int)(storage + size);
-        fields[2] = (int)(storage + capacity);
+        fields[1] = (int)((int*)storage + size);
+        fields[2] = (int)((int*)storage + capacity);
     }
 
     /// <summary>allocator::allocate: room for count pointers of the 32-bit code.</summary>
