@@ -56,8 +56,6 @@ internal unsafe partial class Module1
     [DllImport(GdiPlus)] internal static extern Gdiplus.Status GdipBitmapLockBits(Gdiplus.GpImage* bitmap, Gdiplus.Rect* rect, uint flags, int format, Gdiplus.BitmapData* lockedBitmapData);
     [DllImport(GdiPlus)] internal static extern Gdiplus.Status GdipBitmapUnlockBits(Gdiplus.GpImage* bitmap, Gdiplus.BitmapData* lockedBitmapData);
     [DllImport(GdiPlus)] internal static extern Gdiplus.Status GdipCloneStringFormat(Gdiplus.GpStringFormat* format, Gdiplus.GpStringFormat** newFormat);
-    [DllImport(GdiPlus)] internal static extern Gdiplus.Status GdipStringFormatGetGenericDefault(Gdiplus.GpStringFormat** format);
-    [DllImport(GdiPlus)] internal static extern Gdiplus.Status GdipDeleteStringFormat(Gdiplus.GpStringFormat* format);
     [DllImport(GdiPlus)] internal static extern Gdiplus.Status GdipClosePathFigure(Gdiplus.GpPath* path);
     [DllImport(GdiPlus)] internal static extern Gdiplus.Status GdipCreateImageAttributes(Gdiplus.GpImageAttributes** imageattr);
     [DllImport(GdiPlus)] internal static extern Gdiplus.Status GdipDisposeImageAttributes(Gdiplus.GpImageAttributes* imageattr);
@@ -97,7 +95,6 @@ internal unsafe partial class Module1
     [DllImport(GdiPlus)] internal static extern Gdiplus.Status GdipCreateBitmapFromScan0(int width, int height, int stride, int format, byte* scan0, Gdiplus.GpImage** bitmap);
     [DllImport(GdiPlus, CharSet = CharSet.Unicode)] internal static extern Gdiplus.Status GdipLoadImageFromFile(string filename, Gdiplus.GpImage** image);
     [DllImport(GdiPlus, CharSet = CharSet.Unicode)] internal static extern Gdiplus.Status GdipSaveImageToFile(Gdiplus.GpImage* image, string filename, ref System.Guid clsidEncoder, void* encoderParams);
-    [DllImport(GdiPlus)] internal static extern Gdiplus.Status GdipCloneImage(Gdiplus.GpImage* image, Gdiplus.GpImage** cloneImage);
     [DllImport(GdiPlus)] internal static extern Gdiplus.Status GdipDisposeImage(Gdiplus.GpImage* image);
     [DllImport(GdiPlus)] internal static extern Gdiplus.Status GdipGetImageWidth(Gdiplus.GpImage* image, out int width);
     [DllImport(GdiPlus)] internal static extern Gdiplus.Status GdipGetImageHeight(Gdiplus.GpImage* image, out int height);
