@@ -233,7 +233,7 @@ internal unsafe partial class Module1
             cwh(&outline, pImage);
             cwj(&outline, true);
             Gdiplus.FontFamily family = default;
-            fixed (char* name = s_fontFamily) if (GdipCreateFontFamilyFromName(s_fontFamily, null, &family.nativeFontFamily) != Gdiplus.Status.Ok) GdipGetGenericFontFamilySansSerif(&family.nativeFontFamily);
+            if (GdipCreateFontFamilyFromName(s_fontFamily, null, &family.nativeFontFamily) != Gdiplus.Status.Ok) GdipGetGenericFontFamilySansSerif(&family.nativeFontFamily);
             Gdiplus.Rect layout;
             var at = WatermarkPlace(width, height, width / 2, s_fontSize * 3 / 2, nMargin);
             cun(&layout, at.X, at.Y, width / 2, s_fontSize * 3 / 2);
