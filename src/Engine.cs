@@ -58,12 +58,29 @@ internal unsafe partial class Module1
     static void OutlineTextFill(Gdiplus.Graphics* graphics, Gdiplus.GraphicsPath* path, Gdiplus.Brush* brush, Gdiplus.Color color)
     {
         if (brush != null) { ctv(graphics, brush, path); return; }
-        Gdiplus.Brush solid = default;
-        Gdiplus.GpBrush* native;
-        ctz(&solid, GdipCreateSolidFill(cul(&color), &native));
-        cue(&solid, native);
+        Gdiplus.Brush solid;
+        SolidBrush(&solid, color);
         ctv(graphics, &solid, path);
-        GdipDeleteBrush(native);
+        GdipDeleteBrush(solid.nativeData);
+    }
+
+    /// <summary>A solid brush of the colour in the first commit's Brush wrapper; the caller deletes its nativeData.</summary>
+    static void SolidBrush(Gdiplus.Brush* brush, Gdiplus.Color color)
+    {
+        *brush = default;
+        Gdiplus.GpBrush* native;
+        ctz(brush, GdipCreateSolidFill(cul(&color), &native));
+        cue(brush, native);
+    }
+
+    /// <summary>The graphics that draw on an image, in the first commit's Graphics wrapper; the caller deletes it (cxr).</summary>
+    static Gdiplus.Status GraphicsFromImage(Gdiplus.Graphics* graphics, Gdiplus.GpImage* image)
+    {
+        *graphics = default;
+        Gdiplus.GpGraphics* native;
+        var status = GdipGetImageGraphicsContext(image, &native);
+        cxs(graphics, native);
+        return status;
     }
 
     /// <summary>Rings of growing width and fading alpha around the path: the glow and the diffused shadow.</summary>
@@ -80,11 +97,9 @@ internal unsafe partial class Module1
     /// <summary>Renders text with the effect set on the background bitmap (cwh), antialiased when cwj enabled it.</summary>
     internal static Gdiplus.Status OutlineTextDrawString(TextDesigner.OutlineText* outline, string text, Gdiplus.FontFamily* family, int style, float emSize, Gdiplus.Rect* layout, Gdiplus.StringFormat* format)
     {
-        Gdiplus.Graphics graphics = default;
-        Gdiplus.GpGraphics* native;
-        var status = GdipGetImageGraphicsContext(outline->_Bitmap->nativeImage, &native);
+        Gdiplus.Graphics graphics;
+        var status = GraphicsFromImage(&graphics, outline->_Bitmap->nativeImage);
         if (status != Gdiplus.Status.Ok) return status;
-        cxs(&graphics, native);
         cxf(&graphics, outline->bEnableAntiAlias ? Gdiplus.SmoothingMode.SmoothingModeAntiAlias : Gdiplus.SmoothingMode.SmoothingModeNone);
         Gdiplus.GraphicsPath path;
         cuq(&path, Gdiplus.FillMode.FillModeWinding);
@@ -125,10 +140,8 @@ internal unsafe partial class Module1
         cyb((Gdiplus.Image*)bitmap, native);
         if (loaded != null)
         {
-            Gdiplus.Graphics graphics = default;
-            Gdiplus.GpGraphics* g;
-            GdipGetImageGraphicsContext(native, &g);
-            cxs(&graphics, g);
+            Gdiplus.Graphics graphics;
+            GraphicsFromImage(&graphics, native);
             cxl(&graphics, Gdiplus.CompositingMode.CompositingModeSourceCopy);
             var image = ImageOf(loaded);
             cwq(&graphics, image, 0, 0, width, height);
@@ -172,14 +185,16 @@ internal unsafe partial class Module1
     {
         if (pImage == null)
         {
-            pImage = NewBitmap(nWidth > 0 ? nWidth : PreviewWidth, nHeight > 0 ? nHeight : PreviewHeight);
-            Gdiplus.Graphics sample = default;
-            Gdiplus.GpGraphics* g;
-            GdipGetImageGraphicsContext(pImage->nativeImage, &g);
-            cxs(&sample, g);
+            nWidth = nWidth > 0 ? nWidth : PreviewWidth;
+            nHeight = nHeight > 0 ? nHeight : PreviewHeight;
+            pImage = NewBitmap(nWidth, nHeight);
+            Gdiplus.Graphics sample;
+            GraphicsFromImage(&sample, pImage->nativeImage);
             Gdiplus.Color light;
-            cur(&light, 0xF0, 0xF0, 0xF0);
-            OutlineTextFillRect(&sample, light, nWidth > 0 ? nWidth : PreviewWidth, nHeight > 0 ? nHeight : PreviewHeight);
+            Gdiplus.Brush brush;
+            SolidBrush(&brush, *cur(&light, 0xF0, 0xF0, 0xF0));
+            cxq(&sample, &brush, 0, 0, nWidth, nHeight);
+            GdipDeleteBrush(brush.nativeData);
             cxr(&sample);
         }
         int width, height;
@@ -192,10 +207,8 @@ internal unsafe partial class Module1
             int layerWidth, layerHeight;
             GdipGetImageWidth(layer->nativeImage, out layerWidth);
             GdipGetImageHeight(layer->nativeImage, out layerHeight);
-            Gdiplus.Graphics graphics = default;
-            Gdiplus.GpGraphics* g;
-            GdipGetImageGraphicsContext(pImage->nativeImage, &g);
-            cxs(&graphics, g);
+            Gdiplus.Graphics graphics;
+            GraphicsFromImage(&graphics, pImage->nativeImage);
             Gdiplus.ImageAttributes attributes;
             ImageAttributesConstruct(&attributes);
             Gdiplus.ColorMatrix matrix = default;
@@ -247,16 +260,6 @@ internal unsafe partial class Module1
             s_previewBitmap = pImage;
         }
         return pImage;
-    }
-
-    static void OutlineTextFillRect(Gdiplus.Graphics* graphics, Gdiplus.Color color, int width, int height)
-    {
-        Gdiplus.Brush brush = default;
-        Gdiplus.GpBrush* native;
-        GdipCreateSolidFill(cul(&color), &native);
-        cue(&brush, native);
-        cxq(graphics, &brush, 0, 0, width, height);
-        GdipDeleteBrush(native);
     }
 
     static readonly Guid PngEncoder = new Guid("557cf406-1a04-11d3-9a73-0000f81ef32e"), JpegEncoder = new Guid("557cf401-1a04-11d3-9a73-0000f81ef32e"),

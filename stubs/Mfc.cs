@@ -432,7 +432,9 @@ internal unsafe partial class Module1
     internal static int eve(CWnd* window, int nBar, tagSCROLLINFO* lpScrollInfo, int bRedraw)
     {
         lpScrollInfo->cbSize = (uint)sizeof(tagSCROLLINFO);
-        return SetScrollInfo(Hwnd(window), nBar, lpScrollInfo, bRedraw) != 0 || lpScrollInfo->nPos == 0 ? 1 : 0;
+        if (HostFind(Hwnd(window)) == null) return 0;
+        SetScrollInfo(Hwnd(window), nBar, lpScrollInfo, bRedraw);
+        return 1;
     }
 
     /// <summary>CWnd::OnDrawItem: the control draws itself (the message reflected to it) where it can.</summary>
