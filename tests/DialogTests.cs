@@ -93,13 +93,16 @@ public unsafe class DialogTests
         Assert.Equal(1, Module1.AfxPreTranslate(&enter));
         Assert.False(H.Window(register).Ended);
         var message = H.Dialog(Module1.Classes.CustomMsgBoxDlg);
-        Assert.Equal(1, Module1.AfxPreTranslate(&enter) & Module1.etd((CDialog*)message, &enter));
+        Assert.Equal(1, Module1.AfxPreTranslate(&enter));
+        Assert.Equal(1, Module1.etd((CDialog*)message, &enter));
         Assert.True(H.Window(message).Ended);
-        foreach (void* d in new[] { message, H.Dialog(Module1.Classes.QuickStartDlg) })
+        var quickStart = H.Dialog(Module1.Classes.QuickStartDlg);
+        foreach (var (dialog, gdiObject) in new[] { ((System.IntPtr)message, 612), ((System.IntPtr)quickStart, 264) })
         {
-            Module1.dvj((CBrush*)((byte*)d + (H.Window(d).Object == (int)message ? 612 : 264)), 0xFF);
-            int h = *(int*)((byte*)d + (H.Window(d).Object == (int)message ? 616 : 268));
-            Module1.WndDestroyWindow((CWnd*)d);
+            var obj = (byte*)dialog + gdiObject;
+            Module1.dvj((CBrush*)obj, 0xFF);
+            int h = *(int*)(obj + 4);
+            Module1.WndDestroyWindow((CWnd*)dialog);
             Assert.False(Module1.GdiObjectExists(h));
         }
         Assert.Equal(6, Module1.dlx((CWnd*)register, Module1.epb((ATL.CSimpleString*)H.Str("Saved")), null, 4));
