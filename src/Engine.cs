@@ -12,10 +12,10 @@ internal unsafe partial class Module1
     const int PixelFormat32bppARGB = 0x26200A;
     const int EffectNone = 0, EffectGlow = 1, EffectOutline = 2, EffectDoubleOutline = 3, EffectShadow = 4, EffectDiffusedShadow = 5;
 
-    static string Setting(string section, string key, string file)
+    static string Setting(string section, string key, string file, string defaultValue = "")
     {
         char* buffer = stackalloc char[520];
-        fixed (char* s = section, k = key, d = "", f = file) GetPrivateProfileString(s, k, d, buffer, 520, f);
+        fixed (char* s = section, k = key, d = defaultValue, f = file) GetPrivateProfileString(s, k, d, buffer, 520, f);
         return new string(buffer);
     }
 
@@ -28,7 +28,7 @@ internal unsafe partial class Module1
     internal static void LoadSettings(string file = null)
     {
         file = file ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Watermark.ini");
-        s_outputFolder = Setting("Output", "Folder", file);
+        s_outputFolder = Setting("Output", "Folder", file, "output");
         s_watermarkText = Setting("Text", "Text", file);
         s_fontFamily = Setting("Text", "Font", file);
         s_fontSize = Setting("Text", "Size", 24, file);
@@ -379,7 +379,7 @@ internal unsafe partial class Module1
         CStringSet(str, text.Substring(0, nLeft) + CStringText(strInsert) + text.Substring(nLeft + nReplace));
     }
 
-    /// <summary>Sets the data of element iPos (counted in document order from 1) to the number; false when there is none.</summary>
+    /// <summary>Sets the data of element iPos (counted in document order from 1) to the number; false when there is none or it has child elements.</summary>
     internal static bool csf(CMarkup* markup, int iPos, int nValue)
     {
         string doc = CStringText(&markup->strDoc);
@@ -403,9 +403,8 @@ internal unsafe partial class Module1
             int depth = 1, i = left;
             for (; depth > 0 && (i = doc.IndexOf('<', i)) >= 0; i++)
             {
-                int end = doc.IndexOf('>', i);
                 if (doc[i + 1] == '/') depth--;
-                else if (char.IsLetter(doc[i + 1]) && doc[end - 1] != '/') depth++;
+                else if (char.IsLetter(doc[i + 1])) return false;
             }
             if (i < 0) return false;
             replace = i - 1 - left;

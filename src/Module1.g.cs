@@ -165,7 +165,7 @@ internal unsafe partial class Module1
 
     internal static std.qk* ConstIteratorIncrement(std.qk* iterator)
     {
-        *(tagCONTROL***)iterator += 1;
+        *(int*)iterator += 4;
         return iterator;
     }
 
@@ -220,7 +220,7 @@ internal unsafe partial class Module1
 
     internal static std.qi* IteratorIncrement(std.qi* iterator)
     {
-        *(tagCONTROL***)iterator += 1;
+        *(int*)iterator += 4;
         return iterator;
     }
 
@@ -652,7 +652,7 @@ internal unsafe partial class Module1
 
     internal static __POSITION* FileDialogGetStartPosition(CFileDialog* dialog)
     {
-        return *(__POSITION**)((byte*)evr(dialog) + 28);
+        return (__POSITION*)*(int*)((byte*)evr(dialog) + 28);
     }
 
     internal static CWnd* WndSetActiveWindow(CWnd* window)

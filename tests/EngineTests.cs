@@ -124,8 +124,8 @@ public unsafe class EngineTests
         Assert.True(Module1.dwd(markup, 7));
         Assert.Equal("<a><b>42</b><c>7</c></a>", Module1.CStringText(&markup->strDoc));
         Module1.crt(markup, 1, 1, 0);
-        Assert.True(Module1.dwd(markup, 5));
-        Assert.Equal("<a>5</a>", Module1.CStringText(&markup->strDoc));
+        Assert.False(Module1.dwd(markup, 5));
+        Assert.Equal("<a><b>42</b><c>7</c></a>", Module1.CStringText(&markup->strDoc));
         Module1.crt(markup, 0, 0, 0);
         Assert.False(Module1.dwd(markup, 1));
         Module1.crt(markup, 0, 9, 0);

@@ -84,6 +84,8 @@ public unsafe class StandInTests
             Assert.Equal(1, Module1.DeleteFile(f)); Assert.Equal(0, Module1.DeleteFile(f));
             Assert.Equal((uint)Directory.GetCurrentDirectory().Length, Module1.GetCurrentDirectory(260, buffer));
         }
+        Module1.LoadSettings(ini);
+        Assert.Equal("output", Module1.s_outputFolder);
         Module1.LoadSettings();
         Assert.Equal("output", Module1.s_outputFolder); Assert.Equal(8, Module1.g_nImageLocationVal); Assert.Equal(50, Module1.g_nImageTransparencyVal);
         var sp = (CARRegistrySP*)Module1.@new(12);
@@ -94,6 +96,7 @@ public unsafe class StandInTests
         Assert.Equal("Pick", Module1.CStringText((ATL.CString*)((byte*)folder + 12)));
         var file = (CFileDialog*)Module1.@new((uint)sizeof(CFileDialog));
         *(int*)((byte*)Module1.evr(file) + 28) = 0x1234;
+        *(int*)((byte*)Module1.evr(file) + 32) = 260;
         Assert.Equal(0x1234, (long)Module1.FileDialogGetStartPosition(file));
     }
 
@@ -141,6 +144,12 @@ public unsafe class StandInTests
         Assert.Equal((int)(controls + 3), *(int*)Module1.ControlVectorAt(v, 7));
         Assert.Equal((int)(controls + 1), *(int*)Module1.ControlVectorAt(v, 8));
         Assert.Equal((int)(controls + 5), *(int*)Module1.ControlVectorAt(v, 9));
+        std.qk it = default, end = default;
+        Module1.ControlVectorBegin(v, &it); Module1.ControlVectorEnd(v, &end);
+        int n = 0;
+        for (; Module1.IteratorNotEquals((std.qi*)&it, (std.qi*)&end) && n < 10; Module1.ConstIteratorIncrement(&it))
+            Assert.Equal((int)(controls + new[] { 0, 1, 2, 3, 4, 5, 6, 3, 1, 5 }[n++]), *(int*)Module1.ConstIteratorDereference(&it));
+        Assert.Equal(10, n);
         Module1.ControlVectorTidy(v);
         Assert.Equal(0u, Module1.ControlVectorSize(v));
     }
