@@ -8,6 +8,7 @@ internal unsafe partial class Module1
     internal static string s_outputFolder = "output", s_watermarkText = "", s_fontFamily = "", s_imageFile = "";
     internal static int s_fontSize = 24, s_textEffect;
     internal static Gdiplus.Bitmap* s_previewBitmap;
+    static readonly object s_textLayoutLock = new object();
     const int PreviewWidth = 320, PreviewHeight = 240;
     const int PixelFormat32bppARGB = 0x26200A;
     const int EffectNone = 0, EffectGlow = 1, EffectOutline = 2, EffectDoubleOutline = 3, EffectShadow = 4, EffectDiffusedShadow = 5;
@@ -246,12 +247,17 @@ internal unsafe partial class Module1
             cwh(&outline, pImage);
             cwj(&outline, true);
             Gdiplus.FontFamily family = default;
-            if (GdipCreateFontFamilyFromName(s_fontFamily, null, &family.nativeFontFamily) != Gdiplus.Status.Ok) GdipGetGenericFontFamilySansSerif(&family.nativeFontFamily);
             Gdiplus.Rect layout;
             var at = WatermarkPlace(width, height, width / 2, s_fontSize * 3 / 2, nMargin);
             cun(&layout, at.X, at.Y, width / 2, s_fontSize * 3 / 2);
-            OutlineTextDrawString(&outline, s_watermarkText, &family, 1, s_fontSize, &layout, null);
-            GdipDeleteFontFamily(family.nativeFontFamily);
+            // libgdiplus finds fonts and lays text out through fontconfig and pango, which crash when two threads do
+            // it at once: the processing thread and a preview take turns.
+            lock (s_textLayoutLock)
+            {
+                if (GdipCreateFontFamilyFromName(s_fontFamily, null, &family.nativeFontFamily) != Gdiplus.Status.Ok) GdipGetGenericFontFamilySansSerif(&family.nativeFontFamily);
+                OutlineTextDrawString(&outline, s_watermarkText, &family, 1, s_fontSize, &layout, null);
+                GdipDeleteFontFamily(family.nativeFontFamily);
+            }
         }
 
         if (bPreview != 0)

@@ -48,6 +48,7 @@ public unsafe class EngineTests
         var bar = (byte*)dialog + 7104;
         Module1.djb((CCoolButtonBar*)bar, 0);
         H.Send(bar, 0x0202, 0, 2 * 32 / 3 + 1);
+        H.Send(bar, 0x0202, 0, 2 * 32 / 3 + 1);
         while (System.Threading.Volatile.Read(ref Module1.s_programThreads) > 0) System.Threading.Thread.Sleep(20);
         Assert.Equal(new[] { Path.GetFileName(file) }, Directory.GetFiles(Module1.s_outputFolder).Select(Path.GetFileName));
         using (var before = new Bitmap(file))
