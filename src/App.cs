@@ -26,123 +26,123 @@ internal unsafe partial class Module1
             => AfxRegisterClass(new AfxClass { Size = size, Style = style, GetMessageMap = map, DoDataExchange = ddx, OnInitDialog = init, PreTranslateMessage = ptm });
 
         internal static readonly int App = AfxRegisterClass(new AfxClass { Size = sizeof(CZenlaRoWatermarkApp), GetMessageMap = (delegate*<CZenlaRoWatermarkApp*, AFX_MSGMAP*>)&WatermarkAppGetMessageMap });
-        internal static readonly int BmpButton = AfxRegisterClass(new AfxClass { Size = sizeof(CBmpButton), GetMessageMap = (delegate*<CBmpButton*, AFX_MSGMAP*>)&cyr });
+        internal static readonly int BmpButton = AfxRegisterClass(new AfxClass { Size = sizeof(CBmpButton), GetMessageMap = (delegate*<CBmpButton*, AFX_MSGMAP*>)&BmpButtonGetMessageMap });
         internal static readonly int CoolButtonBar = AfxRegisterClass(new AfxClass
         {
-            Size = sizeof(CCoolButtonBar), GetMessageMap = (delegate*<CCoolButtonBar*, AFX_MSGMAP*>)&dit,
-            PreSubclassWindow = (delegate*<CCoolButtonBar*, void>)&djm, Describe = bar => CoolButtonBarDescribe((CCoolButtonBar*)bar)
+            Size = sizeof(CCoolButtonBar), GetMessageMap = (delegate*<CCoolButtonBar*, AFX_MSGMAP*>)&CoolButtonBarGetMessageMap,
+            PreSubclassWindow = (delegate*<CCoolButtonBar*, void>)&CoolButtonBarPreSubclassWindow, Describe = bar => CoolButtonBarDescribe((CCoolButtonBar*)bar)
         });
         internal static readonly int WatermarkDlg = Dialog(sizeof(CZenlaRoWatermarkDlg), (delegate*<CZenlaRoWatermarkDlg*, AFX_MSGMAP*>)&WatermarkDlgGetMessageMap,
             (delegate*<CZenlaRoWatermarkDlg*, CDataExchange*, void>)&WatermarkDlgDoDataExchange, (delegate*<CZenlaRoWatermarkDlg*, int>)&WatermarkDlgOnInitDialog);
         internal static readonly int AboutDlg = AfxRegisterClass(new AfxClass
         {
-            Size = sizeof(CAboutDlg), Style = DialogStyle, GetMessageMap = (delegate*<CAboutDlg*, AFX_MSGMAP*>)&dla, DoDataExchange = (delegate*<CAboutDlg*, CDataExchange*, void>)&dkz,
-            PreTranslateMessage = (delegate*<CAboutDlg*, tagMSG*, int>)&dli, PreSubclassWindow = (delegate*<CAboutDlg*, void>)&dld
+            Size = sizeof(CAboutDlg), Style = DialogStyle, GetMessageMap = (delegate*<CAboutDlg*, AFX_MSGMAP*>)&AboutDlgGetMessageMap, DoDataExchange = (delegate*<CAboutDlg*, CDataExchange*, void>)&AboutDlgDoDataExchange,
+            PreTranslateMessage = (delegate*<CAboutDlg*, tagMSG*, int>)&AboutDlgPreTranslateMessage, PreSubclassWindow = (delegate*<CAboutDlg*, void>)&AboutDlgPreSubclassWindow
         });
-        internal static readonly int AddNewLayerDlg = Dialog(sizeof(CAddNewLayerDlg), (delegate*<CAddNewLayerDlg*, AFX_MSGMAP*>)&dlo,
-            (delegate*<CAddNewLayerDlg*, CDataExchange*, void>)&dln, (delegate*<CAddNewLayerDlg*, int>)&dlr);
-        internal static readonly int AddNewTempDlg = Dialog(sizeof(CAddNewTempDlg), (delegate*<CAddNewTempDlg*, AFX_MSGMAP*>)&dmc,
-            (delegate*<CAddNewTempDlg*, CDataExchange*, void>)&dmb, (delegate*<CAddNewTempDlg*, int>)&dmf);
-        internal static readonly int CustomMsgBoxDlg = Dialog(sizeof(CCustomMsgBoxDlg), (delegate*<CCustomMsgBoxDlg*, AFX_MSGMAP*>)&dsg, (delegate*<CCustomMsgBoxDlg*, CDataExchange*, void>)&dsf);
-        internal static readonly int EvaluationDlg = Dialog(sizeof(CEvaluationDlg), (delegate*<CEvaluationDlg*, AFX_MSGMAP*>)&dva, (delegate*<CEvaluationDlg*, CDataExchange*, void>)&duz);
+        internal static readonly int AddNewLayerDlg = Dialog(sizeof(CAddNewLayerDlg), (delegate*<CAddNewLayerDlg*, AFX_MSGMAP*>)&AddNewLayerDlgGetMessageMap,
+            (delegate*<CAddNewLayerDlg*, CDataExchange*, void>)&AddNewLayerDlgDoDataExchange, (delegate*<CAddNewLayerDlg*, int>)&AddNewLayerDlgOnInitDialog);
+        internal static readonly int AddNewTempDlg = Dialog(sizeof(CAddNewTempDlg), (delegate*<CAddNewTempDlg*, AFX_MSGMAP*>)&AddNewTempDlgGetMessageMap,
+            (delegate*<CAddNewTempDlg*, CDataExchange*, void>)&AddNewTempDlgDoDataExchange, (delegate*<CAddNewTempDlg*, int>)&AddNewTempDlgOnInitDialog);
+        internal static readonly int CustomMsgBoxDlg = Dialog(sizeof(CCustomMsgBoxDlg), (delegate*<CCustomMsgBoxDlg*, AFX_MSGMAP*>)&CustomMsgBoxDlgGetMessageMap, (delegate*<CCustomMsgBoxDlg*, CDataExchange*, void>)&CustomMsgBoxDlgDoDataExchange);
+        internal static readonly int EvaluationDlg = Dialog(sizeof(CEvaluationDlg), (delegate*<CEvaluationDlg*, AFX_MSGMAP*>)&EvaluationDlgGetMessageMap, (delegate*<CEvaluationDlg*, CDataExchange*, void>)&EvaluationDlgDoDataExchange);
         internal static readonly int RegisterDlg = Dialog(sizeof(CRegisterDlg), (delegate*<CRegisterDlg*, AFX_MSGMAP*>)&RegisterDlgGetMessageMap,
             (delegate*<CRegisterDlg*, CDataExchange*, void>)&RegisterDlgDoDataExchange, null, (delegate*<CRegisterDlg*, tagMSG*, int>)&RegisterDlgPreTranslateMessage);
         internal static readonly int QuickStartDlg = Dialog(sizeof(CQuickStartDlg), (delegate*<CQuickStartDlg*, AFX_MSGMAP*>)&QuickStartDlgGetMessageMap, (delegate*<CQuickStartDlg*, CDataExchange*, void>)&QuickStartDlgDoDataExchange);
-        internal static readonly int OutputPreviewDlg = Dialog(sizeof(COutputPreviewDlg), (delegate*<COutputPreviewDlg*, AFX_MSGMAP*>)&dxd, (delegate*<COutputPreviewDlg*, CDataExchange*, void>)&dxc);
-        internal static readonly int EditTemplateDlg = Dialog(sizeof(CEditTemplateDlg), (delegate*<CEditTemplateDlg*, AFX_MSGMAP*>)&duj,
-            (delegate*<CEditTemplateDlg*, CDataExchange*, void>)&dui, (delegate*<CEditTemplateDlg*, int>)&EditTemplateDlgOnInitDialog);
+        internal static readonly int OutputPreviewDlg = Dialog(sizeof(COutputPreviewDlg), (delegate*<COutputPreviewDlg*, AFX_MSGMAP*>)&OutputPreviewDlgGetMessageMap, (delegate*<COutputPreviewDlg*, CDataExchange*, void>)&OutputPreviewDlgDoDataExchange);
+        internal static readonly int EditTemplateDlg = Dialog(sizeof(CEditTemplateDlg), (delegate*<CEditTemplateDlg*, AFX_MSGMAP*>)&EditTemplateDlgGetMessageMap,
+            (delegate*<CEditTemplateDlg*, CDataExchange*, void>)&EditTemplateDlgDoDataExchange, (delegate*<CEditTemplateDlg*, int>)&EditTemplateDlgOnInitDialog);
         internal static readonly int EditTempTextDlg = Dialog(sizeof(CEditTempTextDlg), (delegate*<void*, AFX_MSGMAP*>)&AfxDialogMessageMap,
             (delegate*<CEditTempTextDlg*, CDataExchange*, void>)&EditTempTextDlgDoDataExchange, null, null, PageStyle);
-        internal static readonly int EditTempImgDlg = Dialog(sizeof(CEditTempImgDlg), (delegate*<CEditTempImgDlg*, AFX_MSGMAP*>)&dss,
-            (delegate*<CEditTempImgDlg*, CDataExchange*, void>)&dsr, null, (delegate*<CEditTempImgDlg*, tagMSG*, int>)&dsx, PageStyle);
+        internal static readonly int EditTempImgDlg = Dialog(sizeof(CEditTempImgDlg), (delegate*<CEditTempImgDlg*, AFX_MSGMAP*>)&EditTempImgDlgGetMessageMap,
+            (delegate*<CEditTempImgDlg*, CDataExchange*, void>)&EditTempImgDlgDoDataExchange, null, (delegate*<CEditTempImgDlg*, tagMSG*, int>)&EditTempImgDlgPreTranslateMessage, PageStyle);
         internal static readonly int PreferenceDlg = Dialog(sizeof(CPreferenceDlg), (delegate*<CPreferenceDlg*, AFX_MSGMAP*>)&PreferenceDlgGetMessageMap,
             (delegate*<CPreferenceDlg*, CDataExchange*, void>)&PreferenceDlgDoDataExchange, (delegate*<CPreferenceDlg*, int>)&PreferenceDlgOnInitDialog,
             (delegate*<CPreferenceDlg*, tagMSG*, int>)&PreferenceDlgPreTranslateMessage);
-        internal static readonly int GeneralConfDlg = Dialog(sizeof(CGeneralConfDlg), (delegate*<CGeneralConfDlg*, AFX_MSGMAP*>)&dvp,
-            (delegate*<CGeneralConfDlg*, CDataExchange*, void>)&dvo, null, (delegate*<CGeneralConfDlg*, tagMSG*, int>)&dvu, PageStyle);
-        internal static readonly int ImgResizingSettingDlg = Dialog(sizeof(CImgResizingSettingDlg), (delegate*<CImgResizingSettingDlg*, AFX_MSGMAP*>)&dwm,
-            (delegate*<CImgResizingSettingDlg*, CDataExchange*, void>)&dwl, null, null, PageStyle);
+        internal static readonly int GeneralConfDlg = Dialog(sizeof(CGeneralConfDlg), (delegate*<CGeneralConfDlg*, AFX_MSGMAP*>)&GeneralConfDlgGetMessageMap,
+            (delegate*<CGeneralConfDlg*, CDataExchange*, void>)&GeneralConfDlgDoDataExchange, null, (delegate*<CGeneralConfDlg*, tagMSG*, int>)&GeneralConfDlgPreTranslateMessage, PageStyle);
+        internal static readonly int ImgResizingSettingDlg = Dialog(sizeof(CImgResizingSettingDlg), (delegate*<CImgResizingSettingDlg*, AFX_MSGMAP*>)&ImgResizingSettingDlgGetMessageMap,
+            (delegate*<CImgResizingSettingDlg*, CDataExchange*, void>)&ImgResizingSettingDlgDoDataExchange, null, null, PageStyle);
         internal static readonly int PreferencePage = Dialog(844, (delegate*<void*, AFX_MSGMAP*>)&AfxDialogMessageMap, null, null, null, PageStyle);
     }
 
-    static AFX_MSGMAP* s_cys, s_diu, s_dlb, s_dlp, s_dmd, s_dsh, s_dst, s_duk, s_dvb, s_dvq, s_dwn, s_dxe, s_ean, s_ebc, s_ebn, s_eby, s_ecx;
+    static AFX_MSGMAP* s_bmpButtonMap, s_coolButtonBarMap, s_aboutDlgMap, s_addNewLayerDlgMap, s_addNewTempDlgMap, s_customMsgBoxDlgMap, s_editTempImgDlgMap, s_editTemplateDlgMap, s_evaluationDlgMap, s_generalConfDlgMap, s_imgResizingSettingDlgMap, s_outputPreviewDlgMap, s_preferenceDlgMap, s_quickStartDlgMap, s_registerDlgMap, s_watermarkAppMap, s_watermarkDlgMap;
 
-    internal static AFX_MSGMAP* cys() => s_cys != null ? s_cys : s_cys = AfxMessageMap(null,
-        AfxEntry(WM_LBUTTONDOWN, 0, 0, AfxSig.vwp, (delegate*<CBmpButton*, uint, CPoint, void>)&cyx),
-        AfxEntry(WM_MOUSEMOVE, 0, 0, AfxSig.vwp, (delegate*<CBmpButton*, uint, CPoint, void>)&cyy),
-        AfxEntry(WM_MOUSELEAVE, 0, 0, AfxSig.lwl, (delegate*<CBmpButton*, uint, int, int>)&cyz),
-        AfxEntry(WM_ERASEBKGND, 0, 0, AfxSig.bD, (delegate*<CBmpButton*, CDC*, int>)&czd));
+    internal static AFX_MSGMAP* BmpButtonGetThisMessageMap() => s_bmpButtonMap != null ? s_bmpButtonMap : s_bmpButtonMap = AfxMessageMap(null,
+        AfxEntry(WM_LBUTTONDOWN, 0, 0, AfxSig.vwp, (delegate*<CBmpButton*, uint, CPoint, void>)&BmpButtonOnLButtonDown),
+        AfxEntry(WM_MOUSEMOVE, 0, 0, AfxSig.vwp, (delegate*<CBmpButton*, uint, CPoint, void>)&BmpButtonOnMouseMove),
+        AfxEntry(WM_MOUSELEAVE, 0, 0, AfxSig.lwl, (delegate*<CBmpButton*, uint, int, int>)&BmpButtonOnMouseLeave),
+        AfxEntry(WM_ERASEBKGND, 0, 0, AfxSig.bD, (delegate*<CBmpButton*, CDC*, int>)&BmpButtonOnEraseBkgnd));
 
-    internal static AFX_MSGMAP* diu() => s_diu != null ? s_diu : s_diu = AfxMessageMap(null,
-        AfxEntry(WM_ERASEBKGND, 0, 0, AfxSig.bD, (delegate*<CCoolButtonBar*, CDC*, int>)&djd),
-        AfxEntry(WM_SYSCOLORCHANGE, 0, 0, AfxSig.lwl, (delegate*<CCoolButtonBar*, uint, int, int>)&djp),
+    internal static AFX_MSGMAP* CoolButtonBarGetThisMessageMap() => s_coolButtonBarMap != null ? s_coolButtonBarMap : s_coolButtonBarMap = AfxMessageMap(null,
+        AfxEntry(WM_ERASEBKGND, 0, 0, AfxSig.bD, (delegate*<CCoolButtonBar*, CDC*, int>)&CoolButtonBarOnEraseBkgnd),
+        AfxEntry(WM_SYSCOLORCHANGE, 0, 0, AfxSig.lwl, (delegate*<CCoolButtonBar*, uint, int, int>)&CoolButtonBarOnSysColorChange),
         AfxEntry(WM_LBUTTONUP, 0, 0, AfxSig.vwp, (delegate*<CCoolButtonBar*, uint, CPoint, void>)&CoolButtonBarOnLButtonUp));
 
-    internal static AFX_MSGMAP* dlb() => s_dlb != null ? s_dlb : s_dlb = AfxMessageMap(AfxDialogMessageMap(null),
-        AfxEntry(WM_CREATE, 0, 0, AfxSig.iCREATE, (delegate*<CAboutDlg*, tagCREATESTRUCTW*, int>)&dlc),
-        AfxEntry(WM_CTLCOLOR, 0, 0, AfxSig.hDWw, (delegate*<CAboutDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&dlh));
+    internal static AFX_MSGMAP* AboutDlgGetThisMessageMap() => s_aboutDlgMap != null ? s_aboutDlgMap : s_aboutDlgMap = AfxMessageMap(AfxDialogMessageMap(null),
+        AfxEntry(WM_CREATE, 0, 0, AfxSig.iCREATE, (delegate*<CAboutDlg*, tagCREATESTRUCTW*, int>)&AboutDlgOnCreate),
+        AfxEntry(WM_CTLCOLOR, 0, 0, AfxSig.hDWw, (delegate*<CAboutDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&AboutDlgOnCtlColor));
 
-    internal static AFX_MSGMAP* dlp() => s_dlp != null ? s_dlp : s_dlp = AfxMessageMap(AfxDialogMessageMap(null),
-        AfxEntry(WM_CTLCOLOR, 0, 0, AfxSig.hDWw, (delegate*<CAddNewLayerDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&dlt),
-        AfxEntry(WM_DRAWITEM, 0, 0, AfxSig.vOWNER, (delegate*<CAddNewLayerDlg*, int, tagDRAWITEMSTRUCT*, void>)&dlu));
+    internal static AFX_MSGMAP* AddNewLayerDlgGetThisMessageMap() => s_addNewLayerDlgMap != null ? s_addNewLayerDlgMap : s_addNewLayerDlgMap = AfxMessageMap(AfxDialogMessageMap(null),
+        AfxEntry(WM_CTLCOLOR, 0, 0, AfxSig.hDWw, (delegate*<CAddNewLayerDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&AddNewLayerDlgOnCtlColor),
+        AfxEntry(WM_DRAWITEM, 0, 0, AfxSig.vOWNER, (delegate*<CAddNewLayerDlg*, int, tagDRAWITEMSTRUCT*, void>)&AddNewLayerDlgOnDrawItem));
 
-    internal static AFX_MSGMAP* dmd() => s_dmd != null ? s_dmd : s_dmd = AfxMessageMap(AfxDialogMessageMap(null),
-        AfxEntry(WM_CTLCOLOR, 0, 0, AfxSig.hDWw, (delegate*<CAddNewTempDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&dmh),
-        AfxEntry(WM_DRAWITEM, 0, 0, AfxSig.vOWNER, (delegate*<CAddNewTempDlg*, int, tagDRAWITEMSTRUCT*, void>)&dmi));
+    internal static AFX_MSGMAP* AddNewTempDlgGetThisMessageMap() => s_addNewTempDlgMap != null ? s_addNewTempDlgMap : s_addNewTempDlgMap = AfxMessageMap(AfxDialogMessageMap(null),
+        AfxEntry(WM_CTLCOLOR, 0, 0, AfxSig.hDWw, (delegate*<CAddNewTempDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&AddNewTempDlgOnCtlColor),
+        AfxEntry(WM_DRAWITEM, 0, 0, AfxSig.vOWNER, (delegate*<CAddNewTempDlg*, int, tagDRAWITEMSTRUCT*, void>)&AddNewTempDlgOnDrawItem));
 
-    internal static AFX_MSGMAP* dsh() => s_dsh != null ? s_dsh : s_dsh = AfxMessageMap(AfxDialogMessageMap(null),
-        AfxEntry(WM_CTLCOLOR, 0, 0, AfxSig.hDWw, (delegate*<CCustomMsgBoxDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&dsk),
-        AfxEntry(WM_DRAWITEM, 0, 0, AfxSig.vOWNER, (delegate*<CCustomMsgBoxDlg*, int, tagDRAWITEMSTRUCT*, void>)&dsl),
-        AfxEntry(WM_DESTROY, 0, 0, AfxSig.v, (delegate*<CCustomMsgBoxDlg*, void>)&dsm));
+    internal static AFX_MSGMAP* CustomMsgBoxDlgGetThisMessageMap() => s_customMsgBoxDlgMap != null ? s_customMsgBoxDlgMap : s_customMsgBoxDlgMap = AfxMessageMap(AfxDialogMessageMap(null),
+        AfxEntry(WM_CTLCOLOR, 0, 0, AfxSig.hDWw, (delegate*<CCustomMsgBoxDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&CustomMsgBoxDlgOnCtlColor),
+        AfxEntry(WM_DRAWITEM, 0, 0, AfxSig.vOWNER, (delegate*<CCustomMsgBoxDlg*, int, tagDRAWITEMSTRUCT*, void>)&CustomMsgBoxDlgOnDrawItem),
+        AfxEntry(WM_DESTROY, 0, 0, AfxSig.v, (delegate*<CCustomMsgBoxDlg*, void>)&CustomMsgBoxDlgOnDestroy));
 
-    internal static AFX_MSGMAP* dst() => s_dst != null ? s_dst : s_dst = AfxMessageMap(AfxDialogMessageMap(null),
-        AfxEntry(WM_COMMAND, 0, 32774, AfxSig.v, (delegate*<CEditTempImgDlg*, void>)&dtc),
-        AfxEntry(WM_COMMAND, 0, 32775, AfxSig.v, (delegate*<CEditTempImgDlg*, void>)&dtd),
-        AfxEntry(WM_COMMAND, 0, 32776, AfxSig.v, (delegate*<CEditTempImgDlg*, void>)&dte),
-        AfxEntry(WM_COMMAND, CBN_SELCHANGE, 1086, AfxSig.v, (delegate*<CEditTempImgDlg*, void>)&dtg),
-        AfxEntry(WM_COMMAND, CBN_SELCHANGE, 1088, AfxSig.v, (delegate*<CEditTempImgDlg*, void>)&dtj),
-        AfxEntry(WM_NOTIFY, NM_RELEASEDCAPTURE, 1094, AfxSig.vNMHDRpl, (delegate*<CEditTempImgDlg*, tagNMHDR*, int*, void>)&dtn));
+    internal static AFX_MSGMAP* EditTempImgDlgGetThisMessageMap() => s_editTempImgDlgMap != null ? s_editTempImgDlgMap : s_editTempImgDlgMap = AfxMessageMap(AfxDialogMessageMap(null),
+        AfxEntry(WM_COMMAND, 0, 32774, AfxSig.v, (delegate*<CEditTempImgDlg*, void>)&EditTempImgDlgOnCommand32774),
+        AfxEntry(WM_COMMAND, 0, 32775, AfxSig.v, (delegate*<CEditTempImgDlg*, void>)&EditTempImgDlgOnCommand32775),
+        AfxEntry(WM_COMMAND, 0, 32776, AfxSig.v, (delegate*<CEditTempImgDlg*, void>)&EditTempImgDlgOnCommand32776),
+        AfxEntry(WM_COMMAND, CBN_SELCHANGE, 1086, AfxSig.v, (delegate*<CEditTempImgDlg*, void>)&EditTempImgDlgOnTextLayerChange),
+        AfxEntry(WM_COMMAND, CBN_SELCHANGE, 1088, AfxSig.v, (delegate*<CEditTempImgDlg*, void>)&EditTempImgDlgOnLocationChange),
+        AfxEntry(WM_NOTIFY, NM_RELEASEDCAPTURE, 1094, AfxSig.vNMHDRpl, (delegate*<CEditTempImgDlg*, tagNMHDR*, int*, void>)&EditTempImgDlgOnTransparencyChange));
 
-    internal static AFX_MSGMAP* duk() => s_duk != null ? s_duk : s_duk = AfxMessageMap(AfxDialogMessageMap(null),
-        AfxEntry(WM_CTLCOLOR, 0, 0, AfxSig.hDWw, (delegate*<CEditTemplateDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&dun),
-        AfxEntry(WM_NOTIFY, TCN_SELCHANGE, 1027, AfxSig.vNMHDRpl, (delegate*<CEditTemplateDlg*, tagNMHDR*, int*, void>)&duo));
+    internal static AFX_MSGMAP* EditTemplateDlgGetThisMessageMap() => s_editTemplateDlgMap != null ? s_editTemplateDlgMap : s_editTemplateDlgMap = AfxMessageMap(AfxDialogMessageMap(null),
+        AfxEntry(WM_CTLCOLOR, 0, 0, AfxSig.hDWw, (delegate*<CEditTemplateDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&EditTemplateDlgOnCtlColor),
+        AfxEntry(WM_NOTIFY, TCN_SELCHANGE, 1027, AfxSig.vNMHDRpl, (delegate*<CEditTemplateDlg*, tagNMHDR*, int*, void>)&EditTemplateDlgOnTabSelChange));
 
-    internal static AFX_MSGMAP* dvb() => s_dvb != null ? s_dvb : s_dvb = AfxMessageMap(AfxDialogMessageMap(null),
-        AfxEntry(WM_DESTROY, 0, 0, AfxSig.v, (delegate*<CEvaluationDlg*, void>)&dve),
-        AfxEntry(WM_CTLCOLOR, 0, 0, AfxSig.hDWw, (delegate*<CEvaluationDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&dvf),
-        AfxEntry(WM_DRAWITEM, 0, 0, AfxSig.vOWNER, (delegate*<CEvaluationDlg*, int, tagDRAWITEMSTRUCT*, void>)&dvg),
-        AfxEntry(WM_COMMAND, BN_CLICKED, 1133, AfxSig.v, (delegate*<CEvaluationDlg*, void>)&dvi));
+    internal static AFX_MSGMAP* EvaluationDlgGetThisMessageMap() => s_evaluationDlgMap != null ? s_evaluationDlgMap : s_evaluationDlgMap = AfxMessageMap(AfxDialogMessageMap(null),
+        AfxEntry(WM_DESTROY, 0, 0, AfxSig.v, (delegate*<CEvaluationDlg*, void>)&EvaluationDlgOnDestroy),
+        AfxEntry(WM_CTLCOLOR, 0, 0, AfxSig.hDWw, (delegate*<CEvaluationDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&EvaluationDlgOnCtlColor),
+        AfxEntry(WM_DRAWITEM, 0, 0, AfxSig.vOWNER, (delegate*<CEvaluationDlg*, int, tagDRAWITEMSTRUCT*, void>)&EvaluationDlgOnDrawItem),
+        AfxEntry(WM_COMMAND, BN_CLICKED, 1133, AfxSig.v, (delegate*<CEvaluationDlg*, void>)&EvaluationDlgOnButton1133));
 
-    internal static AFX_MSGMAP* dvq() => s_dvq != null ? s_dvq : s_dvq = AfxMessageMap(AfxDialogMessageMap(null),
-        AfxEntry(WM_COMMAND, BN_CLICKED, 1018, AfxSig.v, (delegate*<CGeneralConfDlg*, void>)&dvw),
-        AfxEntry(WM_COMMAND, BN_CLICKED, 1020, AfxSig.v, (delegate*<CGeneralConfDlg*, void>)&dvx),
-        AfxEntry(WM_COMMAND, BN_CLICKED, 1022, AfxSig.v, (delegate*<CGeneralConfDlg*, void>)&dvz),
-        AfxEntry(WM_COMMAND, BN_CLICKED, 1026, AfxSig.v, (delegate*<CGeneralConfDlg*, void>)&dwa),
-        AfxEntry(WM_PAINT, 0, 0, AfxSig.v, (delegate*<CGeneralConfDlg*, void>)&dwb));
+    internal static AFX_MSGMAP* GeneralConfDlgGetThisMessageMap() => s_generalConfDlgMap != null ? s_generalConfDlgMap : s_generalConfDlgMap = AfxMessageMap(AfxDialogMessageMap(null),
+        AfxEntry(WM_COMMAND, BN_CLICKED, 1018, AfxSig.v, (delegate*<CGeneralConfDlg*, void>)&GeneralConfDlgDisable1021),
+        AfxEntry(WM_COMMAND, BN_CLICKED, 1020, AfxSig.v, (delegate*<CGeneralConfDlg*, void>)&GeneralConfDlgEnable1021),
+        AfxEntry(WM_COMMAND, BN_CLICKED, 1022, AfxSig.v, (delegate*<CGeneralConfDlg*, void>)&GeneralConfDlgDisable1025),
+        AfxEntry(WM_COMMAND, BN_CLICKED, 1026, AfxSig.v, (delegate*<CGeneralConfDlg*, void>)&GeneralConfDlgEnable1025),
+        AfxEntry(WM_PAINT, 0, 0, AfxSig.v, (delegate*<CGeneralConfDlg*, void>)&GeneralConfDlgOnPaint));
 
-    internal static AFX_MSGMAP* dwn() => s_dwn != null ? s_dwn : s_dwn = AfxMessageMap(AfxDialogMessageMap(null),
-        AfxEntry(WM_COMMAND, BN_CLICKED, 1168, AfxSig.v, (delegate*<CImgResizingSettingDlg*, void>)&dws),
-        AfxEntry(WM_COMMAND, BN_CLICKED, 1169, AfxSig.v, (delegate*<CImgResizingSettingDlg*, void>)&dwt),
-        AfxEntry(WM_COMMAND, BN_CLICKED, 1170, AfxSig.v, (delegate*<CImgResizingSettingDlg*, void>)&dwu),
-        AfxEntry(WM_PAINT, 0, 0, AfxSig.v, (delegate*<CImgResizingSettingDlg*, void>)&dwq));
+    internal static AFX_MSGMAP* ImgResizingSettingDlgGetThisMessageMap() => s_imgResizingSettingDlgMap != null ? s_imgResizingSettingDlgMap : s_imgResizingSettingDlgMap = AfxMessageMap(AfxDialogMessageMap(null),
+        AfxEntry(WM_COMMAND, BN_CLICKED, 1168, AfxSig.v, (delegate*<CImgResizingSettingDlg*, void>)&ImgResizingSettingDlgEnable1171Only),
+        AfxEntry(WM_COMMAND, BN_CLICKED, 1169, AfxSig.v, (delegate*<CImgResizingSettingDlg*, void>)&ImgResizingSettingDlgEnable1172Only),
+        AfxEntry(WM_COMMAND, BN_CLICKED, 1170, AfxSig.v, (delegate*<CImgResizingSettingDlg*, void>)&ImgResizingSettingDlgEnableBoth),
+        AfxEntry(WM_PAINT, 0, 0, AfxSig.v, (delegate*<CImgResizingSettingDlg*, void>)&ImgResizingSettingDlgOnPaint));
 
-    internal static AFX_MSGMAP* dxe() => s_dxe != null ? s_dxe : s_dxe = AfxMessageMap(AfxDialogMessageMap(null),
-        AfxEntry(WM_DRAWITEM, 0, 0, AfxSig.vOWNER, (delegate*<COutputPreviewDlg*, int, tagDRAWITEMSTRUCT*, void>)&dxh),
+    internal static AFX_MSGMAP* OutputPreviewDlgGetThisMessageMap() => s_outputPreviewDlgMap != null ? s_outputPreviewDlgMap : s_outputPreviewDlgMap = AfxMessageMap(AfxDialogMessageMap(null),
+        AfxEntry(WM_DRAWITEM, 0, 0, AfxSig.vOWNER, (delegate*<COutputPreviewDlg*, int, tagDRAWITEMSTRUCT*, void>)&OutputPreviewDlgOnDrawItem),
         AfxEntry(WM_SIZE, 0, 0, AfxSig.vwii, (delegate*<COutputPreviewDlg*, uint, int, int, void>)&OutputPreviewDlgOnSize),
         AfxEntry(WM_LBUTTONUP, 0, 0, AfxSig.vwp, (delegate*<COutputPreviewDlg*, uint, CPoint, void>)&OutputPreviewDlgOnLButtonUp));
 
-    internal static AFX_MSGMAP* ean() => s_ean != null ? s_ean : s_ean = AfxMessageMap(AfxDialogMessageMap(null),
+    internal static AFX_MSGMAP* PreferenceDlgGetThisMessageMap() => s_preferenceDlgMap != null ? s_preferenceDlgMap : s_preferenceDlgMap = AfxMessageMap(AfxDialogMessageMap(null),
         AfxEntry(WM_NOTIFY, TCN_SELCHANGE, 1027, AfxSig.vNMHDRpl, (delegate*<CPreferenceDlg*, tagNMHDR*, int*, void>)&PreferenceDlgOnTabSelChange));
 
-    internal static AFX_MSGMAP* ebc() => s_ebc != null ? s_ebc : s_ebc = AfxMessageMap(AfxDialogMessageMap(null),
+    internal static AFX_MSGMAP* QuickStartDlgGetThisMessageMap() => s_quickStartDlgMap != null ? s_quickStartDlgMap : s_quickStartDlgMap = AfxMessageMap(AfxDialogMessageMap(null),
         AfxEntry(WM_DRAWITEM, 0, 0, AfxSig.vOWNER, (delegate*<CQuickStartDlg*, int, tagDRAWITEMSTRUCT*, void>)&QuickStartDlgOnDrawItem),
         AfxEntry(WM_DESTROY, 0, 0, AfxSig.v, (delegate*<CQuickStartDlg*, void>)&QuickStartDlgOnDestroy));
 
-    internal static AFX_MSGMAP* ebn() => s_ebn != null ? s_ebn : s_ebn = AfxMessageMap(AfxDialogMessageMap(null));
+    internal static AFX_MSGMAP* RegisterDlgGetThisMessageMap() => s_registerDlgMap != null ? s_registerDlgMap : s_registerDlgMap = AfxMessageMap(AfxDialogMessageMap(null));
 
-    internal static AFX_MSGMAP* eby() => s_eby != null ? s_eby : s_eby = AfxMessageMap(null);
+    internal static AFX_MSGMAP* WatermarkAppGetThisMessageMap() => s_watermarkAppMap != null ? s_watermarkAppMap : s_watermarkAppMap = AfxMessageMap(null);
 
-    internal static AFX_MSGMAP* ecx() => s_ecx != null ? s_ecx : s_ecx = AfxMessageMap(AfxDialogMessageMap(null),
+    internal static AFX_MSGMAP* WatermarkDlgGetThisMessageMap() => s_watermarkDlgMap != null ? s_watermarkDlgMap : s_watermarkDlgMap = AfxMessageMap(AfxDialogMessageMap(null),
         AfxEntry(WM_SYSCOMMAND, 0, 0, AfxSig.vwl, (delegate*<CZenlaRoWatermarkDlg*, uint, int, void>)&WatermarkDlgOnSysCommand),
         AfxEntry(WM_QUERYDRAGICON, 0, 0, AfxSig.hv, (delegate*<CZenlaRoWatermarkDlg*, HICON__*>)&WatermarkDlgGetIcon),
         AfxEntry(WM_ERASEBKGND, 0, 0, AfxSig.bD, (delegate*<CZenlaRoWatermarkDlg*, CDC*, int>)&WatermarkDlgOnEraseBkgnd),
@@ -175,7 +175,7 @@ internal unsafe partial class Module1
 
     internal static int WatermarkDlgOnInitDialog(CZenlaRoWatermarkDlg* dialog)
     {
-        eti((CDialog*)dialog);
+        DialogOnInitDialog((CDialog*)dialog);
         CMenu* systemMenu = WndGetSystemMenu((CWnd*)dialog, 0);
         if (systemMenu != null)
         {
@@ -191,8 +191,8 @@ internal unsafe partial class Module1
         buttons[0].nID = ButtonOpenEditor; buttons[1].nID = ButtonOpenPreferences; buttons[2].nID = ButtonProcess;
         int* bitmaps = stackalloc int[4] { 140, 141, 142, 143 };
         var bar = (CCoolButtonBar*)((byte*)dialog + 7104);
-        div(bar, 3, buttons, bitmaps, null);
-        dix(bar, (HWND__*)*(int*)((byte*)dialog + 32), WM_COOLBUTTONBAR_CLICK);
+        CoolButtonBarInitialize(bar, 3, buttons, bitmaps, null);
+        CoolButtonBarSetNotifyWindow(bar, (HWND__*)*(int*)((byte*)dialog + 32), WM_COOLBUTTONBAR_CLICK);
         AfxBeginThread(&DelayedStartupProc, dialog);
         return 1;
     }
@@ -216,7 +216,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Copies each button's ID and enabled flag into its 28-byte record at +124, then lays the bar out.</summary>
-    internal static void diw(CCoolButtonBar* a, _COOLBUTTONBAR_DATA* pData)
+    internal static void CoolButtonBarSetButtons(CCoolButtonBar* a, _COOLBUTTONBAR_DATA* pData)
     {
         int count = *(int*)((byte*)a + 120);
         for (int i = 0; i < count; i++)
@@ -225,16 +225,16 @@ internal unsafe partial class Module1
             *record = (byte)(pData[i].bEnabled != 0 ? 1 : 0);
             *(int*)(record + 4) = pData[i].nID;
         }
-        djn(a);
+        CoolButtonBarLayoutButtons(a);
     }
 
     /// <summary>Lays the buttons side by side: the bitmap holds one image per button, each its width over the count.</summary>
-    internal static void djn(CCoolButtonBar* a)
+    internal static void CoolButtonBarLayoutButtons(CCoolButtonBar* a)
     {
         int count = *(int*)((byte*)a + 120);
         if (count <= 0) return;
         CSize size;
-        djc(a, &size);
+        CoolButtonBarGetBitmapSize(a, &size);
         int width = size.cx / count;
         for (int i = 0; i < count; i++)
         {
@@ -243,7 +243,7 @@ internal unsafe partial class Module1
         }
     }
 
-    /// <summary>A click on an enabled button sends the notify window dix's message with the button's ID.</summary>
+    /// <summary>A click on an enabled button sends the notify window CoolButtonBarSetNotifyWindow's message with the button's ID.</summary>
     internal static void CoolButtonBarOnLButtonUp(CCoolButtonBar* a, uint nFlags, CPoint point)
     {
         int count = *(int*)((byte*)a + 120);
@@ -275,32 +275,32 @@ internal unsafe partial class Module1
     /// <summary>The template editor: the text and image tabs, each page a child it makes.</summary>
     internal static int EditTemplateDlgOnInitDialog(CEditTemplateDlg* dialog)
     {
-        eti((CDialog*)dialog);
+        DialogOnInitDialog((CDialog*)dialog);
         var tab = (CTabCtrl*)((byte*)dialog + 264);
-        fixed (char* text = "Text") dut(tab, 0, text, -1);
-        fixed (char* image = "Image") dut(tab, 1, image, -1);
+        fixed (char* text = "Text") TabCtrlInsertItem(tab, 0, text, -1);
+        fixed (char* image = "Image") TabCtrlInsertItem(tab, 1, image, -1);
         g_CpTextEditTempDlg = (CEditTempTextDlg*)AfxNew(Classes.EditTempTextDlg);
         g_CpImgEditTempDlg = (CEditTempImgDlg*)AfxNew(Classes.EditTempImgDlg);
-        dlj((CDialog*)g_CpTextEditTempDlg, 0, (CWnd*)dialog);
-        dlj((CDialog*)g_CpImgEditTempDlg, 0, (CWnd*)dialog);
+        DialogCreate((CDialog*)g_CpTextEditTempDlg, 0, (CWnd*)dialog);
+        DialogCreate((CDialog*)g_CpImgEditTempDlg, 0, (CWnd*)dialog);
         int result;
-        duo(dialog, null, &result);
+        EditTemplateDlgOnTabSelChange(dialog, null, &result);
         return 1;
     }
 
     /// <summary>The preferences: four tabs, each page a child at +268, +1112, +1956 and +2464.</summary>
     internal static int PreferenceDlgOnInitDialog(CPreferenceDlg* dialog)
     {
-        eti((CDialog*)dialog);
+        DialogOnInitDialog((CDialog*)dialog);
         var tab = (CTabCtrl*)((byte*)dialog + 152);
         int* offsets = stackalloc int[4] { 268, 1112, 1956, 2464 };
         int* classes = stackalloc int[4] { Classes.GeneralConfDlg, Classes.PreferencePage, Classes.PreferencePage, Classes.ImgResizingSettingDlg };
         for (int i = 0; i < 4; i++)
         {
-            fixed (char* label = "Page " + (i + 1)) dut(tab, i, label, -1);
+            fixed (char* label = "Page " + (i + 1)) TabCtrlInsertItem(tab, i, label, -1);
             var page = (CDialog*)((byte*)dialog + offsets[i]);
             *(int*)page = classes[i];
-            dlj(page, 0, (CWnd*)dialog);
+            DialogCreate(page, 0, (CWnd*)dialog);
         }
         int result;
         PreferenceDlgOnTabSelChange(dialog, null, &result);

@@ -50,18 +50,18 @@ internal unsafe partial class Module1
     static void OutlineTextStroke(Gdiplus.Graphics* graphics, Gdiplus.GraphicsPath* path, Gdiplus.Color color, float width)
     {
         Gdiplus.Pen pen;
-        cum(&pen, &color, width);
-        cuj(&pen, Gdiplus.LineJoin.LineJoinRound);
-        cuh(graphics, &pen, path);
-        cuk(&pen);
+        PenConstruct(&pen, &color, width);
+        PenSetLineJoin(&pen, Gdiplus.LineJoin.LineJoinRound);
+        GraphicsDrawPath(graphics, &pen, path);
+        PenDestruct(&pen);
     }
 
     static void OutlineTextFill(Gdiplus.Graphics* graphics, Gdiplus.GraphicsPath* path, Gdiplus.Brush* brush, Gdiplus.Color color)
     {
-        if (brush != null) { ctv(graphics, brush, path); return; }
+        if (brush != null) { GraphicsFillPath(graphics, brush, path); return; }
         Gdiplus.Brush solid;
         SolidBrush(&solid, color);
-        ctv(graphics, &solid, path);
+        GraphicsFillPath(graphics, &solid, path);
         GdipDeleteBrush(solid.nativeData);
     }
 
@@ -70,17 +70,17 @@ internal unsafe partial class Module1
     {
         *brush = default;
         Gdiplus.GpBrush* native;
-        ctz(brush, GdipCreateSolidFill(cul(&color), &native));
-        cue(brush, native);
+        BrushSetStatus(brush, GdipCreateSolidFill(ColorGetValue(&color), &native));
+        BrushSetNativeBrush(brush, native);
     }
 
-    /// <summary>The graphics that draw on an image, in the first commit's Graphics wrapper; the caller deletes it (cxr).</summary>
+    /// <summary>The graphics that draw on an image, in the first commit's Graphics wrapper; the caller deletes it (GraphicsDestruct).</summary>
     static Gdiplus.Status GraphicsFromImage(Gdiplus.Graphics* graphics, Gdiplus.GpImage* image)
     {
         *graphics = default;
         Gdiplus.GpGraphics* native;
         var status = GdipGetImageGraphicsContext(image, &native);
-        cxs(graphics, native);
+        GraphicsSetNativeGraphics(graphics, native);
         return status;
     }
 
@@ -90,21 +90,21 @@ internal unsafe partial class Module1
         for (int i = 1; i <= thickness; i++)
         {
             Gdiplus.Color ring;
-            cur(&ring, (byte)(cyc(&color) / (thickness + 1)), cww(&color), cwu(&color), cws(&color));
+            ColorConstruct(&ring, (byte)(ColorGetAlpha(&color) / (thickness + 1)), ColorGetRed(&color), ColorGetGreen(&color), ColorGetBlue(&color));
             OutlineTextStroke(graphics, path, ring, i * 2);
         }
     }
 
-    /// <summary>Renders text with the effect set on the background bitmap (cwh), antialiased when cwj enabled it.</summary>
+    /// <summary>Renders text with the effect set on the background bitmap (OutlineTextSetBitmap), antialiased when OutlineTextEnableAntiAlias enabled it.</summary>
     internal static Gdiplus.Status OutlineTextDrawString(TextDesigner.OutlineText* outline, string text, Gdiplus.FontFamily* family, int style, float emSize, Gdiplus.Rect* layout, Gdiplus.StringFormat* format)
     {
         Gdiplus.Graphics graphics;
         var status = GraphicsFromImage(&graphics, outline->_Bitmap->nativeImage);
         if (status != Gdiplus.Status.Ok) return status;
-        cxf(&graphics, outline->bEnableAntiAlias ? Gdiplus.SmoothingMode.SmoothingModeAntiAlias : Gdiplus.SmoothingMode.SmoothingModeNone);
+        GraphicsSetSmoothingMode(&graphics, outline->bEnableAntiAlias ? Gdiplus.SmoothingMode.SmoothingModeAntiAlias : Gdiplus.SmoothingMode.SmoothingModeNone);
         Gdiplus.GraphicsPath path;
-        cuq(&path, Gdiplus.FillMode.FillModeWinding);
-        fixed (char* chars = text) status = ctu(&path, chars, text.Length, family, style, emSize, layout, format);
+        GraphicsPathConstruct(&path, Gdiplus.FillMode.FillModeWinding);
+        fixed (char* chars = text) status = GraphicsPathAddString(&path, chars, text.Length, family, style, emSize, layout, format);
         if (status == Gdiplus.Status.Ok)
         {
             switch (outline->effect)
@@ -124,8 +124,8 @@ internal unsafe partial class Module1
             }
             OutlineTextFill(&graphics, &path, outline->pbrushText, outline->clrText);
         }
-        cup(&path);
-        cxr(&graphics);
+        GraphicsPathDestruct(&path);
+        GraphicsDestruct(&graphics);
         return status;
     }
 
@@ -138,16 +138,16 @@ internal unsafe partial class Module1
         var bitmap = (Gdiplus.Bitmap*)@new((uint)sizeof(Gdiplus.Bitmap));
         Gdiplus.GpImage* native;
         GdipCreateBitmapFromScan0(width, height, 0, PixelFormat32bppARGB, null, &native);
-        cyb((Gdiplus.Image*)bitmap, native);
+        ImageSetNativeImage((Gdiplus.Image*)bitmap, native);
         if (loaded != null)
         {
             Gdiplus.Graphics graphics;
             GraphicsFromImage(&graphics, native);
-            cxl(&graphics, Gdiplus.CompositingMode.CompositingModeSourceCopy);
+            GraphicsSetCompositingMode(&graphics, Gdiplus.CompositingMode.CompositingModeSourceCopy);
             var image = ImageOf(loaded);
-            cwq(&graphics, image, 0, 0, width, height);
+            GraphicsDrawImage(&graphics, image, 0, 0, width, height);
             delete(image);
-            cxr(&graphics);
+            GraphicsDestruct(&graphics);
             GdipDisposeImage(loaded);
         }
         return bitmap;
@@ -156,7 +156,7 @@ internal unsafe partial class Module1
     static Gdiplus.Image* ImageOf(Gdiplus.GpImage* native)
     {
         var image = (Gdiplus.Image*)@new((uint)sizeof(Gdiplus.Image));
-        cyb(image, native);
+        ImageSetNativeImage(image, native);
         return image;
     }
 
@@ -172,7 +172,7 @@ internal unsafe partial class Module1
     {
         int column = Math.Max(0, Math.Min(8, g_nImageLocationVal)) % 3, row = Math.Max(0, Math.Min(8, g_nImageLocationVal)) / 3;
         Gdiplus.Point at;
-        ctt(&at, margin + column * (imageWidth - width - 2 * margin) / 2, margin + row * (imageHeight - height - 2 * margin) / 2);
+        PointConstruct(&at, margin + column * (imageWidth - width - 2 * margin) / 2, margin + row * (imageHeight - height - 2 * margin) / 2);
         return at;
     }
 
@@ -193,10 +193,10 @@ internal unsafe partial class Module1
             GraphicsFromImage(&sample, pImage->nativeImage);
             Gdiplus.Color light;
             Gdiplus.Brush brush;
-            SolidBrush(&brush, *cur(&light, 0xF0, 0xF0, 0xF0));
-            cxq(&sample, &brush, 0, 0, nWidth, nHeight);
+            SolidBrush(&brush, *ColorConstruct(&light, 0xF0, 0xF0, 0xF0));
+            GraphicsFillRectangle(&sample, &brush, 0, 0, nWidth, nHeight);
             GdipDeleteBrush(brush.nativeData);
-            cxr(&sample);
+            GraphicsDestruct(&sample);
         }
         int width, height;
         GdipGetImageWidth(pImage->nativeImage, out width);
@@ -217,10 +217,10 @@ internal unsafe partial class Module1
             matrix.m[18] = (100 - Math.Max(0, Math.Min(100, g_nImageTransparencyVal))) / 100f;
             ImageAttributesSetColorMatrix(&attributes, &matrix, Gdiplus.ColorMatrixFlags.ColorMatrixFlagsDefault, Gdiplus.ColorAdjustType.ColorAdjustTypeBitmap);
             var at = WatermarkPlace(width, height, layerWidth, layerHeight, nMargin);
-            cug(&graphics, GdipDrawImageRectRectI(graphics.nativeGraphics, layer->nativeImage, at.X, at.Y, layerWidth, layerHeight, 0, 0, layerWidth, layerHeight,
+            GraphicsSetStatus(&graphics, GdipDrawImageRectRectI(graphics.nativeGraphics, layer->nativeImage, at.X, at.Y, layerWidth, layerHeight, 0, 0, layerWidth, layerHeight,
                 Gdiplus.Unit.UnitPixel, attributes.nativeImageAttr, null, null));
             ImageAttributesDestruct(&attributes);
-            cxr(&graphics);
+            GraphicsDestruct(&graphics);
             BitmapDelete(layer);
         }
 
@@ -228,28 +228,28 @@ internal unsafe partial class Module1
         {
             TextDesigner.OutlineText outline = default;
             Gdiplus.Color white, black;
-            cur(&white, 255, 255, 255);
-            cur(&black);
+            ColorConstruct(&white, 255, 255, 255);
+            ColorConstruct(&black);
             switch (s_textEffect)
             {
-                case EffectGlow: cvz(&outline, white, black, 4); break;
-                case EffectDoubleOutline: cwb(&outline, white, black, white, 2, 2); break;
+                case EffectGlow: OutlineTextGlow(&outline, white, black, 4); break;
+                case EffectDoubleOutline: OutlineTextDoubleOutline(&outline, white, black, white, 2, 2); break;
                 case EffectShadow: case EffectDiffusedShadow:
                     {
                         Gdiplus.Point offset;
-                        ctt(&offset, 3, 3);
-                        cwa(&outline, white, black, 0);
-                        if (s_textEffect == EffectShadow) cwc(&outline, black, 4, &offset); else cwe(&outline, black, 4, &offset);
+                        PointConstruct(&offset, 3, 3);
+                        OutlineTextOutline(&outline, white, black, 0);
+                        if (s_textEffect == EffectShadow) OutlineTextShadow(&outline, black, 4, &offset); else OutlineTextDiffusedShadow(&outline, black, 4, &offset);
                         break;
                     }
-                default: cwa(&outline, white, black, s_textEffect == EffectNone ? 0 : 2); break;
+                default: OutlineTextOutline(&outline, white, black, s_textEffect == EffectNone ? 0 : 2); break;
             }
-            cwh(&outline, pImage);
-            cwj(&outline, true);
+            OutlineTextSetBitmap(&outline, pImage);
+            OutlineTextEnableAntiAlias(&outline, true);
             Gdiplus.FontFamily family = default;
             Gdiplus.Rect layout;
             var at = WatermarkPlace(width, height, width / 2, s_fontSize * 3 / 2, nMargin);
-            cun(&layout, at.X, at.Y, width / 2, s_fontSize * 3 / 2);
+            RectConstruct(&layout, at.X, at.Y, width / 2, s_fontSize * 3 / 2);
             // libgdiplus finds fonts and lays text out through fontconfig and pango, which crash when two threads do
             // it at once: the processing thread and a preview take turns.
             lock (s_textLayoutLock)
@@ -285,7 +285,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Each image of list 1003, watermarked, saved under its own name in the output folder; unreadable files are skipped.</summary>
-    internal static void eec(CZenlaRoWatermarkDlg* dialog)
+    internal static void WatermarkDlgProcessImages(CZenlaRoWatermarkDlg* dialog)
     {
         var list = (CListCtrl*)((byte*)dialog + 6224);
         string folder = Path.GetFullPath(s_outputFolder);
@@ -304,7 +304,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>The preview of the selected image of list 1003: watermarked, sized, shown by COutputPreviewDlg.</summary>
-    internal static void eek(CZenlaRoWatermarkDlg* dialog)
+    internal static void WatermarkDlgPreviewSelectedImage(CZenlaRoWatermarkDlg* dialog)
     {
         var list = (CListCtrl*)((byte*)dialog + 6224);
         int item = ListCtrlGetNextItem(list, -1, 2);
@@ -315,67 +315,67 @@ internal unsafe partial class Module1
         GdipGetImageWidth(image->nativeImage, out width);
         GdipGetImageHeight(image->nativeImage, out height);
         var preview = (COutputPreviewDlg*)AfxNew(Classes.OutputPreviewDlg);
-        dxo(preview, width, height);
+        OutputPreviewDlgSetImageSize(preview, width, height);
         WatermarkDlgSetImageSize(dialog, width, height);
         DialogDoModal((CDialog*)preview, (CWnd*)dialog);
     }
 
     /// <summary>The image page's preview drawn again with the current location and transparency.</summary>
-    internal static void dto(CEditTempImgDlg* a)
+    internal static void EditTempImgDlgUpdatePreview(CEditTempImgDlg* a)
     {
         DoWatermark(null, 0, 0, 0, 1);
         InvalidateRect(*(int*)((byte*)a + 180), null, 0);
     }
 
     /// <summary>The text page selects the text layer at that index (its combo 1086).</summary>
-    internal static void eko(CEditTempTextDlg* a, int index) => dtt((CComboBox*)((byte*)a + 148), index);
+    internal static void EditTempTextDlgSelectTextLayer(CEditTempTextDlg* a, int index) => ComboBoxSetCurSel((CComboBox*)((byte*)a + 148), index);
 
     static void FillTextLayers(CComboBox* combo)
     {
-        int selection = dtq(combo);
-        dtu(combo);
-        fixed (char* text = s_watermarkText) dty(combo, text);
-        dtt(combo, selection < 0 ? 0 : selection);
+        int selection = ComboBoxGetCurSel(combo);
+        ComboBoxResetContent(combo);
+        fixed (char* text = s_watermarkText) ComboBoxAddString(combo, text);
+        ComboBoxSetCurSel(combo, selection < 0 ? 0 : selection);
     }
 
     /// <summary>Before the text page shows: its combo lists the text layer.</summary>
-    internal static void duq(CEditTemplateDlg* a) => FillTextLayers((CComboBox*)((byte*)g_CpTextEditTempDlg + 148));
+    internal static void EditTemplateDlgPrepareTextPage(CEditTemplateDlg* a) => FillTextLayers((CComboBox*)((byte*)g_CpTextEditTempDlg + 148));
 
     /// <summary>Before the image page shows: the nine locations, the transparency slider and the text layers, from the globals.</summary>
-    internal static void dur(CEditTemplateDlg* a)
+    internal static void EditTemplateDlgPrepareImagePage(CEditTemplateDlg* a)
     {
         var page = (byte*)g_CpImgEditTempDlg;
         var location = (CComboBox*)(page + 1032);
-        dtu(location);
+        ComboBoxResetContent(location);
         foreach (var name in new[] { "Top left", "Top", "Top right", "Left", "Centre", "Right", "Bottom left", "Bottom", "Bottom right" })
-            fixed (char* text = name) dty(location, text);
-        dtt(location, g_nImageLocationVal);
+            fixed (char* text = name) ComboBoxAddString(location, text);
+        ComboBoxSetCurSel(location, g_nImageLocationVal);
         var slider = (CSliderCtrl*)(page + 380);
         SendMessageW(*(int*)(page + 412), 0x0406, 1u, 100 << 16);
-        dtx(slider, 10);
-        dts(slider, g_nImageTransparencyVal);
+        SliderCtrlSetTicFreq(slider, 10);
+        SliderCtrlSetPos(slider, g_nImageTransparencyVal);
         FillTextLayers((CComboBox*)(page + 1148));
     }
 
     /// <summary>Before the general page shows: each edit box enabled as its check box says.</summary>
-    internal static void ear(CPreferenceDlg* a)
+    internal static void PreferenceDlgPrepareGeneralPage(CPreferenceDlg* a)
     {
         var page = (CGeneralConfDlg*)((byte*)a + 268);
-        if (dwe((CButton*)((byte*)page + 380)) != 0) dvx(page); else dvw(page);
-        if (dwe((CButton*)((byte*)page + 612)) != 0) dwa(page); else dvz(page);
+        if (ButtonGetCheck((CButton*)((byte*)page + 380)) != 0) GeneralConfDlgEnable1021(page); else GeneralConfDlgDisable1021(page);
+        if (ButtonGetCheck((CButton*)((byte*)page + 612)) != 0) GeneralConfDlgEnable1025(page); else GeneralConfDlgDisable1025(page);
     }
 
     /// <summary>Before the second and third pages show: they repaint with the current settings.</summary>
-    internal static void eas(CPreferenceDlg* a) => InvalidateRect(*(int*)((byte*)a + 1112 + 32), null, 1);
-    internal static void eat(CPreferenceDlg* a) => InvalidateRect(*(int*)((byte*)a + 1956 + 32), null, 1);
+    internal static void PreferenceDlgPrepareSecondPage(CPreferenceDlg* a) => InvalidateRect(*(int*)((byte*)a + 1112 + 32), null, 1);
+    internal static void PreferenceDlgPrepareThirdPage(CPreferenceDlg* a) => InvalidateRect(*(int*)((byte*)a + 1956 + 32), null, 1);
 
     /// <summary>Before the resizing page shows: its size boxes enabled for the checked choice.</summary>
-    internal static void eau(CPreferenceDlg* a)
+    internal static void PreferenceDlgPrepareResizingPage(CPreferenceDlg* a)
     {
         var page = (CImgResizingSettingDlg*)((byte*)a + 2464);
-        if (dwe((CButton*)((byte*)page + 264)) != 0) dws(page);
-        else if (dwe((CButton*)((byte*)page + 148)) != 0) dwt(page);
-        else dwu(page);
+        if (ButtonGetCheck((CButton*)((byte*)page + 264)) != 0) ImgResizingSettingDlgEnable1171Only(page);
+        else if (ButtonGetCheck((CButton*)((byte*)page + 148)) != 0) ImgResizingSettingDlgEnable1172Only(page);
+        else ImgResizingSettingDlgEnableBoth(page);
     }
 
     /// <summary>Replaces nReplace characters at nLeft of the string with strInsert.</summary>
@@ -386,7 +386,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Sets the data of element iPos (counted in document order from 1) to the number; false when there is none or it has child elements.</summary>
-    internal static bool csf(CMarkup* markup, int iPos, int nValue)
+    internal static bool MarkupSetElementData(CMarkup* markup, int iPos, int nValue)
     {
         string doc = CStringText(&markup->strDoc);
         int element = 0, at = -1;

@@ -9,7 +9,7 @@ internal unsafe partial class Module1
     /// Sets up the markup's position storage. Each block is allocated, has its fields zeroed and is
     /// then stored. A null allocation leaves the stored field null.
     /// </summary>
-    internal static void crr(CMarkup* markup)
+    internal static void MarkupInitialize(CMarkup* markup)
     {
         markup->filePos /* @0x2c */ = null;
 
@@ -70,7 +70,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// flags is 1 only when iPos is non-zero. Node type and offset are reset on every call.
     /// </summary>
-    internal static void crt(CMarkup* markup, int iPosParent, int iPos, int iPosChild)
+    internal static void MarkupSetPos(CMarkup* markup, int iPosParent, int iPos, int iPosChild)
     {
         markup->iPosParent /* @0x08 */ = iPosParent;
         markup->iPosChild /* @0x10 */ = iPosChild;
@@ -82,29 +82,29 @@ internal unsafe partial class Module1
         markup->nNodeFlags /* @0x1c */ = flags;
     }
 
-    internal static void csj(CMarkup* markup, int nLeft, int nReplace, ATL.CString* strInsert)
+    internal static void MarkupInsertReplace(CMarkup* markup, int nLeft, int nReplace, ATL.CString* strInsert)
         => x_StrInsertReplace((ATL.CString*)markup, nLeft, nReplace, strInsert);
 
     /// <summary>
-    /// True when epr returns 0; both ctf overloads return the opposite of this test.
+    /// True when CStringCompare returns 0; both CStringNotEquals overloads return the opposite of this test.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool cte(ATL.CString* str1, char* psz2)
-        => epr(str1, psz2) == 0;
+    internal static bool CStringEquals(ATL.CString* str1, char* psz2)
+        => CStringCompare(str1, psz2) == 0;
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool ctf(ATL.CString* str1, ATL.CString* str2)
-        => epr(str1, epb((ATL.CSimpleString*)str2)) != 0;
+    internal static bool CStringNotEquals(ATL.CString* str1, ATL.CString* str2)
+        => CStringCompare(str1, CSimpleStringGetString((ATL.CSimpleString*)str2)) != 0;
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool ctf(ATL.CString* str1, char* psz2)
-        => epr(str1, psz2) != 0;
+    internal static bool CStringNotEquals(ATL.CString* str1, char* psz2)
+        => CStringCompare(str1, psz2) != 0;
 
     /// <summary>
     /// Deletes the native path, then frees the wrapper itself when bit 0 of flags is set. In that
     /// case the returned pointer refers to released memory and must not be used.
     /// </summary>
-    internal static void* ctn(Gdiplus.GraphicsPath* path, uint flags)
+    internal static void* GraphicsPathDeletingDestruct(Gdiplus.GraphicsPath* path, uint flags)
     {
         GdipDeletePath(path->nativeGraphicsPath /* @0x00 */);
         if ((flags & 1u) != 0u)
@@ -114,17 +114,17 @@ internal unsafe partial class Module1
         return path;
     }
 
-    internal static int ctr(Gdiplus.Rect* re) => re->Y /* @0x04 */;
-    internal static int cts(Gdiplus.Rect* re) => re->X /* @0x00 */;
+    internal static int RectGetTop(Gdiplus.Rect* re) => re->Y /* @0x04 */;
+    internal static int RectGetLeft(Gdiplus.Rect* re) => re->X /* @0x00 */;
 
-    internal static Gdiplus.Point* ctt(Gdiplus.Point* target, Gdiplus.Point* point)
+    internal static Gdiplus.Point* PointConstruct(Gdiplus.Point* target, Gdiplus.Point* point)
     {
         target->X /* @0x00 */ = point->X;
         target->Y /* @0x04 */ = point->Y;
         return target;
     }
 
-    internal static Gdiplus.Status ctu(Gdiplus.GraphicsPath* path, char* @string, int length, Gdiplus.FontFamily* family, int style, float emSize, Gdiplus.Rect* layoutRect, Gdiplus.StringFormat* format)
+    internal static Gdiplus.Status GraphicsPathAddString(Gdiplus.GraphicsPath* path, char* @string, int length, Gdiplus.FontFamily* family, int style, float emSize, Gdiplus.Rect* layoutRect, Gdiplus.StringFormat* format)
     {
         // A null family or format reaches GDI+ as a null native handle.
         var status = GdipAddPathStringI(path->nativeGraphicsPath /* @0x00 */, @string, length, family == null ? null : family->nativeFontFamily /* @0x00 */, style, emSize, layoutRect, format == null ? null : format->nativeFormat /* @0x00 */);
@@ -139,7 +139,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status ctv(Gdiplus.Graphics* graphics, Gdiplus.Brush* brush, Gdiplus.GraphicsPath* path)
+    internal static Gdiplus.Status GraphicsFillPath(Gdiplus.Graphics* graphics, Gdiplus.Brush* brush, Gdiplus.GraphicsPath* path)
     {
         var status = GdipFillPath(graphics->nativeGraphics /* @0x00 */, brush->nativeData /* @0x04 */, path->nativeGraphicsPath /* @0x00 */);
         if (status != 0)
@@ -154,7 +154,7 @@ internal unsafe partial class Module1
     /// Records a status produced elsewhere under the same rule; for a Brush, lastResult lies at
     /// 0x08.
     /// </summary>
-    internal static Gdiplus.Status ctz(Gdiplus.Brush* brush, Gdiplus.Status status)
+    internal static Gdiplus.Status BrushSetStatus(Gdiplus.Brush* brush, Gdiplus.Status status)
     {
         if (status != 0)
         {
@@ -164,11 +164,11 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static void cub(void* in_pVoid) => GdipFree(in_pVoid);
+    internal static void GdiplusBaseDelete(void* in_pVoid) => GdipFree(in_pVoid);
 
-    internal static void cue(Gdiplus.Brush* brush, Gdiplus.GpBrush* nativeBrush) => brush->nativeData /* @0x04 */ = nativeBrush;
+    internal static void BrushSetNativeBrush(Gdiplus.Brush* brush, Gdiplus.GpBrush* nativeBrush) => brush->nativeData /* @0x04 */ = nativeBrush;
 
-    internal static Gdiplus.Status cug(Gdiplus.Graphics* graphics, Gdiplus.Status status)
+    internal static Gdiplus.Status GraphicsSetStatus(Gdiplus.Graphics* graphics, Gdiplus.Status status)
     {
         if (status != 0)
         {
@@ -178,7 +178,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cuh(Gdiplus.Graphics* graphics, Gdiplus.Pen* pen, Gdiplus.GraphicsPath* path)
+    internal static Gdiplus.Status GraphicsDrawPath(Gdiplus.Graphics* graphics, Gdiplus.Pen* pen, Gdiplus.GraphicsPath* path)
     {
         // A null pen or path reaches GdipDrawPath as a null handle.
         Gdiplus.GpPath* xp = path == null ? null : path->nativeGraphicsPath /* @0x00 */;
@@ -192,7 +192,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cui(Gdiplus.Pen* pen, Gdiplus.Status status)
+    internal static Gdiplus.Status PenSetStatus(Gdiplus.Pen* pen, Gdiplus.Status status)
     {
         if (status != 0)
         {
@@ -202,7 +202,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cuj(Gdiplus.Pen* pen, Gdiplus.LineJoin lineJoin)
+    internal static Gdiplus.Status PenSetLineJoin(Gdiplus.Pen* pen, Gdiplus.LineJoin lineJoin)
     {
         var status = GdipSetPenLineJoin(pen->nativePen /* @0x00 */, lineJoin);
         if (status != 0)
@@ -213,22 +213,22 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static void cuk(Gdiplus.Pen* pen) => GdipDeletePen(pen->nativePen /* @0x00 */);
+    internal static void PenDestruct(Gdiplus.Pen* pen) => GdipDeletePen(pen->nativePen /* @0x00 */);
 
-    internal static uint cul(Gdiplus.Color* color) => (uint)(color->Value /* @0x00 */);
+    internal static uint ColorGetValue(Gdiplus.Color* color) => (uint)(color->Value /* @0x00 */);
 
     /// <summary>
     /// The native pen is nulled first so that a failed create leaves no stale handle. Here
     /// lastResult takes the create status even on success. The width is in world units.
     /// </summary>
-    internal static Gdiplus.Pen* cum(Gdiplus.Pen* pen, Gdiplus.Color* color, float width)
+    internal static Gdiplus.Pen* PenConstruct(Gdiplus.Pen* pen, Gdiplus.Color* color, float width)
     {
         pen->nativePen /* @0x00 */ = null;
         pen->lastResult /* @0x04 */ = GdipCreatePen1(color->Value /* @0x00 */, width, Gdiplus.Unit.UnitWorld, &pen->nativePen);
         return pen;
     }
 
-    internal static Gdiplus.Rect* cun(Gdiplus.Rect* rect, int x, int y, int width, int height)
+    internal static Gdiplus.Rect* RectConstruct(Gdiplus.Rect* rect, int x, int y, int width, int height)
     {
         rect->X      /* @0x00 */ = x;
         rect->Y      /* @0x04 */ = y;
@@ -237,7 +237,7 @@ internal unsafe partial class Module1
         return rect;
     }
 
-    internal static Gdiplus.Status cuo(Gdiplus.GraphicsPath* path, Gdiplus.Status status)
+    internal static Gdiplus.Status GraphicsPathSetStatus(Gdiplus.GraphicsPath* path, Gdiplus.Status status)
     {
         if (status != 0)
         {
@@ -247,34 +247,34 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static void cup(Gdiplus.GraphicsPath* path) => GdipDeletePath(path->nativeGraphicsPath /* @0x00 */);
+    internal static void GraphicsPathDestruct(Gdiplus.GraphicsPath* path) => GdipDeletePath(path->nativeGraphicsPath /* @0x00 */);
 
     /// <summary>
-    /// Same pattern as cum for a path: the handle is nulled first and the create status is stored.
+    /// Same pattern as PenConstruct for a path: the handle is nulled first and the create status is stored.
     /// </summary>
-    internal static Gdiplus.GraphicsPath* cuq(Gdiplus.GraphicsPath* path, Gdiplus.FillMode fillMode)
+    internal static Gdiplus.GraphicsPath* GraphicsPathConstruct(Gdiplus.GraphicsPath* path, Gdiplus.FillMode fillMode)
     {
         path->nativeGraphicsPath /* @0x00 */ = null;
         path->lastResult /* @0x04 */ = GdipCreatePath(fillMode, &path->nativeGraphicsPath);
         return path;
     }
 
-    internal static Gdiplus.Color* cur(Gdiplus.Color* color)
+    internal static Gdiplus.Color* ColorConstruct(Gdiplus.Color* color)
     {
         // Opaque black: alpha 0xFF, all colour channels 0.
         color->Value /* @0x00 */ = 0xFF000000u;
         return color;
     }
 
-    internal static TextDesigner.GDIPath* cus(TextDesigner.GDIPath* gdiPath) => gdiPath;
-    internal static void cut(TextDesigner.GDIPath* gdiPath) { }
+    internal static TextDesigner.GDIPath* GDIPathConstruct(TextDesigner.GDIPath* gdiPath) => gdiPath;
+    internal static void GDIPathDestruct(TextDesigner.GDIPath* gdiPath) { }
 
     /// <summary>
     /// Rebuilds a GraphicsPath from a point array and a parallel type array, one type byte per
     /// point. Values 2 and 3 add a line, 4 and 5 a cubic curve, and 6 starts a figure. Any other
     /// value is skipped, but its point is still consumed.
     /// </summary>
-    internal static void cuv(Gdiplus.GraphicsPath* pPath
+    internal static void GDIPathToGraphicsPath(Gdiplus.GraphicsPath* pPath
                     , tagPOINT* lppt
                     , byte* lpbTypes
                     , int cCount)
@@ -297,11 +297,11 @@ internal unsafe partial class Module1
                 switch (lpbTypes[index])
                 {
                     case 2: // PT_LINETO
-                        cvn(pPath, previous->x, previous->y, current->x, current->y);
+                        GraphicsPathAddLine(pPath, previous->x, previous->y, current->x, current->y);
                         previous = current;
                         break;
                     case 3: // PT_LINETO | PT_CLOSEFIGURE
-                        cvn(pPath, previous->x, previous->y, current->x, current->y);
+                        GraphicsPathAddLine(pPath, previous->x, previous->y, current->x, current->y);
                         previous = current;
                         // A figure is closed only when a move opened it. previous then jumps back
                         // to the figure's first point, because a closed figure ends there.
@@ -321,7 +321,7 @@ internal unsafe partial class Module1
                         // current[1] are control points and bezierEnd is the end point. The two
                         // extra points are skipped here, so a curve needs three entries left in
                         // the array.
-                        cvm(pPath, previous->x, previous->y, current->x, current->y, current[1].x, current[1].y, bezierEnd->x, bezierEnd->y);
+                        GraphicsPathAddBezier(pPath, previous->x, previous->y, current->x, current->y, current[1].x, current[1].y, bezierEnd->x, bezierEnd->y);
                         index += 2;
                         bezierEnd += 2;
                         current += 2;
@@ -330,7 +330,7 @@ internal unsafe partial class Module1
                         previous = current;
                         break;
                     case 5: // PT_BEZIERTO | PT_CLOSEFIGURE
-                        cvm(pPath, previous->x, previous->y, current->x, current->y, current[1].x, current[1].y, bezierEnd->x, bezierEnd->y);
+                        GraphicsPathAddBezier(pPath, previous->x, previous->y, current->x, current->y, current[1].x, current[1].y, bezierEnd->x, bezierEnd->y);
                         index += 2;
                         bezierEnd += 2;
                         current += 2;
@@ -372,7 +372,7 @@ internal unsafe partial class Module1
             // close call. With a single entry, index is 1 and no line is added.
             if (figureStart != null && index > 1)
             {
-                cvn(pPath, previous->x, previous->y, figureStart->x, figureStart->y);
+                GraphicsPathAddLine(pPath, previous->x, previous->y, figureStart->x, figureStart->y);
             }
         }
     }
@@ -380,7 +380,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// Zeroes eight floats in place, which are four X, Y pairs.
     /// </summary>
-    internal static TextDesigner.m.__l8.stBezier* cux(TextDesigner.m.__l8.stBezier* bezier)
+    internal static TextDesigner.stBezier* BezierConstruct(TextDesigner.stBezier* bezier)
     {
         float* coordinates = (float*)bezier;
         for (int i = 0; i < 8; i++)
@@ -393,7 +393,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// Zeroes one X, Y pair of floats.
     /// </summary>
-    internal static TextDesigner.m.__l8.stStart* cuy(TextDesigner.m.__l8.stStart* start)
+    internal static TextDesigner.stStart* StartPointConstruct(TextDesigner.stStart* start)
     {
         float* coordinates = (float*)start;
         coordinates[1] = 0f;
@@ -401,7 +401,7 @@ internal unsafe partial class Module1
         return start;
     }
 
-    internal static Gdiplus.Status cvf(Gdiplus.Graphics* graphics, Gdiplus.Pen* pen, float x1, float y1, float x2, float y2, float x3, float y3, float x4, float y4)
+    internal static Gdiplus.Status GraphicsDrawBezier(Gdiplus.Graphics* graphics, Gdiplus.Pen* pen, float x1, float y1, float x2, float y2, float x3, float y3, float x4, float y4)
     {
         var status = GdipDrawBezier(graphics->nativeGraphics /* @0x00 */, pen->nativePen /* @0x00 */, x1, y1, x2, y2, x3, y3, x4, y4);
         if (status != 0)
@@ -412,7 +412,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cvf(Gdiplus.Graphics* graphics, Gdiplus.Pen* pen, Gdiplus.PointF* pt1, Gdiplus.PointF* pt2, Gdiplus.PointF* pt3, Gdiplus.PointF* pt4)
+    internal static Gdiplus.Status GraphicsDrawBezier(Gdiplus.Graphics* graphics, Gdiplus.Pen* pen, Gdiplus.PointF* pt1, Gdiplus.PointF* pt2, Gdiplus.PointF* pt3, Gdiplus.PointF* pt4)
     {
         var status = GdipDrawBezier(
                        graphics->nativeGraphics /* @0x00 */
@@ -433,7 +433,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cvg(Gdiplus.Graphics* graphics, Gdiplus.Pen* pen, float x1, float y1, float x2, float y2)
+    internal static Gdiplus.Status GraphicsDrawLine(Gdiplus.Graphics* graphics, Gdiplus.Pen* pen, float x1, float y1, float x2, float y2)
     {
         var status = GdipDrawLine(graphics->nativeGraphics /* @0x00 */, pen->nativePen /* @0x00 */, x1, y1, x2, y2);
         if (status != 0)
@@ -444,7 +444,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cvg(Gdiplus.Graphics* graphics, Gdiplus.Pen* pen, Gdiplus.PointF* pt1, Gdiplus.PointF* pt2)
+    internal static Gdiplus.Status GraphicsDrawLine(Gdiplus.Graphics* graphics, Gdiplus.Pen* pen, Gdiplus.PointF* pt1, Gdiplus.PointF* pt2)
     {
         var status = GdipDrawLine(graphics->nativeGraphics /* @0x00 */, pen->nativePen /* @0x00 */, pt1->X /* @0x00 */, pt1->Y /* @0x04 */, pt2->X /* @0x00 */, pt2->Y /* @0x04 */);
         if (status != 0)
@@ -455,7 +455,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.PointF* cvi(Gdiplus.PointF* point)
+    internal static Gdiplus.PointF* PointFConstruct(Gdiplus.PointF* point)
     {
         point->Y /* @0x04 */ = 0f;
         point->X /* @0x00 */ = 0f;
@@ -463,27 +463,27 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// Frees the point and type arrays only when they are set. After cvl both are null, so nothing
+    /// Frees the point and type arrays only when they are set. After PathDataConstruct both are null, so nothing
     /// is freed.
     /// </summary>
-    internal static void cvk(Gdiplus.PathData* pathData)
+    internal static void PathDataDestruct(Gdiplus.PathData* pathData)
     {
         uint points = (uint)pathData->Points /* @0x04 */;
         if (points != 0u)
         {
-            eoy(points);
+            DeleteArray(points);
         }
         uint types = (uint)pathData->Types /* @0x08 */;
         if (types != 0u)
         {
-            eoy(types);
+            DeleteArray(types);
         }
     }
 
     /// <summary>
     /// Leaves the path data empty: count 0 and no arrays.
     /// </summary>
-    internal static Gdiplus.PathData* cvl(Gdiplus.PathData* pathData)
+    internal static Gdiplus.PathData* PathDataConstruct(Gdiplus.PathData* pathData)
     {
         pathData->Count  /* @0x00 */ = 0;
         pathData->Points /* @0x04 */ = null;
@@ -491,7 +491,7 @@ internal unsafe partial class Module1
         return pathData;
     }
 
-    internal static Gdiplus.Status cvm(Gdiplus.GraphicsPath* path, int x1, int y1, int x2, int y2, int x3, int y3, int x4, int y4)
+    internal static Gdiplus.Status GraphicsPathAddBezier(Gdiplus.GraphicsPath* path, int x1, int y1, int x2, int y2, int x3, int y3, int x4, int y4)
     {
         var status = GdipAddPathBezierI(path->nativeGraphicsPath /* @0x00 */, x1, y1, x2, y2, x3, y3, x4, y4);
         if (status != 0)
@@ -502,7 +502,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cvn(Gdiplus.GraphicsPath* path, int x1, int y1, int x2, int y2)
+    internal static Gdiplus.Status GraphicsPathAddLine(Gdiplus.GraphicsPath* path, int x1, int y1, int x2, int y2)
     {
         var status = GdipAddPathLineI(path->nativeGraphicsPath /* @0x00 */, x1, y1, x2, y2);
         if (status != 0)
@@ -513,7 +513,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cvo(Gdiplus.GraphicsPath* path)
+    internal static Gdiplus.Status GraphicsPathCloseFigure(Gdiplus.GraphicsPath* path)
     {
         var status = GdipClosePathFigure(path->nativeGraphicsPath /* @0x00 */);
         if (status != 0)
@@ -527,7 +527,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// The GdipReleaseDC status is kept in lastResult but not returned.
     /// </summary>
-    internal static void cvp(Gdiplus.Graphics* graphics, HDC__* hdc)
+    internal static void GraphicsReleaseHDC(Gdiplus.Graphics* graphics, HDC__* hdc)
     {
         var status = GdipReleaseDC(graphics->nativeGraphics /* @0x00 */, hdc);
         if (status != 0)
@@ -536,33 +536,33 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void* cvq(uint in_size) => GdipAlloc(in_size);
+    internal static void* GdiplusBaseNew(uint in_size) => GdipAlloc(in_size);
 
-    internal static void cvz(TextDesigner.OutlineText* outline, Gdiplus.Color clrText, Gdiplus.Color clrOutline, int nThickness) => OutlineTextSetEffect(outline, EffectGlow, null, clrText, clrOutline, clrOutline, nThickness, 0);
-    internal static void cvz(TextDesigner.OutlineText* outline, Gdiplus.Brush* pbrushText, Gdiplus.Color clrOutline, int nThickness) => OutlineTextSetEffect(outline, EffectGlow, pbrushText, default, clrOutline, clrOutline, nThickness, 0);
-    internal static void cwa(TextDesigner.OutlineText* outline, Gdiplus.Color clrText, Gdiplus.Color clrOutline, int nThickness) => OutlineTextSetEffect(outline, EffectOutline, null, clrText, clrOutline, clrOutline, nThickness, 0);
-    internal static void cwa(TextDesigner.OutlineText* outline, Gdiplus.Brush* pbrushText, Gdiplus.Color clrOutline, int nThickness) => OutlineTextSetEffect(outline, EffectOutline, pbrushText, default, clrOutline, clrOutline, nThickness, 0);
-    internal static void cwb(TextDesigner.OutlineText* outline, Gdiplus.Color clrText, Gdiplus.Color clrOutline1, Gdiplus.Color clrOutline2, int nThickness1, int nThickness2) => OutlineTextSetEffect(outline, EffectDoubleOutline, null, clrText, clrOutline1, clrOutline2, nThickness1, nThickness2);
-    internal static void cwb(TextDesigner.OutlineText* outline, Gdiplus.Brush* pbrushText, Gdiplus.Color clrOutline1, Gdiplus.Color clrOutline2, int nThickness1, int nThickness2) => OutlineTextSetEffect(outline, EffectDoubleOutline, pbrushText, default, clrOutline1, clrOutline2, nThickness1, nThickness2);
-    internal static void cwc(TextDesigner.OutlineText* outline, Gdiplus.Color color, int nThickness, Gdiplus.Point* ptOffset)
+    internal static void OutlineTextGlow(TextDesigner.OutlineText* outline, Gdiplus.Color clrText, Gdiplus.Color clrOutline, int nThickness) => OutlineTextSetEffect(outline, EffectGlow, null, clrText, clrOutline, clrOutline, nThickness, 0);
+    internal static void OutlineTextGlow(TextDesigner.OutlineText* outline, Gdiplus.Brush* pbrushText, Gdiplus.Color clrOutline, int nThickness) => OutlineTextSetEffect(outline, EffectGlow, pbrushText, default, clrOutline, clrOutline, nThickness, 0);
+    internal static void OutlineTextOutline(TextDesigner.OutlineText* outline, Gdiplus.Color clrText, Gdiplus.Color clrOutline, int nThickness) => OutlineTextSetEffect(outline, EffectOutline, null, clrText, clrOutline, clrOutline, nThickness, 0);
+    internal static void OutlineTextOutline(TextDesigner.OutlineText* outline, Gdiplus.Brush* pbrushText, Gdiplus.Color clrOutline, int nThickness) => OutlineTextSetEffect(outline, EffectOutline, pbrushText, default, clrOutline, clrOutline, nThickness, 0);
+    internal static void OutlineTextDoubleOutline(TextDesigner.OutlineText* outline, Gdiplus.Color clrText, Gdiplus.Color clrOutline1, Gdiplus.Color clrOutline2, int nThickness1, int nThickness2) => OutlineTextSetEffect(outline, EffectDoubleOutline, null, clrText, clrOutline1, clrOutline2, nThickness1, nThickness2);
+    internal static void OutlineTextDoubleOutline(TextDesigner.OutlineText* outline, Gdiplus.Brush* pbrushText, Gdiplus.Color clrOutline1, Gdiplus.Color clrOutline2, int nThickness1, int nThickness2) => OutlineTextSetEffect(outline, EffectDoubleOutline, pbrushText, default, clrOutline1, clrOutline2, nThickness1, nThickness2);
+    internal static void OutlineTextShadow(TextDesigner.OutlineText* outline, Gdiplus.Color color, int nThickness, Gdiplus.Point* ptOffset)
     {
         OutlineTextSetEffect(outline, EffectShadow, outline->pbrushText, outline->clrText, color, color, nThickness, 0);
         outline->ptOffset = *ptOffset;
     }
-    internal static void cwe(TextDesigner.OutlineText* outline, Gdiplus.Color color, int nThickness, Gdiplus.Point* ptOffset)
+    internal static void OutlineTextDiffusedShadow(TextDesigner.OutlineText* outline, Gdiplus.Color color, int nThickness, Gdiplus.Point* ptOffset)
     {
         OutlineTextSetEffect(outline, EffectDiffusedShadow, outline->pbrushText, outline->clrText, color, color, nThickness, 0);
         outline->ptOffset = *ptOffset;
     }
 
-    internal static void cwh(TextDesigner.OutlineText* outline, Gdiplus.Bitmap* pBitmap) => outline->_Bitmap /* @0x1c */ = pBitmap;
-    internal static void cwj(TextDesigner.OutlineText* outline, [MarshalAs(UnmanagedType.U1)] bool bEnable) => outline->bEnableAntiAlias /* @0x20 */ = bEnable;
+    internal static void OutlineTextSetBitmap(TextDesigner.OutlineText* outline, Gdiplus.Bitmap* pBitmap) => outline->_Bitmap /* @0x1c */ = pBitmap;
+    internal static void OutlineTextEnableAntiAlias(TextDesigner.OutlineText* outline, [MarshalAs(UnmanagedType.U1)] bool bEnable) => outline->bEnableAntiAlias /* @0x20 */ = bEnable;
 
     /// <summary>
     /// Blends source over dest with weight nAlpha. Weights 0 and 255 return dest or source
     /// untouched, keeping their own alpha byte. Every other weight forces alpha to 0xFF.
     /// </summary>
-    internal static uint cwm(TextDesigner.OutlineText* outline, uint dest, uint source, byte nAlpha)
+    internal static uint OutlineTextAlphaBlend(TextDesigner.OutlineText* outline, uint dest, uint source, byte nAlpha)
     {
         if (0 == nAlpha) return dest;
         if (255 == nAlpha) return source;
@@ -577,7 +577,7 @@ internal unsafe partial class Module1
         return 0xFF000000u | red << 16 | green << 8 | blue;
     }
 
-    internal static Gdiplus.Status cwq(Gdiplus.Graphics* graphics, Gdiplus.Image* image, int x, int y, int width, int height)
+    internal static Gdiplus.Status GraphicsDrawImage(Gdiplus.Graphics* graphics, Gdiplus.Image* image, int x, int y, int width, int height)
     {
         var nativeImage = image == null ? null : image->nativeImage /* @0x04 */;
         var status = GdipDrawImageRectI(graphics->nativeGraphics /* @0x00 */, nativeImage, x, y, width, height);
@@ -589,7 +589,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cwr(Gdiplus.Bitmap* bitmap, Gdiplus.BitmapData* lockedBitmapData)
+    internal static Gdiplus.Status BitmapUnlockBits(Gdiplus.Bitmap* bitmap, Gdiplus.BitmapData* lockedBitmapData)
     {
         var status = GdipBitmapUnlockBits(bitmap->nativeImage /* @0x04 */, lockedBitmapData);
         if (status != 0)
@@ -604,15 +604,15 @@ internal unsafe partial class Module1
     /// Reads one channel of the packed 0xAARRGGBB value: the low byte is blue, then green, then
     /// red, with alpha in the top byte. Each getter pair returns the same byte.
     /// </summary>
-    internal static byte cws(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */);
-    internal static byte cwt(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */);
-    internal static byte cwu(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */ >> 8);
-    internal static byte cwv(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */ >> 8);
+    internal static byte ColorGetBlue(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */);
+    internal static byte ColorGetB(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */);
+    internal static byte ColorGetGreen(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */ >> 8);
+    internal static byte ColorGetG(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */ >> 8);
 
-    internal static byte cww(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */ >> 16);
-    internal static byte cwx(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */ >> 16);
+    internal static byte ColorGetRed(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */ >> 16);
+    internal static byte ColorGetR(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */ >> 16);
 
-    internal static Gdiplus.Status cwy(Gdiplus.Bitmap* bitmap, Gdiplus.Rect* rect, uint flags, int format, Gdiplus.BitmapData* lockedBitmapData)
+    internal static Gdiplus.Status BitmapLockBits(Gdiplus.Bitmap* bitmap, Gdiplus.Rect* rect, uint flags, int format, Gdiplus.BitmapData* lockedBitmapData)
     {
         var status = GdipBitmapLockBits(bitmap->nativeImage /* @0x04 */, rect, flags, format, lockedBitmapData);
         if (status != 0)
@@ -623,7 +623,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cxa(Gdiplus.Graphics* graphics, float scale)
+    internal static Gdiplus.Status GraphicsSetPageScale(Gdiplus.Graphics* graphics, float scale)
     {
         var status = GdipSetPageScale(graphics->nativeGraphics /* @0x00 */, scale);
         if (status != 0)
@@ -634,7 +634,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cxb(Gdiplus.Graphics* graphics, Gdiplus.Unit unit)
+    internal static Gdiplus.Status GraphicsSetPageUnit(Gdiplus.Graphics* graphics, Gdiplus.Unit unit)
     {
         var status = GdipSetPageUnit(graphics->nativeGraphics /* @0x00 */, unit);
         if (status != 0)
@@ -645,7 +645,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cxd(Gdiplus.Graphics* graphics, Gdiplus.TextRenderingHint newMode)
+    internal static Gdiplus.Status GraphicsSetTextRenderingHint(Gdiplus.Graphics* graphics, Gdiplus.TextRenderingHint newMode)
     {
         var status = GdipSetTextRenderingHint(graphics->nativeGraphics /* @0x00 */, newMode);
         if (status != 0)
@@ -656,7 +656,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cxf(Gdiplus.Graphics* graphics, Gdiplus.SmoothingMode smoothingMode)
+    internal static Gdiplus.Status GraphicsSetSmoothingMode(Gdiplus.Graphics* graphics, Gdiplus.SmoothingMode smoothingMode)
     {
         var status = GdipSetSmoothingMode(graphics->nativeGraphics /* @0x00 */, smoothingMode);
         if (status != 0)
@@ -667,7 +667,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cxh(Gdiplus.Graphics* graphics, Gdiplus.InterpolationMode interpolationMode)
+    internal static Gdiplus.Status GraphicsSetInterpolationMode(Gdiplus.Graphics* graphics, Gdiplus.InterpolationMode interpolationMode)
     {
         var status = GdipSetInterpolationMode(graphics->nativeGraphics /* @0x00 */, interpolationMode);
         if (status != 0)
@@ -678,7 +678,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cxj(Gdiplus.Graphics* graphics, Gdiplus.CompositingQuality compositingQuality)
+    internal static Gdiplus.Status GraphicsSetCompositingQuality(Gdiplus.Graphics* graphics, Gdiplus.CompositingQuality compositingQuality)
     {
         var status = GdipSetCompositingQuality(graphics->nativeGraphics /* @0x00 */, compositingQuality);
         if (status != 0)
@@ -689,7 +689,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cxl(Gdiplus.Graphics* graphics, Gdiplus.CompositingMode compositingMode)
+    internal static Gdiplus.Status GraphicsSetCompositingMode(Gdiplus.Graphics* graphics, Gdiplus.CompositingMode compositingMode)
     {
         var status = GdipSetCompositingMode(graphics->nativeGraphics /* @0x00 */, compositingMode);
         if (status != 0)
@@ -700,7 +700,7 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static Gdiplus.Status cxq(Gdiplus.Graphics* graphics, Gdiplus.Brush* brush, int x, int y, int width, int height)
+    internal static Gdiplus.Status GraphicsFillRectangle(Gdiplus.Graphics* graphics, Gdiplus.Brush* brush, int x, int y, int width, int height)
     {
         var status = GdipFillRectangleI(graphics->nativeGraphics /* @0x00 */, brush->nativeData /* @0x04 */, x, y, width, height);
         if (status != 0)
@@ -711,13 +711,13 @@ internal unsafe partial class Module1
         return Gdiplus.Status.Ok;
     }
 
-    internal static void cxr(Gdiplus.Graphics* graphics) => GdipDeleteGraphics(graphics->nativeGraphics /* @0x00 */);
+    internal static void GraphicsDestruct(Gdiplus.Graphics* graphics) => GdipDeleteGraphics(graphics->nativeGraphics /* @0x00 */);
     /// <summary>
     /// Stores the handle without deleting any handle already held.
     /// </summary>
-    internal static void cxs(Gdiplus.Graphics* graphics, Gdiplus.GpGraphics* nativeGraphics) => graphics->nativeGraphics /* @0x00 */ = nativeGraphics;
+    internal static void GraphicsSetNativeGraphics(Gdiplus.Graphics* graphics, Gdiplus.GpGraphics* nativeGraphics) => graphics->nativeGraphics /* @0x00 */ = nativeGraphics;
 
-    internal static Gdiplus.Status cxx(Gdiplus.Image* image, Gdiplus.Status status)
+    internal static Gdiplus.Status ImageSetStatus(Gdiplus.Image* image, Gdiplus.Status status)
     {
         if (status != 0)
         {
@@ -730,19 +730,19 @@ internal unsafe partial class Module1
     /// <summary>
     /// The image handle lies at 0x04, while lastResult lies at 0x08.
     /// </summary>
-    internal static void cyb(Gdiplus.Image* image, Gdiplus.GpImage* nativeImage) => image->nativeImage /* @0x04 */ = nativeImage;
+    internal static void ImageSetNativeImage(Gdiplus.Image* image, Gdiplus.GpImage* nativeImage) => image->nativeImage /* @0x04 */ = nativeImage;
 
-    internal static Gdiplus.Point* ctt(Gdiplus.Point* point, int x, int y)
+    internal static Gdiplus.Point* PointConstruct(Gdiplus.Point* point, int x, int y)
     {
         point->X /* @0x00 */ = x;
         point->Y /* @0x04 */ = y;
         return point;
     }
 
-    internal static byte cyc(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */ >> 24);
-    internal static byte cyd(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */ >> 24);
+    internal static byte ColorGetAlpha(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */ >> 24);
+    internal static byte ColorGetA(Gdiplus.Color* color) => (byte)(color->Value /* @0x00 */ >> 24);
 
-    internal static Gdiplus.Color* cur(Gdiplus.Color* color, byte a, byte r, byte g, byte b)
+    internal static Gdiplus.Color* ColorConstruct(Gdiplus.Color* color, byte a, byte r, byte g, byte b)
     {
         // Packs the channels as 0xAARRGGBB: a 0x80, r 0x10, g 0x20, b 0x30 give 0x80102030.
         color->Value /* @0x00 */ = (((uint)a << 8 | r) << 8 | g) << 8 | b;
@@ -750,11 +750,11 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// Same packing as cur, returned as a value.
+    /// Same packing as ColorConstruct, returned as a value.
     /// </summary>
-    internal static uint cye(byte a, byte r, byte g, byte b) => (((uint)a << 8 | r) << 8 | g) << 8 | b;
+    internal static uint ColorMakeARGB(byte a, byte r, byte g, byte b) => (((uint)a << 8 | r) << 8 | g) << 8 | b;
 
-    internal static Gdiplus.Color* cur(Gdiplus.Color* color, byte r, byte g, byte b)
+    internal static Gdiplus.Color* ColorConstruct(Gdiplus.Color* color, byte r, byte g, byte b)
     {
         // r | ~255u fills every bit above r with ones, and after the shifts only eight of them
         // remain, as alpha. r 0x12, g 0x34, b 0x56 give 0xFF123456.
@@ -762,7 +762,7 @@ internal unsafe partial class Module1
         return color;
     }
 
-    internal static Gdiplus.Point* ctt(Gdiplus.Point* point)
+    internal static Gdiplus.Point* PointConstruct(Gdiplus.Point* point)
     {
         point->Y /* @0x04 */ = 0;
         point->X /* @0x00 */ = 0;
@@ -772,20 +772,20 @@ internal unsafe partial class Module1
     /// <summary>
     /// The title string sits 12 bytes into the dialog.
     /// </summary>
-    internal static void cyl(CFolderDlg* dialog, ATL.CString* Title) => epl((ATL.CString*)((byte*)dialog + 12), Title);
+    internal static void FolderDlgSetTitle(CFolderDlg* dialog, ATL.CString* Title) => CStringAssign((ATL.CString*)((byte*)dialog + 12), Title);
 
     internal static uint GetCurrentDirectory(uint nBufferLength, char* lpBuffer) => GetCurrentDirectoryW(nBufferLength, lpBuffer);
 
-    internal static AFX_MSGMAP* cyr(CBmpButton* button)
+    internal static AFX_MSGMAP* BmpButtonGetMessageMap(CBmpButton* button)
     {
-        return cys();
+        return BmpButtonGetThisMessageMap();
     }
 
     /// <summary>
     /// Replaces all four state bitmaps, but only when every ID is non-zero. If any ID is 0, nothing
     /// changes, not even the bitmaps whose IDs were valid.
     /// </summary>
-    internal static void cyt(CBmpButton* button, uint iNormalID, uint iHotID, uint iFocusID, uint iDisableID)
+    internal static void BmpButtonLoadBitmaps(CBmpButton* button, uint iNormalID, uint iHotID, uint iFocusID, uint iDisableID)
     {
         if (iNormalID > 0 && iHotID > 0 &&
             iFocusID > 0 && iDisableID > 0)
@@ -798,22 +798,22 @@ internal unsafe partial class Module1
 
             // A bitmap that is already loaded is released first, so loading a new resource into
             // the same object does not keep the old handle alive.
-            if (czl((CGdiObject*)bmpNormal) != null) eqg((CGdiObject*)bmpNormal);
-            if (czl((CGdiObject*)bmpHot) != null) eqg((CGdiObject*)bmpHot);
-            if (czl((CGdiObject*)bmpFocus) != null) eqg((CGdiObject*)bmpFocus);
-            if (czl((CGdiObject*)bmpDisable) != null) eqg((CGdiObject*)bmpDisable);
+            if (GdiObjectGetSafeHandle((CGdiObject*)bmpNormal) != null) GdiObjectDeleteObject((CGdiObject*)bmpNormal);
+            if (GdiObjectGetSafeHandle((CGdiObject*)bmpHot) != null) GdiObjectDeleteObject((CGdiObject*)bmpHot);
+            if (GdiObjectGetSafeHandle((CGdiObject*)bmpFocus) != null) GdiObjectDeleteObject((CGdiObject*)bmpFocus);
+            if (GdiObjectGetSafeHandle((CGdiObject*)bmpDisable) != null) GdiObjectDeleteObject((CGdiObject*)bmpDisable);
 
-            czx(bmpNormal, iNormalID);
-            czx(bmpHot, iHotID);
-            czx(bmpFocus, iFocusID);
-            czx(bmpDisable, iDisableID);
+            CBitmapLoadBitmap(bmpNormal, iNormalID);
+            CBitmapLoadBitmap(bmpHot, iHotID);
+            CBitmapLoadBitmap(bmpFocus, iFocusID);
+            CBitmapLoadBitmap(bmpDisable, iDisableID);
         }
     }
 
     /// <summary>
     /// Stores four ints from offset 168, in the order left, top, right, bottom.
     /// </summary>
-    internal static void cyu(CBmpButton* button, int nLeftWidth, int nTopWidth, int nRightWidth, int nBottomWidth)
+    internal static void BmpButtonSetBorderWidths(CBmpButton* button, int nLeftWidth, int nTopWidth, int nRightWidth, int nBottomWidth)
     {
         int* widths = (int*)((byte*)button + 168);
         widths[0] = nLeftWidth;
@@ -827,7 +827,7 @@ internal unsafe partial class Module1
     /// the state changes, so repeated messages do not trigger repeated repaints. The 0 asks for no
     /// background erase.
     /// </summary>
-    internal static void cyx(CBmpButton* button, uint nFlags, CPoint point)
+    internal static void BmpButtonOnLButtonDown(CBmpButton* button, uint nFlags, CPoint point)
     {
         int* state = (int*)((byte*)button + 148);
         if (2 != *state)
@@ -835,13 +835,13 @@ internal unsafe partial class Module1
             *state = 2;
             InvalidateRect(*(int*)((byte*)button + 32), null, 0);
         }
-        eqe((CWnd*)button);
+        WndDefault((CWnd*)button);
     }
 
     /// <summary>
-    /// Same as cyx, with state 1.
+    /// Same as BmpButtonOnLButtonDown, with state 1.
     /// </summary>
-    internal static void cyy(CBmpButton* button, uint nFlags, CPoint point)
+    internal static void BmpButtonOnMouseMove(CBmpButton* button, uint nFlags, CPoint point)
     {
         int* state = (int*)((byte*)button + 148);
         if (1 != *state)
@@ -849,13 +849,13 @@ internal unsafe partial class Module1
             *state = 1;
             InvalidateRect(*(int*)((byte*)button + 32), null, 0);
         }
-        eqe((CWnd*)button);
+        WndDefault((CWnd*)button);
     }
 
     /// <summary>
     /// Same pattern, with state 0, and always returns 0.
     /// </summary>
-    internal static int cyz(CBmpButton* button, uint wParam, int lParam)
+    internal static int BmpButtonOnMouseLeave(CBmpButton* button, uint wParam, int lParam)
     {
         int* state = (int*)((byte*)button + 148);
         if (0 != *state)
@@ -869,7 +869,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// Returns 1 and leaves pDC untouched.
     /// </summary>
-    internal static int czd(CBmpButton* button, CDC* pDC)
+    internal static int BmpButtonOnEraseBkgnd(CBmpButton* button, CDC* pDC)
     {
         return 1;
     }
@@ -877,21 +877,21 @@ internal unsafe partial class Module1
     /// <summary>
     /// Width and height come out negative when the rectangle is not normalised.
     /// </summary>
-    internal static int czh(CRect* rect) => rect->right - rect->left;
-    internal static int czi(CRect* rect) => rect->bottom - rect->top;
+    internal static int CRectWidth(CRect* rect) => rect->right - rect->left;
+    internal static int CRectHeight(CRect* rect) => rect->bottom - rect->top;
 
     internal static int GetObject(void* h, int c, void* pv) => GetObjectW(h, c, pv);
 
     /// <summary>
     /// Both overloads read the handle at offset 4 and pass it to GetObjectW.
     /// </summary>
-    internal static int czj(CGdiObject* gdiObject, int nCount, void* lpObject) => GetObjectW(*(void**)((byte*)gdiObject + 4), nCount, lpObject);
-    internal static int czk(CGdiObject* gdiObject, int nCount, void* lpObject) => GetObjectW(*(void**)((byte*)gdiObject + 4), nCount, lpObject);
+    internal static int GdiObjectGetObject(CGdiObject* gdiObject, int nCount, void* lpObject) => GetObjectW(*(void**)((byte*)gdiObject + 4), nCount, lpObject);
+    internal static int GdiObjectGetObjectW(CGdiObject* gdiObject, int nCount, void* lpObject) => GetObjectW(*(void**)((byte*)gdiObject + 4), nCount, lpObject);
 
     /// <summary>
     /// The handle sits at offset 4. A null object yields null instead of a read.
     /// </summary>
-    internal static void* czl(CGdiObject* gdiObject)
+    internal static void* GdiObjectGetSafeHandle(CGdiObject* gdiObject)
     {
         return gdiObject == null ? null : *(void**)((byte*)gdiObject + 4);
     }

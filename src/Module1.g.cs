@@ -14,16 +14,16 @@ internal unsafe partial class Module1
 
     internal static void OutputPreviewDlgOnSize(COutputPreviewDlg* dialog, uint nType, int cx, int cy)
     {
-        eqe((CWnd*)dialog);
+        WndDefault((CWnd*)dialog);
     }
 
     internal static void OutputPreviewDlgOnLButtonUp(COutputPreviewDlg* dialog, uint nFlags, CPoint point)
     {
         ReleaseCapture();
-        eqe((CWnd*)dialog);
+        WndDefault((CWnd*)dialog);
     }
 
-    internal static std.qj* ControlVectorConstruct(std.qj* vector)
+    internal static std.ControlVector* ControlVectorConstruct(std.ControlVector* vector)
     {
         int* fields = (int*)vector;
         fields[0] = 0;
@@ -32,12 +32,12 @@ internal unsafe partial class Module1
         return vector;
     }
 
-    internal static void ControlVectorTidy(std.qj* vector)
+    internal static void ControlVectorTidy(std.ControlVector* vector)
     {
         int* fields = (int*)vector;
         if (fields[0] != 0)
         {
-            eux((std._Container_base0*)vector);
+            ContainerOrphanAll((std._Container_base0*)vector);
             delete((void*)fields[0]);
         }
         fields[0] = 0;
@@ -45,28 +45,28 @@ internal unsafe partial class Module1
         fields[2] = 0;
     }
 
-    internal static std.qk* ControlVectorBegin(std.qj* vector, std.qk* result)
+    internal static std.ControlVectorConstIterator* ControlVectorBegin(std.ControlVector* vector, std.ControlVectorConstIterator* result)
     {
         *(int*)result = *(int*)vector;
         return result;
     }
 
-    internal static std.qk* ControlVectorEnd(std.qj* vector, std.qk* result)
+    internal static std.ControlVectorConstIterator* ControlVectorEnd(std.ControlVector* vector, std.ControlVectorConstIterator* result)
     {
         *(int*)result = ((int*)vector)[1];
         return result;
     }
 
-    internal static uint ControlVectorSize(std.qj* vector)
+    internal static uint ControlVectorSize(std.ControlVector* vector)
     {
         int* fields = (int*)vector;
         return (uint)(fields[1] - fields[0] >> 2);
     }
 
-    internal static void ControlVectorPushBack(std.qj* vector, tagCONTROL** value)
+    internal static void ControlVectorPushBack(std.ControlVector* vector, tagCONTROL** value)
     {
         int* fields = (int*)vector;
-        std.ql* allocator = (std.ql*)((byte*)vector + 12);
+        std.ControlAllocator* allocator = (std.ControlAllocator*)((byte*)vector + 12);
         tagCONTROL** last = (tagCONTROL**)fields[1];
         bool inside = value < last && (tagCONTROL**)fields[0] <= value;
         if (inside)
@@ -74,7 +74,7 @@ internal unsafe partial class Module1
             uint index = (uint)((int*)value - (int*)fields[0]);
             if (last == (tagCONTROL**)fields[2])
             {
-                dyo(vector, 1u);
+                ControlVectorReserve(vector, 1u);
             }
             ConstructElementFromInside(allocator, (tagCONTROL**)fields[1], (tagCONTROL**)((int*)fields[0] + index));
         }
@@ -82,47 +82,47 @@ internal unsafe partial class Module1
         {
             if (last == (tagCONTROL**)fields[2])
             {
-                dyo(vector, 1u);
+                ControlVectorReserve(vector, 1u);
             }
             ConstructElement(allocator, (tagCONTROL**)fields[1], value);
         }
         fields[1] += 4;
     }
 
-    internal static std.qk* ConstIteratorConstruct(std.qk* iterator)
+    internal static std.ControlVectorConstIterator* ConstIteratorConstruct(std.ControlVectorConstIterator* iterator)
     {
         *(int*)iterator = 0;
         return iterator;
     }
 
-    internal static tagCONTROL** ConstIteratorDereference(std.qk* iterator)
+    internal static tagCONTROL** ConstIteratorDereference(std.ControlVectorConstIterator* iterator)
     {
         return *(tagCONTROL***)iterator;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool IteratorNotEquals(std.qi* iterator, std.qi* other)
+    internal static bool IteratorNotEquals(std.ControlVectorIterator* iterator, std.ControlVectorIterator* other)
     {
         return *(int*)iterator != *(int*)other;
     }
 
-    internal static void ControlVectorDestroy(std.qj* vector, tagCONTROL** first, tagCONTROL** last)
+    internal static void ControlVectorDestroy(std.ControlVector* vector, tagCONTROL** first, tagCONTROL** last)
     {
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool ControlVectorInside(std.qj* vector, tagCONTROL** pointer)
+    internal static bool ControlVectorInside(std.ControlVector* vector, tagCONTROL** pointer)
     {
         int* fields = (int*)vector;
         return pointer < (tagCONTROL**)fields[1] && (tagCONTROL**)fields[0] <= pointer;
     }
 
-    internal static void ControlVectorRelease(std.qj* vector)
+    internal static void ControlVectorRelease(std.ControlVector* vector)
     {
         int* fields = (int*)vector;
         if (fields[0] != 0)
         {
-            eux((std._Container_base0*)vector);
+            ContainerOrphanAll((std._Container_base0*)vector);
             delete((void*)fields[0]);
         }
         fields[0] = 0;
@@ -130,11 +130,11 @@ internal unsafe partial class Module1
         fields[2] = 0;
     }
 
-    internal static void ControlVectorOrphanRange(std.qj* vector, tagCONTROL** first, tagCONTROL** last)
+    internal static void ControlVectorOrphanRange(std.ControlVector* vector, tagCONTROL** first, tagCONTROL** last)
     {
     }
 
-    internal static std.qn* VectorValConstruct(std.qn* vectorVal, std.ql* allocator)
+    internal static std.ControlVectorVal* VectorValConstruct(std.ControlVectorVal* vectorVal, std.ControlAllocator* allocator)
     {
         int* fields = (int*)vectorVal;
         fields[0] = 0;
@@ -143,61 +143,61 @@ internal unsafe partial class Module1
         return vectorVal;
     }
 
-    internal static void VectorValDestruct(std.qn* vectorVal)
+    internal static void VectorValDestruct(std.ControlVectorVal* vectorVal)
     {
     }
 
-    internal static std.ql* AllocatorConstruct(std.ql* allocator)
-    {
-        return allocator;
-    }
-
-    internal static std.ql* AllocatorCopy(std.ql* allocator, std.ql* other)
+    internal static std.ControlAllocator* AllocatorConstruct(std.ControlAllocator* allocator)
     {
         return allocator;
     }
 
-    internal static std.qk* ConstIteratorConstruct(std.qk* iterator, tagCONTROL** pointer, std._Container_base0* container)
+    internal static std.ControlAllocator* AllocatorCopy(std.ControlAllocator* allocator, std.ControlAllocator* other)
+    {
+        return allocator;
+    }
+
+    internal static std.ControlVectorConstIterator* ConstIteratorConstruct(std.ControlVectorConstIterator* iterator, tagCONTROL** pointer, std._Container_base0* container)
     {
         *(tagCONTROL***)iterator = pointer;
         return iterator;
     }
 
-    internal static std.qk* ConstIteratorIncrement(std.qk* iterator)
+    internal static std.ControlVectorConstIterator* ConstIteratorIncrement(std.ControlVectorConstIterator* iterator)
     {
         *(int*)iterator += 4;
         return iterator;
     }
 
-    internal static std.qi* IteratorConstruct(std.qi* iterator)
+    internal static std.ControlVectorIterator* IteratorConstruct(std.ControlVectorIterator* iterator)
     {
         *(int*)iterator = 0;
         return iterator;
     }
 
-    internal static tagCONTROL** IteratorDereference(std.qi* iterator)
+    internal static tagCONTROL** IteratorDereference(std.ControlVectorIterator* iterator)
     {
         return *(tagCONTROL***)iterator;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool IteratorEquals(std.qi* iterator, std.qi* other)
+    internal static bool IteratorEquals(std.ControlVectorIterator* iterator, std.ControlVectorIterator* other)
     {
         return *(int*)iterator == *(int*)other;
     }
 
-    internal static uint ControlVectorCapacity(std.qj* vector)
+    internal static uint ControlVectorCapacity(std.ControlVector* vector)
     {
         int* fields = (int*)vector;
         return (uint)(fields[2] - fields[0] >> 2);
     }
 
-    internal static uint ControlVectorMaxSize(std.qj* vector)
+    internal static uint ControlVectorMaxSize(std.ControlVector* vector)
     {
         return 1073741823u;
     }
 
-    internal static uint ControlVectorGrowTo(std.qj* vector, uint count)
+    internal static uint ControlVectorGrowTo(std.ControlVector* vector, uint count)
     {
         const uint MaxSize = 1073741823u;
         int* fields = (int*)vector;
@@ -207,33 +207,33 @@ internal unsafe partial class Module1
         return grown < count ? count : grown;
     }
 
-    internal static void AllocatorDeallocate(std.ql* allocator, tagCONTROL** pointer, uint count)
+    internal static void AllocatorDeallocate(std.ControlAllocator* allocator, tagCONTROL** pointer, uint count)
     {
         delete((void*)pointer);
     }
 
-    internal static std.qi* IteratorConstruct(std.qi* iterator, tagCONTROL** pointer, std._Container_base0* container)
+    internal static std.ControlVectorIterator* IteratorConstruct(std.ControlVectorIterator* iterator, tagCONTROL** pointer, std._Container_base0* container)
     {
         *(tagCONTROL***)iterator = pointer;
         return iterator;
     }
 
-    internal static std.qi* IteratorIncrement(std.qi* iterator)
+    internal static std.ControlVectorIterator* IteratorIncrement(std.ControlVectorIterator* iterator)
     {
         *(int*)iterator += 4;
         return iterator;
     }
 
-    internal static void IteratorCompat(std.qi* iterator, std.qi* other)
+    internal static void IteratorCompat(std.ControlVectorIterator* iterator, std.ControlVectorIterator* other)
     {
     }
 
-    internal static tagCONTROL** AllocatorAllocate(std.ql* allocator, uint count)
+    internal static tagCONTROL** AllocatorAllocate(std.ControlAllocator* allocator, uint count)
     {
-        return dzo(count, null);
+        return AllocateControls(count, null);
     }
 
-    internal static uint AllocatorMaxSize(std.ql* allocator)
+    internal static uint AllocatorMaxSize(std.ControlAllocator* allocator)
     {
         return 1073741823u;
     }
@@ -243,7 +243,7 @@ internal unsafe partial class Module1
         return value;
     }
 
-    internal static void ConstructElementFromInside(std.ql* allocator, tagCONTROL** destination, tagCONTROL** source)
+    internal static void ConstructElementFromInside(std.ControlAllocator* allocator, tagCONTROL** destination, tagCONTROL** source)
     {
         if (destination != null)
         {
@@ -251,7 +251,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void ConstructElement(std.ql* allocator, tagCONTROL** destination, tagCONTROL** source)
+    internal static void ConstructElement(std.ControlAllocator* allocator, tagCONTROL** destination, tagCONTROL** source)
     {
         if (destination != null)
         {
@@ -266,17 +266,17 @@ internal unsafe partial class Module1
         return (tagCONTROL**)((byte*)destination + byteCount);
     }
 
-    internal static void DestroyRange(tagCONTROL** first, tagCONTROL** last, std.ql* allocator)
+    internal static void DestroyRange(tagCONTROL** first, tagCONTROL** last, std.ControlAllocator* allocator)
     {
     }
 
-    internal static tagCONTROL** ControlVectorMoveRange(std.qj* vector, tagCONTROL** first, tagCONTROL** last, tagCONTROL** destination)
+    internal static tagCONTROL** ControlVectorMoveRange(std.ControlVector* vector, tagCONTROL** first, tagCONTROL** last, tagCONTROL** destination)
     {
         uint byteCount = (uint)((byte*)last - (byte*)first);
         return (tagCONTROL**)((byte*)memmove((void*)destination, (void*)first, byteCount) + byteCount);
     }
 
-    internal static void AllocatorConstructValue(std.ql* allocator, tagCONTROL** destination, tagCONTROL** value)
+    internal static void AllocatorConstructValue(std.ControlAllocator* allocator, tagCONTROL** destination, tagCONTROL** value)
     {
         if (destination != null)
         {
@@ -289,7 +289,7 @@ internal unsafe partial class Module1
         return value;
     }
 
-    internal static void AllocatorConstructCopy(std.ql* allocator, tagCONTROL** destination, tagCONTROL** value)
+    internal static void AllocatorConstructCopy(std.ControlAllocator* allocator, tagCONTROL** destination, tagCONTROL** value)
     {
         if (destination != null)
         {
@@ -314,11 +314,11 @@ internal unsafe partial class Module1
         return (tagCONTROL**)((byte*)destination + byteCount);
     }
 
-    internal static void DestroyRange(tagCONTROL** first, tagCONTROL** last, std.ql* allocator, std._Scalar_ptr_iterator_tag category)
+    internal static void DestroyRange(tagCONTROL** first, tagCONTROL** last, std.ControlAllocator* allocator, std._Scalar_ptr_iterator_tag category)
     {
     }
 
-    internal static tagCONTROL** UninitializedMoveControls(tagCONTROL** first, tagCONTROL** last, tagCONTROL** destination, std.ql* allocator)
+    internal static tagCONTROL** UninitializedMoveControls(tagCONTROL** first, tagCONTROL** last, tagCONTROL** destination, std.ControlAllocator* allocator)
     {
         uint byteCount = (uint)((byte*)last - (byte*)first);
         return (tagCONTROL**)((byte*)memmove((void*)destination, (void*)first, byteCount) + byteCount);
@@ -337,7 +337,7 @@ internal unsafe partial class Module1
         return null;
     }
 
-    internal static tagCONTROL** UninitializedCopyControls(tagCONTROL** first, tagCONTROL** last, tagCONTROL** destination, std.ql* allocator, tagCONTROL** valueTag, std._Scalar_ptr_iterator_tag category)
+    internal static tagCONTROL** UninitializedCopyControls(tagCONTROL** first, tagCONTROL** last, tagCONTROL** destination, std.ControlAllocator* allocator, tagCONTROL** valueTag, std._Scalar_ptr_iterator_tag category)
     {
         uint byteCount = (uint)((byte*)last - (byte*)first);
         return (tagCONTROL**)((byte*)memmove((void*)destination, (void*)first, byteCount) + byteCount);
@@ -351,12 +351,12 @@ internal unsafe partial class Module1
 
     internal static CWnd* GetCaptureWindow()
     {
-        return eql(GetCapture());
+        return WndFromHandle(GetCapture());
     }
 
     internal static void WndOnGetMinMaxInfo(CWnd* window, tagMINMAXINFO* lpMMI)
     {
-        eqe(window);
+        WndDefault(window);
     }
 
     internal static int ScrollBarSetScrollPos(CScrollBar* scrollBar, int nPos, int bRedraw)
@@ -368,13 +368,13 @@ internal unsafe partial class Module1
     internal static int ScrollBarGetScrollInfo(CScrollBar* scrollBar, tagSCROLLINFO* lpScrollInfo, uint nMask)
     {
         const int SB_CTL = 2;
-        return evd((CWnd*)scrollBar, SB_CTL, lpScrollInfo, nMask);
+        return WndGetScrollInfo((CWnd*)scrollBar, SB_CTL, lpScrollInfo, nMask);
     }
 
     internal static int ScrollBarSetScrollInfo(CScrollBar* scrollBar, tagSCROLLINFO* lpScrollInfo, int bRedraw)
     {
         const int SB_CTL = 2;
-        return eve((CWnd*)scrollBar, SB_CTL, lpScrollInfo, bRedraw);
+        return WndSetScrollInfo((CWnd*)scrollBar, SB_CTL, lpScrollInfo, bRedraw);
     }
 
     internal static HICON__* AppLoadCursor(CWinApp* app, uint nIDResource)
@@ -390,7 +390,7 @@ internal unsafe partial class Module1
 
     internal static AFX_MSGMAP* PreferenceDlgGetMessageMap(CPreferenceDlg* dialog)
     {
-        return ean();
+        return PreferenceDlgGetThisMessageMap();
     }
 
     internal static void PreferenceDlgOnTabSelChange(CPreferenceDlg* dialog, tagNMHDR* pNMHDR, int* pResult)
@@ -402,24 +402,24 @@ internal unsafe partial class Module1
         switch (selection)
         {
             case 0:
-                ear(dialog);
+                PreferenceDlgPrepareGeneralPage(dialog);
                 break;
             case 1:
-                eas(dialog);
+                PreferenceDlgPrepareSecondPage(dialog);
                 break;
             case 2:
-                eat(dialog);
+                PreferenceDlgPrepareThirdPage(dialog);
                 break;
             case 3:
-                eau(dialog);
+                PreferenceDlgPrepareResizingPage(dialog);
                 break;
         }
         if (selection >= 0 && selection <= 3)
         {
-            eth((CWnd*)((byte*)dialog + 268), selection == 0 ? SW_SHOW : SW_HIDE);
-            eth((CWnd*)((byte*)dialog + 1112), selection == 1 ? SW_SHOW : SW_HIDE);
-            eth((CWnd*)((byte*)dialog + 1956), selection == 2 ? SW_SHOW : SW_HIDE);
-            eth((CWnd*)((byte*)dialog + 2464), selection == 3 ? SW_SHOW : SW_HIDE);
+            WndShowWindow((CWnd*)((byte*)dialog + 268), selection == 0 ? SW_SHOW : SW_HIDE);
+            WndShowWindow((CWnd*)((byte*)dialog + 1112), selection == 1 ? SW_SHOW : SW_HIDE);
+            WndShowWindow((CWnd*)((byte*)dialog + 1956), selection == 2 ? SW_SHOW : SW_HIDE);
+            WndShowWindow((CWnd*)((byte*)dialog + 2464), selection == 3 ? SW_SHOW : SW_HIDE);
         }
         *pResult = 0;
     }
@@ -432,7 +432,7 @@ internal unsafe partial class Module1
         {
             return 1;
         }
-        return etd((CDialog*)dialog, pMsg);
+        return DialogPreTranslateMessage((CDialog*)dialog, pMsg);
     }
 
     internal static void TabCtrlSetCurFocus(CTabCtrl* tabCtrl, int nItem)
@@ -448,18 +448,18 @@ internal unsafe partial class Module1
 
     internal static AFX_MSGMAP* QuickStartDlgGetMessageMap(CQuickStartDlg* dialog)
     {
-        return ebc();
+        return QuickStartDlgGetThisMessageMap();
     }
 
     internal static void QuickStartDlgOnDrawItem(CQuickStartDlg* dialog, int nIDCtl, tagDRAWITEMSTRUCT* lpDrawItemStruct)
     {
-        evf((CWnd*)dialog, nIDCtl, lpDrawItemStruct);
+        WndOnDrawItem((CWnd*)dialog, nIDCtl, lpDrawItemStruct);
     }
 
     internal static void QuickStartDlgOnDestroy(CQuickStartDlg* dialog)
     {
-        eui((CWnd*)dialog);
-        eqg((CGdiObject*)((byte*)dialog + 264));
+        WndOnDestroy((CWnd*)dialog);
+        GdiObjectDeleteObject((CGdiObject*)((byte*)dialog + 264));
     }
 
     internal static void RegisterDlgDoDataExchange(CRegisterDlg* dialog, CDataExchange* pDX)
@@ -474,7 +474,7 @@ internal unsafe partial class Module1
 
     internal static AFX_MSGMAP* RegisterDlgGetMessageMap(CRegisterDlg* dialog)
     {
-        return ebn();
+        return RegisterDlgGetThisMessageMap();
     }
 
     internal static int RegisterDlgPreTranslateMessage(CRegisterDlg* dialog, tagMSG* pMsg)
@@ -485,7 +485,7 @@ internal unsafe partial class Module1
         {
             return 1;
         }
-        return etd((CDialog*)dialog, pMsg);
+        return DialogPreTranslateMessage((CDialog*)dialog, pMsg);
     }
 
     internal static void DetectWindowsNT()
@@ -495,12 +495,12 @@ internal unsafe partial class Module1
 
     internal static AFX_MSGMAP* WatermarkAppGetMessageMap(CZenlaRoWatermarkApp* app)
     {
-        return eby();
+        return WatermarkAppGetThisMessageMap();
     }
 
     internal static void WatermarkAppDestruct(CZenlaRoWatermarkApp* app)
     {
-        evl((CWinApp*)app);
+        WinAppDestruct((CWinApp*)app);
     }
 
     internal static uint AppGetRecoveryPingInterval(CWinApp* app)
@@ -564,7 +564,7 @@ internal unsafe partial class Module1
 
     internal static AFX_MSGMAP* WatermarkDlgGetMessageMap(CZenlaRoWatermarkDlg* dialog)
     {
-        return ecx();
+        return WatermarkDlgGetThisMessageMap();
     }
 
     internal static int WatermarkDlgOnEraseBkgnd(CZenlaRoWatermarkDlg* dialog, CDC* pDC)
@@ -587,10 +587,10 @@ internal unsafe partial class Module1
     internal static int WatermarkDlgOnStartupComplete(CZenlaRoWatermarkDlg* dialog, uint wp, int lp)
     {
         CCoolButtonBar* buttonBar = (CCoolButtonBar*)((byte*)dialog + 7104);
-        diz(buttonBar, 11, 1);
-        diz(buttonBar, 12, 1);
-        diz(buttonBar, 13, 1);
-        eql(SetActiveWindow(*(int*)((byte*)dialog + 32)));
+        CoolButtonBarEnableButton(buttonBar, 11, 1);
+        CoolButtonBarEnableButton(buttonBar, 12, 1);
+        CoolButtonBarEnableButton(buttonBar, 13, 1);
+        WndFromHandle(SetActiveWindow(*(int*)((byte*)dialog + 32)));
         return 0;
     }
 
@@ -604,7 +604,7 @@ internal unsafe partial class Module1
         }
         else
         {
-            evt((CListCtrl*)((byte*)dialog + 6224), *(int*)((byte*)dialog + 15096), LVIS_SELECTED, LVIS_SELECTED);
+            ListCtrlSetItemState((CListCtrl*)((byte*)dialog + 6224), *(int*)((byte*)dialog + 15096), LVIS_SELECTED, LVIS_SELECTED);
         }
         *pResult = 0;
     }
@@ -613,14 +613,14 @@ internal unsafe partial class Module1
     {
         if (pNMHDR != null && *(int*)((byte*)pNMHDR + 12) >= 0)
         {
-            eek(dialog);
+            WatermarkDlgPreviewSelectedImage(dialog);
         }
         *pResult = 0;
     }
 
     internal static uint ProcessWatermarkProc(void* pParameter)
     {
-        eec((CZenlaRoWatermarkDlg*)pParameter);
+        WatermarkDlgProcessImages((CZenlaRoWatermarkDlg*)pParameter);
         return 0u;
     }
 
@@ -630,7 +630,7 @@ internal unsafe partial class Module1
         *(int*)((byte*)dialog + 15188) = nHeight;
     }
 
-    internal static tagCONTROL** ControlVectorAt(std.qj* vector, uint position)
+    internal static tagCONTROL** ControlVectorAt(std.ControlVector* vector, uint position)
     {
         return (tagCONTROL**)((int*)*(int*)vector + position);
     }
@@ -652,12 +652,12 @@ internal unsafe partial class Module1
 
     internal static __POSITION* FileDialogGetStartPosition(CFileDialog* dialog)
     {
-        return (__POSITION*)*(int*)((byte*)evr(dialog) + 28);
+        return (__POSITION*)*(int*)((byte*)FileDialogGetOFN(dialog) + 28);
     }
 
     internal static CWnd* WndSetActiveWindow(CWnd* window)
     {
-        return eql(SetActiveWindow(*(int*)((byte*)window + 32)));
+        return WndFromHandle(SetActiveWindow(*(int*)((byte*)window + 32)));
     }
 
     internal static int ListCtrlDeleteItem(CListCtrl* listCtrl, int nItem)
@@ -695,7 +695,7 @@ internal unsafe partial class Module1
 
     internal static void WndOnSysCommand(CWnd* window, uint nID, int lParam)
     {
-        eqe(window);
+        WndDefault(window);
     }
 
     internal static HICON__* WndSetIcon(CWnd* window, HICON__* hIcon, int bBigIcon)
@@ -711,7 +711,7 @@ internal unsafe partial class Module1
 
     internal static CMenu* WndGetSystemMenu(CWnd* window, int bRevert)
     {
-        return eta(GetSystemMenu(*(int*)((byte*)window + 32), bRevert));
+        return MenuFromHandle(GetSystemMenu(*(int*)((byte*)window + 32), bRevert));
     }
 
     internal static HICON__* AppLoadIcon(CWinApp* app, uint nIDResource)
@@ -753,7 +753,7 @@ internal unsafe partial class Module1
 
     internal static void RegisterReleaseManagedClassFactories()
     {
-        _atexit_m(&egq);
+        _atexit_m(&ReleaseManagedClassFactories);
     }
 
     internal static ATL.CRegKey* RegKeyConstructFrom(ATL.CRegKey* regKey, ATL.CRegKey* source)

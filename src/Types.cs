@@ -61,10 +61,7 @@ namespace TextDesigner
         public Gdiplus.Brush* pbrushText;
         public Gdiplus.Point ptOffset;
     }
-}
 
-namespace TextDesigner.m.__l8
-{
     internal struct stBezier { public float x1, y1, x2, y2, x3, y3, x4, y4; }
     internal struct stStart { public float x, y; }
 }

@@ -18,7 +18,7 @@ internal unsafe partial class Module1
     static char* s_emptyString;
 
     /// <summary>The string's characters; an empty string gives "".</summary>
-    internal static char* epb(ATL.CSimpleString* str)
+    internal static char* CSimpleStringGetString(ATL.CSimpleString* str)
     {
         int chars = *(int*)str;
         if (chars != 0) return (char*)chars;
@@ -27,25 +27,25 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Compares like wcscmp: negative, 0 or positive.</summary>
-    internal static int epr(ATL.CString* str, char* psz)
+    internal static int CStringCompare(ATL.CString* str, char* psz)
     {
-        char* s = epb((ATL.CSimpleString*)str);
+        char* s = CSimpleStringGetString((ATL.CSimpleString*)str);
         while (*s == *psz && *s != 0) { s++; psz++; }
         return *s - *psz;
     }
 
     /// <summary>Assigns a copy of another string's characters.</summary>
-    internal static ATL.CString* epl(ATL.CString* str, ATL.CString* source) => CStringSet(str, epb((ATL.CSimpleString*)source));
+    internal static ATL.CString* CStringAssign(ATL.CString* str, ATL.CString* source) => CStringSet(str, CSimpleStringGetString((ATL.CSimpleString*)source));
 
-    internal static int eox(ATL.CSimpleString* str)
+    internal static int CSimpleStringGetLength(ATL.CSimpleString* str)
     {
-        char* s = epb(str);
+        char* s = CSimpleStringGetString(str);
         int length = 0;
         while (s[length] != 0) length++;
         return length;
     }
 
-    internal static char eop(ATL.CSimpleString* str, int iChar) => epb(str)[iChar];
+    internal static char CSimpleStringGetAt(ATL.CSimpleString* str, int iChar) => CSimpleStringGetString(str)[iChar];
 
     /// <summary>Gives the string a copy of text, freeing what it held.</summary>
     internal static ATL.CString* CStringSet(ATL.CString* str, char* text)
@@ -64,13 +64,13 @@ internal unsafe partial class Module1
         fixed (char* p = text) return CStringSet(str, p);
     }
 
-    internal static string CStringText(ATL.CString* str) => new string(epb((ATL.CSimpleString*)str));
+    internal static string CStringText(ATL.CString* str) => new string(CSimpleStringGetString((ATL.CSimpleString*)str));
 
     /// <summary>The class factories the module holds until exit.</summary>
     internal static readonly System.Collections.Generic.List<System.IntPtr> s_managedClassFactories = new System.Collections.Generic.List<System.IntPtr>();
 
     /// <summary>Releases every class factory the module holds.</summary>
-    internal static void egq()
+    internal static void ReleaseManagedClassFactories()
     {
         lock (s_managedClassFactories)
         {

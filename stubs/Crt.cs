@@ -9,11 +9,11 @@ namespace std
 {
     // The vector of tagCONTROL* (three pointers at 0, 4 and 8, the allocator at 12) and its parts;
     // the iterators are one pointer each.
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct qj { }
-    internal unsafe struct qk { public void* ptr; }
-    internal unsafe struct qi { public void* ptr; }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ql { }
-    [StructLayout(LayoutKind.Sequential, Size = 12)] internal struct qn { }
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct ControlVector { }
+    internal unsafe struct ControlVectorConstIterator { public void* ptr; }
+    internal unsafe struct ControlVectorIterator { public void* ptr; }
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ControlAllocator { }
+    [StructLayout(LayoutKind.Sequential, Size = 12)] internal struct ControlVectorVal { }
     [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct _Container_base0 { }
     [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct _Iterator_base0 { }
     internal struct _Scalar_ptr_iterator_tag { }
@@ -83,7 +83,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>operator delete[], given the array as the 32-bit code holds it.</summary>
-    internal static void eoy(uint p) => delete((void*)p);
+    internal static void DeleteArray(uint p) => delete((void*)p);
 
     internal static void* memmove(void* destination, void* source, uint count)
     {
@@ -113,13 +113,13 @@ internal unsafe partial class Module1
     }
 
     /// <summary>vector::_Reserve: makes room for count more elements, growing by ControlVectorGrowTo.</summary>
-    internal static void dyo(std.qj* vector, uint count)
+    internal static void ControlVectorReserve(std.ControlVector* vector, uint count)
     {
         int* fields = (int*)vector;
         uint size = ControlVectorSize(vector);
         if (ControlVectorCapacity(vector) - size >= count) return;
         uint capacity = ControlVectorGrowTo(vector, size + count);
-        tagCONTROL** storage = AllocatorAllocate((std.ql*)((byte*)vector + 12), capacity);
+        tagCONTROL** storage = AllocatorAllocate((std.ControlAllocator*)((byte*)vector + 12), capacity);
         UninitializedMoveControls((tagCONTROL**)fields[0], (tagCONTROL**)fields[1], storage, null);
         ControlVectorRelease(vector);
         fields[0] = (int)storage;
@@ -128,8 +128,8 @@ internal unsafe partial class Module1
     }
 
     /// <summary>allocator::allocate: room for count pointers of the 32-bit code.</summary>
-    internal static tagCONTROL** dzo(uint count, void* hint) => (tagCONTROL**)@new(count * 4u);
+    internal static tagCONTROL** AllocateControls(uint count, void* hint) => (tagCONTROL**)@new(count * 4u);
 
     /// <summary>_Orphan_all: this library keeps no iterator lists, so there is nothing to orphan.</summary>
-    internal static void eux(std._Container_base0* container) { }
+    internal static void ContainerOrphanAll(std._Container_base0* container) { }
 }

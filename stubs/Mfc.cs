@@ -110,7 +110,7 @@ internal unsafe partial class Module1
         w.Object = (int)obj;
         var c = AfxClassOf(obj);
         if (c?.GetMessageMap != null) w.Procedure = (m, wp, lp) => AfxWndProc(obj, m, wp, lp);
-        if (c?.PreSubclassWindow != null) ((delegate*<void*, void>)c.PreSubclassWindow)(obj); else erd((CWnd*)obj);
+        if (c?.PreSubclassWindow != null) ((delegate*<void*, void>)c.PreSubclassWindow)(obj); else WndPreSubclassWindow((CWnd*)obj);
     }
 
     static AFX_MSGMAP_ENTRY* AfxFindEntry(AFX_MSGMAP* map, uint message, uint code, uint id)
@@ -141,8 +141,8 @@ internal unsafe partial class Module1
         var e = AfxFindEntry(((delegate*<void*, AFX_MSGMAP*>)c.GetMessageMap)(obj), mapMessage, code, id);
         if (e == null)
         {
-            if (message == 0x0110) return c.OnInitDialog != null ? ((delegate*<void*, int>)c.OnInitDialog)(obj) : eti((CDialog*)obj); // WM_INITDIALOG
-            if (message == 0x0111 && code == 0 && (id == 1 || id == 2) && c.Style != 0) { euw((CDialog*)obj, (int)id); return 0; } // IDOK, IDCANCEL
+            if (message == 0x0110) return c.OnInitDialog != null ? ((delegate*<void*, int>)c.OnInitDialog)(obj) : DialogOnInitDialog((CDialog*)obj); // WM_INITDIALOG
+            if (message == 0x0111 && code == 0 && (id == 1 || id == 2) && c.Style != 0) { DialogEndDialog((CDialog*)obj, (int)id); return 0; } // IDOK, IDCANCEL
             return DefWindowProcW(hWnd, message, wParam, lParam);
         }
         void* f = e->pfn;
@@ -157,7 +157,7 @@ internal unsafe partial class Module1
                     try
                     {
                         return e->nSig == AfxSig.bD ? ((delegate*<void*, CDC*, int>)f)(obj, dc)
-                            : (long)((delegate*<void*, CDC*, CWnd*, uint, HBRUSH__*>)f)(obj, dc, eql((int)lParam), message - 0x0132);
+                            : (long)((delegate*<void*, CDC*, CWnd*, uint, HBRUSH__*>)f)(obj, dc, WndFromHandle((int)lParam), message - 0x0132);
                     }
                     finally { delete(dc); }
                 }
@@ -174,10 +174,10 @@ internal unsafe partial class Module1
     }
 
     /// <summary>CWnd::Default: the default handling of the message being handled.</summary>
-    internal static int eqe(CWnd* window) => (int)DefWindowProcW(s_currentHwnd, s_currentMessage, s_currentWParam, s_currentLParam);
+    internal static int WndDefault(CWnd* window) => (int)DefWindowProcW(s_currentHwnd, s_currentMessage, s_currentWParam, s_currentLParam);
 
     /// <summary>CWnd::FromHandle: the attached object, or a temporary CWnd for the handle.</summary>
-    internal static CWnd* eql(int hWnd)
+    internal static CWnd* WndFromHandle(int hWnd)
     {
         var w = HostFind(hWnd);
         if (w == null) return null;
@@ -195,7 +195,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>CMenu::FromHandle: a temporary CMenu holding the handle at +4.</summary>
-    internal static CMenu* eta(int hMenu)
+    internal static CMenu* MenuFromHandle(int hMenu)
     {
         if (hMenu == 0) return null;
         var menu = (CMenu*)@new((uint)sizeof(CMenu));
@@ -203,7 +203,7 @@ internal unsafe partial class Module1
         return menu;
     }
 
-    internal static int eur(CMenu* menu, int hMenu)
+    internal static int MenuAttach(CMenu* menu, int hMenu)
     {
         *(int*)((byte*)menu + 4) = hMenu;
         return hMenu != 0 ? 1 : 0;
@@ -211,9 +211,9 @@ internal unsafe partial class Module1
 
     static int Hwnd(void* window) => *(int*)((byte*)window + 32);
 
-    internal static void eqy(CWnd* window, char* lpszString) => SendMessageW(Hwnd(window), 0x000C, 0, lpszString);
+    internal static void WndSetWindowText(CWnd* window, char* lpszString) => SendMessageW(Hwnd(window), 0x000C, 0, lpszString);
 
-    internal static int eth(CWnd* window, int nCmdShow)
+    internal static int WndShowWindow(CWnd* window, int nCmdShow)
     {
         var w = HostFind(Hwnd(window));
         if (w == null) return 0;
@@ -223,7 +223,7 @@ internal unsafe partial class Module1
         return wasVisible ? 1 : 0;
     }
 
-    internal static int eul(CWnd* window, int bEnable)
+    internal static int WndEnableWindow(CWnd* window, int bEnable)
     {
         var w = HostFind(Hwnd(window));
         if (w == null) return 0;
@@ -232,12 +232,12 @@ internal unsafe partial class Module1
         return wasDisabled ? 1 : 0;
     }
 
-    internal static int ete(CWnd* window) => GetWindowLongW(Hwnd(window), -12);
+    internal static int WndGetDlgCtrlID(CWnd* window) => GetWindowLongW(Hwnd(window), -12);
 
     static HBRUSH__* s_dialogBrush;
 
     /// <summary>The default colour for a control: the dialog face brush.</summary>
-    internal static HBRUSH__* etf(CWnd* window, CDC* pDC, CWnd* pWnd, uint nCtlColor)
+    internal static HBRUSH__* WndOnCtlColor(CWnd* window, CDC* pDC, CWnd* pWnd, uint nCtlColor)
     {
         if (s_dialogBrush == null) s_dialogBrush = CreateSolidBrush(0xF0F0F0);
         return s_dialogBrush;
@@ -246,7 +246,7 @@ internal unsafe partial class Module1
     static readonly Dictionary<int, int> s_backgroundModes = new Dictionary<int, int>();
 
     /// <summary>CDC::SetBkMode on the DC's handle at +4; gives the old mode (OPAQUE, 2, at first).</summary>
-    internal static int epu(CDC* dc, int nBkMode)
+    internal static int DcSetBkMode(CDC* dc, int nBkMode)
     {
         int hDC = *(int*)((byte*)dc + 4);
         lock (s_backgroundModes)
@@ -258,7 +258,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>CDialog::PreTranslateMessage: Escape and Enter end the dialog (IDCANCEL, IDOK).</summary>
-    internal static int etd(CDialog* dialog, tagMSG* pMsg)
+    internal static int DialogPreTranslateMessage(CDialog* dialog, tagMSG* pMsg)
     {
         if (pMsg->message == 0x0100 && (pMsg->wParam == 27 || pMsg->wParam == 13))
         {
@@ -269,7 +269,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>CDialog::OnInitDialog: UpdateData(FALSE), which runs the class's DoDataExchange.</summary>
-    internal static int eti(CDialog* dialog)
+    internal static int DialogOnInitDialog(CDialog* dialog)
     {
         var dx = new CDataExchange { m_bSaveAndValidate = 0, m_pDlgWnd = (int)dialog };
         var c = AfxClassOf(dialog);
@@ -277,15 +277,15 @@ internal unsafe partial class Module1
         return 1;
     }
 
-    internal static int etj(CWnd* window, tagCREATESTRUCTW* cs) => eqe(window);
+    internal static int WndOnCreate(CWnd* window, tagCREATESTRUCTW* cs) => WndDefault(window);
 
     /// <summary>CWnd::PreSubclassWindow: nothing for a plain window.</summary>
-    internal static void erd(CWnd* window) { }
+    internal static void WndPreSubclassWindow(CWnd* window) { }
 
-    internal static void eui(CWnd* window) => eqe(window);
+    internal static void WndOnDestroy(CWnd* window) => WndDefault(window);
 
     /// <summary>CDialog::EndDialog: the modal loop ends with this result.</summary>
-    internal static void euw(CDialog* dialog, int nResult) => EndDialog(Hwnd(dialog), nResult);
+    internal static void DialogEndDialog(CDialog* dialog, int nResult) => EndDialog(Hwnd(dialog), nResult);
 
     internal static int EndDialog(int hWnd, int nResult)
     {
@@ -298,7 +298,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>CWnd::MessageBox: nobody is here to answer, so it shows the text and takes the default button.</summary>
-    internal static int eto(CWnd* window, char* lpszText, char* lpszCaption, uint nType)
+    internal static int WndMessageBoxW(CWnd* window, char* lpszText, char* lpszCaption, uint nType)
     {
         s_lastMessageBox = new string(lpszText);
         Console.WriteLine("[message] " + s_lastMessageBox);
@@ -313,13 +313,13 @@ internal unsafe partial class Module1
 
     static int GdiHandle(CGdiObject* obj) => *(int*)((byte*)obj + 4);
 
-    internal static int eqf(CGdiObject* obj, void* hObject)
+    internal static int GdiObjectAttach(CGdiObject* obj, void* hObject)
     {
         *(int*)((byte*)obj + 4) = (int)(long)hObject;
         return hObject != null ? 1 : 0;
     }
 
-    internal static int eqg(CGdiObject* obj)
+    internal static int GdiObjectDeleteObject(CGdiObject* obj)
     {
         int h = GdiHandle(obj);
         if (h == 0) return 0;
@@ -327,13 +327,10 @@ internal unsafe partial class Module1
         return DeleteObject(h);
     }
 
-    internal static int esy(CGdiObject* obj) => eqg(obj);
-
-    internal static int czx(CBitmap* bitmap, uint nIDResource) => eqf((CGdiObject*)bitmap, (void*)LoadBitmapW(AfxFindResourceHandle((ushort)nIDResource, 2), (ushort)nIDResource));
-    internal static int dkd(CBitmap* bitmap, uint nIDResource) => czx(bitmap, nIDResource);
+    internal static int CBitmapLoadBitmap(CBitmap* bitmap, uint nIDResource) => GdiObjectAttach((CGdiObject*)bitmap, (void*)LoadBitmapW(AfxFindResourceHandle((ushort)nIDResource, 2), (ushort)nIDResource));
 
     // CArchive over a memory buffer.
-    internal static uint esb(CArchive* ar, void* lpBuf, uint nMax)
+    internal static uint ArchiveRead(CArchive* ar, void* lpBuf, uint nMax)
     {
         uint n = Math.Min(nMax, (uint)(ar->m_lpBufMax - ar->m_lpBufCur));
         memmove(lpBuf, (void*)ar->m_lpBufCur, n);
@@ -342,7 +339,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Writes at the current place, growing the buffer as a memory file does.</summary>
-    internal static void esn(CArchive* ar, void* lpBuf, uint nMax)
+    internal static void ArchiveWrite(CArchive* ar, void* lpBuf, uint nMax)
     {
         if ((ar->m_nMode & 1) != 0) AfxThrowArchiveException(2, null);                 // readOnly
         if (ar->m_lpBufCur + nMax > ar->m_lpBufMax)
@@ -358,16 +355,16 @@ internal unsafe partial class Module1
     }
 
     /// <summary>WriteObject: a null object is the null tag; no class here is serializable (badClass).</summary>
-    internal static void eso(CArchive* ar, CObject* pOb)
+    internal static void ArchiveWriteObject(CArchive* ar, CObject* pOb)
     {
         if (pOb != null) AfxThrowArchiveException(6, null);
         ushort nullTag = 0;
-        esn(ar, &nullTag, 2);
+        ArchiveWrite(ar, &nullTag, 2);
     }
 
-    internal static CArchive* did(CArchive* ar, int* i)
+    internal static CArchive* ArchiveExtractLong(CArchive* ar, int* i)
     {
-        if (esb(ar, i, 4) != 4) AfxThrowArchiveException(3, null);                    // endOfFile
+        if (ArchiveRead(ar, i, 4) != 4) AfxThrowArchiveException(3, null);                    // endOfFile
         return ar;
     }
 
@@ -403,33 +400,33 @@ internal unsafe partial class Module1
         a[2] = nNewSize;
     }
 
-    internal static void esc(CStringArray* a, int nNewSize, int nGrowBy) => ArraySetSize(a, nNewSize, nGrowBy, 4, true);
-    internal static void esf(CByteArray* a, int nNewSize, int nGrowBy) => ArraySetSize(a, nNewSize, nGrowBy, 1, false);
-    internal static void esk(CDWordArray* a, int nNewSize, int nGrowBy) => ArraySetSize(a, nNewSize, nGrowBy, 4, false);
+    internal static void StringArraySetSize(CStringArray* a, int nNewSize, int nGrowBy) => ArraySetSize(a, nNewSize, nGrowBy, 4, true);
+    internal static void ByteArraySetSize(CByteArray* a, int nNewSize, int nGrowBy) => ArraySetSize(a, nNewSize, nGrowBy, 1, false);
+    internal static void DWordArraySetSize(CDWordArray* a, int nNewSize, int nGrowBy) => ArraySetSize(a, nNewSize, nGrowBy, 4, false);
 
     /// <summary>CToolTipCtrl::AddTool: a tool for the window, its text the string resource nIDText.</summary>
-    internal static int esw(int toolTip, CWnd* pWnd, uint nIDText)
+    internal static int ToolTipCtrlAddTool(int toolTip, CWnd* pWnd, uint nIDText)
     {
         int* info = stackalloc int[12];
         info[0] = 48; info[1] = 0x11; info[2] = Hwnd(pWnd); info[3] = (int)nIDText;              // TTF_IDISHWND | TTF_SUBCLASS
         return SendMessageW(Hwnd((void*)toolTip), 0x0432, 0, info);
     }
 
-    internal static int evt(CListCtrl* list, int nItem, uint nState, uint nMask)
+    internal static int ListCtrlSetItemState(CListCtrl* list, int nItem, uint nState, uint nMask)
     {
         int* item = stackalloc int[15];
         item[3] = (int)nState; item[4] = (int)nMask;
         return SendMessageW(Hwnd(list), 0x102B, (uint)nItem, item);
     }
 
-    internal static int evd(CWnd* window, int nBar, tagSCROLLINFO* lpScrollInfo, uint nMask)
+    internal static int WndGetScrollInfo(CWnd* window, int nBar, tagSCROLLINFO* lpScrollInfo, uint nMask)
     {
         lpScrollInfo->cbSize = (uint)sizeof(tagSCROLLINFO);
         lpScrollInfo->fMask = nMask;
         return GetScrollInfo(Hwnd(window), nBar, lpScrollInfo);
     }
 
-    internal static int eve(CWnd* window, int nBar, tagSCROLLINFO* lpScrollInfo, int bRedraw)
+    internal static int WndSetScrollInfo(CWnd* window, int nBar, tagSCROLLINFO* lpScrollInfo, int bRedraw)
     {
         lpScrollInfo->cbSize = (uint)sizeof(tagSCROLLINFO);
         if (HostFind(Hwnd(window)) == null) return 0;
@@ -438,23 +435,23 @@ internal unsafe partial class Module1
     }
 
     /// <summary>CWnd::OnDrawItem: the control draws itself (the message reflected to it) where it can.</summary>
-    internal static void evf(CWnd* window, int nIDCtl, tagDRAWITEMSTRUCT* lpDrawItemStruct)
+    internal static void WndOnDrawItem(CWnd* window, int nIDCtl, tagDRAWITEMSTRUCT* lpDrawItemStruct)
     {
         var control = HostFind(*(int*)((byte*)lpDrawItemStruct + 20));
-        if (nIDCtl == 0 || control?.Procedure == null || HostSend(control.Handle, 0x202B, (uint)nIDCtl, (long)lpDrawItemStruct) == 0) eqe(window);
+        if (nIDCtl == 0 || control?.Procedure == null || HostSend(control.Handle, 0x202B, (uint)nIDCtl, (long)lpDrawItemStruct) == 0) WndDefault(window);
     }
 
     /// <summary>CWinApp's destructor: the module no longer names it as its application.</summary>
-    internal static void evl(CWinApp* app)
+    internal static void WinAppDestruct(CWinApp* app)
     {
         if (*(int*)((byte*)AfxGetModuleState() + 4) == (int)app) *(int*)((byte*)AfxGetModuleState() + 4) = 0;
     }
 
     /// <summary>CFileDialog::GetOFN: its OPENFILENAME lies at +148.</summary>
-    internal static void* evr(CFileDialog* dialog) => (byte*)dialog + 148;
+    internal static void* FileDialogGetOFN(CFileDialog* dialog) => (byte*)dialog + 148;
 
     /// <summary>CTabCtrl::InsertItem with a mask: a TCITEM (text at 12, image at 20, lParam at 24) sent to the tab.</summary>
-    internal static int dut(CTabCtrl* tab, uint nMask, int nItem, char* lpszItem, int nImage, int lParam)
+    internal static int TabCtrlInsertItem(CTabCtrl* tab, uint nMask, int nItem, char* lpszItem, int nImage, int lParam)
     {
         int* item = stackalloc int[7];
         ATL.CString text = default;
@@ -490,7 +487,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>CDialog::Create by template name: the window with the template's style, WM_CREATE, then WM_INITDIALOG.</summary>
-    internal static int dlj(CDialog* dialog, char* lpszTemplateName, CWnd* pParentWnd)
+    internal static int DialogCreate(CDialog* dialog, char* lpszTemplateName, CWnd* pParentWnd)
     {
         var c = AfxClassOf(dialog);
         var w = HostCreateWindow(pParentWnd == null ? 0 : Hwnd(pParentWnd), 0, c?.Style ?? 0x10C80000);
@@ -516,7 +513,7 @@ internal unsafe partial class Module1
     /// <summary>CDialog::DoModal: created, run until EndDialog or until nothing more can arrive, destroyed.</summary>
     internal static int DialogDoModal(CDialog* dialog, CWnd* pParentWnd)
     {
-        if (dlj(dialog, null, pParentWnd) == 0) return -1;
+        if (DialogCreate(dialog, null, pParentWnd) == 0) return -1;
         var w = HostFind(Hwnd(dialog));
         SetActiveWindow(w.Handle);
         s_modalDepth++;
@@ -544,7 +541,7 @@ internal unsafe partial class Module1
         {
             var c = w.Object == 0 ? null : AfxClassOf((void*)w.Object);
             if (c?.PreTranslateMessage != null ? ((delegate*<void*, tagMSG*, int>)c.PreTranslateMessage)((void*)w.Object, msg) != 0
-                : c != null && c.Style != 0 && etd((CDialog*)w.Object, msg) != 0) return 1;
+                : c != null && c.Style != 0 && DialogPreTranslateMessage((CDialog*)w.Object, msg) != 0) return 1;
         }
         return 0;
     }

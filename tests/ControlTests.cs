@@ -11,23 +11,23 @@ public unsafe class ControlTests
         var clicked = new List<uint>();
         var notify = Module1.HostCreateWindow(0, 0, 0);
         notify.Procedure = (m, w, l) => { if (m == 0x0400) clicked.Add(w); return 0; };
-        Module1.dix(bar, (HWND__*)notify.Handle, 0x0400);
+        Module1.CoolButtonBarSetNotifyWindow(bar, (HWND__*)notify.Handle, 0x0400);
         CSize size;
-        Module1.djc(bar, &size);
+        Module1.CoolButtonBarGetBitmapSize(bar, &size);
         Assert.Equal(32, size.cx);
         int width = size.cx / 3;
         H.Send(bar, 0x0202, 0, width + 1);
         Assert.Empty(clicked);
-        Module1.diz(bar, 12, 1);
+        Module1.CoolButtonBarEnableButton(bar, 12, 1);
         int repaints = H.Window(bar).Repaints;
         H.Send(bar, 0x0202, 0, width + 1);
         H.Send(bar, 0x0202, 0, 2 * width + 1);
         Assert.Equal(new uint[] { 12 }, clicked);
-        Module1.djb(bar, 1);
+        Module1.CoolButtonBarEnableAll(bar, 1);
         H.Send(bar, 0x0202, 0, 2 * width + 1);
         Assert.Equal(new uint[] { 12, 13 }, clicked);
-        Module1.diy(bar, 13, 0);
-        Module1.dja(bar, 1);
+        Module1.CoolButtonBarDisableButton(bar, 13, 0);
+        Module1.CoolButtonBarDisableAll(bar, 1);
         Assert.Equal(repaints + 2, H.Window(bar).Repaints);
 
         var tip = (CToolTipCtrl*)Module1.@new((uint)sizeof(CToolTipCtrl));
@@ -38,7 +38,7 @@ public unsafe class ControlTests
         Assert.False(Module1.GdiObjectExists(oldBitmap));
         Assert.True(Module1.GdiObjectExists(*(int*)((byte*)bar + 2936)));
         Assert.Equal(new uint[] { 111, 112, 113 }, H.Window(tip).Tools);
-        Module1.djq(tip, 0);
+        Module1.ToolTipCtrlActivate(tip, 0);
         Assert.False(H.Window(tip).TipActive);
         Module1.WndDestroyWindow((CWnd*)dialog);
     }
@@ -49,16 +49,16 @@ public unsafe class ControlTests
         var button = (CBmpButton*)Module1.AfxNew(Module1.Classes.BmpButton);
         var window = Module1.HostCreateWindow(0, 1, 0);
         Module1.AfxAttach(button, window.Handle);
-        Module1.cyt(button, 1, 2, 3, 0);
+        Module1.BmpButtonLoadBitmaps(button, 1, 2, 3, 0);
         Assert.Equal(0, *(int*)((byte*)button + 0x78));
-        Module1.cyt(button, 1, 2, 3, 4);
+        Module1.BmpButtonLoadBitmaps(button, 1, 2, 3, 4);
         int normal = *(int*)((byte*)button + 0x78);
         BITMAP bitmap;
         Assert.Equal(24, Module1.GetObject((void*)normal, 24, &bitmap));
         Assert.Equal(32, bitmap.width);
-        Module1.cyt(button, 5, 6, 7, 8);
+        Module1.BmpButtonLoadBitmaps(button, 5, 6, 7, 8);
         Assert.False(Module1.GdiObjectExists(normal));
-        Module1.cyu(button, 1, 2, 3, 4);
+        Module1.BmpButtonSetBorderWidths(button, 1, 2, 3, 4);
         Assert.Equal(4, *(int*)((byte*)button + 180));
 
         H.Send(button, 0x0200);

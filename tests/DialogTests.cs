@@ -52,13 +52,13 @@ public unsafe class DialogTests
         var popup = H.Dialog(Module1.Classes.AboutDlg);
         Assert.Equal(0x00C00000, H.Window(popup).Style & 0x00C00000);
         var about = Module1.AfxNew(Module1.Classes.AboutDlg);
-        Module1.dlf((CAboutDlg*)about, 1);
-        Module1.dlj((CDialog*)about, null, (CWnd*)popup);
+        Module1.AboutDlgSetChild((CAboutDlg*)about, 1);
+        Module1.DialogCreate((CDialog*)about, null, (CWnd*)popup);
         int style = H.Window(about).Style;
         Assert.Equal(0x40000000, style & unchecked((int)0xC0C00000));
         Assert.Equal(Module1.GetStockObject(0), (int)H.Send(about, 0x0138, 77, H.Child(about, 1158).Handle));
         Assert.NotEqual(Module1.GetStockObject(0), (int)H.Send(popup, 0x0138, 78, H.Child(popup, 1158).Handle));
-        Assert.Equal(1, Module1.epu((CDC*)Module1.eta(77), 2));
+        Assert.Equal(1, Module1.DcSetBkMode((CDC*)Module1.MenuFromHandle(77), 2));
         Module1.WndDestroyWindow((CWnd*)popup);
     }
 
@@ -69,7 +69,7 @@ public unsafe class DialogTests
         {
             var dialog = Module1.AfxNew(cls);
             Module1.CStringSet((ATL.CString*)((byte*)dialog + 264), "Layer 2");
-            Module1.dlj((CDialog*)dialog, 0, null);
+            Module1.DialogCreate((CDialog*)dialog, 0, null);
             Assert.Equal("Layer 2", H.Window(dialog).Text);
             Assert.NotNull(H.Child(dialog, 1));
             Module1.WndDestroyWindow((CWnd*)dialog);
@@ -80,7 +80,7 @@ public unsafe class DialogTests
     public void TheSmallDialogsFilterKeysEndAndFreeTheirObjects()
     {
         var evaluation = H.Dialog(Module1.Classes.EvaluationDlg);
-        int brush = Module1.dvj((CBrush*)((byte*)evaluation + 504), 0x0000FF) == 1 ? *(int*)((byte*)evaluation + 508) : 0;
+        int brush = Module1.CBrushCreateSolidBrush((CBrush*)((byte*)evaluation + 504), 0x0000FF) == 1 ? *(int*)((byte*)evaluation + 508) : 0;
         *(int*)((byte*)evaluation + 500) = (int)Module1.CreateSolidBrush(0xFF);
         int raw = *(int*)((byte*)evaluation + 500);
         H.Command(evaluation, 1133);
@@ -94,18 +94,18 @@ public unsafe class DialogTests
         Assert.False(H.Window(register).Ended);
         var message = H.Dialog(Module1.Classes.CustomMsgBoxDlg);
         Assert.Equal(1, Module1.AfxPreTranslate(&enter));
-        Assert.Equal(1, Module1.etd((CDialog*)message, &enter));
+        Assert.Equal(1, Module1.DialogPreTranslateMessage((CDialog*)message, &enter));
         Assert.True(H.Window(message).Ended);
         var quickStart = H.Dialog(Module1.Classes.QuickStartDlg);
         foreach (var (dialog, gdiObject) in new[] { ((System.IntPtr)message, 612), ((System.IntPtr)quickStart, 264) })
         {
             var obj = (byte*)dialog + gdiObject;
-            Module1.dvj((CBrush*)obj, 0xFF);
+            Module1.CBrushCreateSolidBrush((CBrush*)obj, 0xFF);
             int h = *(int*)(obj + 4);
             Module1.WndDestroyWindow((CWnd*)dialog);
             Assert.False(Module1.GdiObjectExists(h));
         }
-        Assert.Equal(6, Module1.dlx((CWnd*)register, Module1.epb((ATL.CSimpleString*)H.Str("Saved")), null, 4));
+        Assert.Equal(6, Module1.WndMessageBox((CWnd*)register, Module1.CSimpleStringGetString((ATL.CSimpleString*)H.Str("Saved")), null, 4));
         Assert.Equal("Saved", Module1.s_lastMessageBox);
         Module1.WndDestroyWindow((CWnd*)register);
     }

@@ -23,7 +23,7 @@ public unsafe class EngineTests
         var dialog = H.MainDialog();
         var list = H.Child(dialog, 1003);
         H.AddItem(list, file);
-        Module1.evt((CListCtrl*)((byte*)dialog + 6224), 0, 2, 2);
+        Module1.ListCtrlSetItemState((CListCtrl*)((byte*)dialog + 6224), 0, 2, 2);
         H.Notify(dialog, 1003, -3, 0);
         Assert.Equal(200, *(int*)((byte*)dialog + 15184));
         Assert.Equal(100, *(int*)((byte*)dialog + 15188));
@@ -46,7 +46,7 @@ public unsafe class EngineTests
         var list = H.Child(dialog, 1003);
         H.AddItem(list, broken); H.AddItem(list, file);
         var bar = (byte*)dialog + 7104;
-        Module1.djb((CCoolButtonBar*)bar, 0);
+        Module1.CoolButtonBarEnableAll((CCoolButtonBar*)bar, 0);
         H.Send(bar, 0x0202, 0, 2 * 32 / 3 + 1);
         H.Send(bar, 0x0202, 0, 2 * 32 / 3 + 1);
         while (System.Threading.Volatile.Read(ref Module1.s_programThreads) > 0) System.Threading.Thread.Sleep(20);
@@ -72,16 +72,16 @@ public unsafe class EngineTests
         var page = Module1.g_CpImgEditTempDlg;
         H.Send(editor, 0x0138, 5, H.Hwnd((byte*)editor + 148));
         var first = H.Pixels(Module1.s_previewBitmap);
-        Module1.dtt((CComboBox*)((byte*)page + 1032), 4);
+        Module1.ComboBoxSetCurSel((CComboBox*)((byte*)page + 1032), 4);
         H.Command(page, 1088, 1);
         Assert.Equal(4, Module1.g_nImageLocationVal);
         var moved = H.Pixels(Module1.s_previewBitmap);
         Assert.NotEqual(first, moved);
-        Module1.dts((CSliderCtrl*)((byte*)page + 380), 80);
+        Module1.SliderCtrlSetPos((CSliderCtrl*)((byte*)page + 380), 80);
         H.Notify(page, 1094, -16);
         Assert.Equal(80, Module1.g_nImageTransparencyVal);
         Assert.NotEqual(moved, H.Pixels(Module1.s_previewBitmap));
-        Module1.dtt((CComboBox*)((byte*)page + 1148), 0);
+        Module1.ComboBoxSetCurSel((CComboBox*)((byte*)page + 1148), 0);
         H.Command(page, 1086, 1);
         Assert.Equal(0, H.Child(Module1.g_CpTextEditTempDlg, 1086).Selection);
         Module1.WndDestroyWindow((CWnd*)editor);
@@ -116,20 +116,20 @@ public unsafe class EngineTests
     public void TheMarkupSetsTheDataOfTheElementAtTheCurrentPosition()
     {
         var markup = (CMarkup*)Module1.@new((uint)sizeof(CMarkup));
-        Module1.crr(markup);
+        Module1.MarkupInitialize(markup);
         Module1.CStringSet(&markup->strDoc, "<a><b>1</b><c/></a>");
-        Module1.crt(markup, 1, 2, 0);
-        Assert.True(Module1.dwd(markup, 42));
+        Module1.MarkupSetPos(markup, 1, 2, 0);
+        Assert.True(Module1.MarkupSetData(markup, 42));
         Assert.Equal("<a><b>42</b><c/></a>", Module1.CStringText(&markup->strDoc));
-        Module1.crt(markup, 1, 3, 0);
-        Assert.True(Module1.dwd(markup, 7));
+        Module1.MarkupSetPos(markup, 1, 3, 0);
+        Assert.True(Module1.MarkupSetData(markup, 7));
         Assert.Equal("<a><b>42</b><c>7</c></a>", Module1.CStringText(&markup->strDoc));
-        Module1.crt(markup, 1, 1, 0);
-        Assert.False(Module1.dwd(markup, 5));
+        Module1.MarkupSetPos(markup, 1, 1, 0);
+        Assert.False(Module1.MarkupSetData(markup, 5));
         Assert.Equal("<a><b>42</b><c>7</c></a>", Module1.CStringText(&markup->strDoc));
-        Module1.crt(markup, 0, 0, 0);
-        Assert.False(Module1.dwd(markup, 1));
-        Module1.crt(markup, 0, 9, 0);
-        Assert.False(Module1.dwd(markup, 1));
+        Module1.MarkupSetPos(markup, 0, 0, 0);
+        Assert.False(Module1.MarkupSetData(markup, 1));
+        Module1.MarkupSetPos(markup, 0, 9, 0);
+        Assert.False(Module1.MarkupSetData(markup, 1));
     }
 }

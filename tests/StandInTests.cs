@@ -10,18 +10,18 @@ public unsafe class StandInTests
         var ar = (CArchive*)Module1.@new((uint)sizeof(CArchive));
         var rect = (tagRECT*)Module1.@new(16);
         *rect = new tagRECT { left = 1, top = 2, right = 3, bottom = 4 };
-        Module1.dii(ar, rect);
-        Module1.dii(ar, (CObject*)null);
-        Assert.Equal(0, Module1.die(ar)); Assert.Equal(1, Module1.din(ar));
-        Assert.IsType<CArchiveException>(Record.Exception(() => Module1.dii(ar, (CObject*)ar)));
+        Module1.ArchiveInsert(ar, rect);
+        Module1.ArchiveInsert(ar, (CObject*)null);
+        Assert.Equal(0, Module1.ArchiveIsLoading(ar)); Assert.Equal(1, Module1.ArchiveIsStoring(ar));
+        Assert.IsType<CArchiveException>(Record.Exception(() => Module1.ArchiveInsert(ar, (CObject*)ar)));
         ar->m_nMode = 1;
         ar->m_lpBufMax = ar->m_lpBufCur; ar->m_lpBufCur = ar->m_lpBufStart;
         var back = (tagRECT*)Module1.@new(16);
-        Module1.dhy(ar, back);
+        Module1.ArchiveExtract(ar, back);
         Assert.Equal(*rect, *back);
-        Assert.Equal(3, Assert.Throws<CArchiveException>(() => Module1.ewk(ar, (int*)back)).Cause);
-        Assert.Equal(3, Assert.Throws<CArchiveException>(() => Module1.dhy(ar, back)).Cause);
-        Assert.Equal(2, Assert.Throws<CArchiveException>(() => Module1.dii(ar, rect)).Cause);
+        Assert.Equal(3, Assert.Throws<CArchiveException>(() => Module1.ArchiveExtract(ar, (int*)back)).Cause);
+        Assert.Equal(3, Assert.Throws<CArchiveException>(() => Module1.ArchiveExtract(ar, back)).Cause);
+        Assert.Equal(2, Assert.Throws<CArchiveException>(() => Module1.ArchiveInsert(ar, rect)).Cause);
     }
 
     [Fact]
@@ -31,22 +31,22 @@ public unsafe class StandInTests
         ushort* data = stackalloc ushort[3] { 7, 8, 9 };
         ((int*)words)[1] = (int)Module1.@new(6); ((int*)words)[2] = 3;
         Module1.memmove((void*)((int*)words)[1], data, 6);
-        Assert.Equal(9, *Module1.dij(words, 2));
-        Assert.Equal(8, *Module1.dik(words, 1));
-        Assert.Equal(3, Module1.dim(words));
-        Assert.Throws<CInvalidArgException>(() => Module1.dij(words, 3));
-        Assert.Throws<CInvalidArgException>(() => Module1.dik(words, -1));
+        Assert.Equal(9, *Module1.WordArrayElementAt(words, 2));
+        Assert.Equal(8, *Module1.WordArrayAt(words, 1));
+        Assert.Equal(3, Module1.WordArrayGetSize(words));
+        Assert.Throws<CInvalidArgException>(() => Module1.WordArrayElementAt(words, 3));
+        Assert.Throws<CInvalidArgException>(() => Module1.WordArrayAt(words, -1));
         var strings = (CStringArray*)Module1.@new((uint)sizeof(CStringArray));
-        Module1.esc(strings, 2, -1);
-        Module1.CStringSet(Module1.dlv(strings, 1), "two");
-        Assert.Equal("two", Module1.CStringText(Module1.dlv(strings, 1)));
-        Assert.Throws<CInvalidArgException>(() => Module1.dlv(strings, 2));
-        Module1.dic(strings);
-        Assert.Equal(0, Module1.dlw(strings));
+        Module1.StringArraySetSize(strings, 2, -1);
+        Module1.CStringSet(Module1.StringArrayElementAt(strings, 1), "two");
+        Assert.Equal("two", Module1.CStringText(Module1.StringArrayElementAt(strings, 1)));
+        Assert.Throws<CInvalidArgException>(() => Module1.StringArrayElementAt(strings, 2));
+        Module1.StringArrayRemoveAll(strings);
+        Assert.Equal(0, Module1.StringArrayGetSize(strings));
         var bytes = (CByteArray*)Module1.@new((uint)sizeof(CByteArray));
         var dwords = (CDWordArray*)Module1.@new((uint)sizeof(CDWordArray));
-        Module1.esf(bytes, 5, 0); Module1.esk(dwords, 4, 0);
-        Module1.dig(bytes); Module1.dif(dwords);
+        Module1.ByteArraySetSize(bytes, 5, 0); Module1.DWordArraySetSize(dwords, 4, 0);
+        Module1.ByteArrayRemoveAll(bytes); Module1.DWordArrayRemoveAll(dwords);
         Assert.Equal(0, ((int*)bytes)[2] + ((int*)dwords)[2] + ((int*)bytes)[1]);
     }
 
@@ -56,12 +56,12 @@ public unsafe class StandInTests
         var abc = H.Str("abc");
         fixed (char* same = "abc", other = "abd")
         {
-            Assert.True(Module1.cte(abc, same)); Assert.False(Module1.cte(abc, other));
-            Assert.False(Module1.ctf(abc, same)); Assert.True(Module1.ctf(abc, other));
+            Assert.True(Module1.CStringEquals(abc, same)); Assert.False(Module1.CStringEquals(abc, other));
+            Assert.False(Module1.CStringNotEquals(abc, same)); Assert.True(Module1.CStringNotEquals(abc, other));
         }
-        Assert.True(Module1.cte(abc, H.Str("abc"))); Assert.True(Module1.ctf(abc, H.Str("ab")));
-        Assert.False(Module1.ctf(abc, H.Str("abc")));
-        Assert.False(Module1.ctf(H.Str("x"), 'x')); Assert.True(Module1.ctf(H.Str("xx"), 'x')); Assert.True(Module1.ctf(H.Str(""), 'x'));
+        Assert.True(Module1.CStringEquals(abc, H.Str("abc"))); Assert.True(Module1.CStringNotEquals(abc, H.Str("ab")));
+        Assert.False(Module1.CStringNotEquals(abc, H.Str("abc")));
+        Assert.False(Module1.CStringNotEquals(H.Str("x"), 'x')); Assert.True(Module1.CStringNotEquals(H.Str("xx"), 'x')); Assert.True(Module1.CStringNotEquals(H.Str(""), 'x'));
         Assert.True(Module1.Str_IsSpace((sbyte)'\t')); Assert.False(Module1.Str_IsSpace((sbyte)'a')); Assert.False(Module1.Str_IsSpace(-96));
     }
 
@@ -89,14 +89,14 @@ public unsafe class StandInTests
         Module1.LoadSettings();
         Assert.Equal("output", Module1.s_outputFolder); Assert.Equal(8, Module1.g_nImageLocationVal); Assert.Equal(50, Module1.g_nImageTransparencyVal);
         var sp = (CARRegistrySP*)Module1.@new(12);
-        Module1.dkk(sp, 1, 9);
+        Module1.ARRegistrySPConstruct(sp, 1, 9);
         Assert.Equal(9, ((int*)sp)[1]); Assert.Equal(1, ((int*)sp)[2]);
         var folder = (CFolderDlg*)Module1.@new(16);
-        Module1.cyl(folder, H.Str("Pick"));
+        Module1.FolderDlgSetTitle(folder, H.Str("Pick"));
         Assert.Equal("Pick", Module1.CStringText((ATL.CString*)((byte*)folder + 12)));
         var file = (CFileDialog*)Module1.@new((uint)sizeof(CFileDialog));
-        *(int*)((byte*)Module1.evr(file) + 28) = 0x1234;
-        *(int*)((byte*)Module1.evr(file) + 32) = 260;
+        *(int*)((byte*)Module1.FileDialogGetOFN(file) + 28) = 0x1234;
+        *(int*)((byte*)Module1.FileDialogGetOFN(file) + 32) = 260;
         Assert.Equal(0x1234, (long)Module1.FileDialogGetStartPosition(file));
     }
 
@@ -119,7 +119,7 @@ public unsafe class StandInTests
         var link = (AFX_EXCEPTION_LINK*)Module1.@new(8);
         link->m_pLinkPrev = 12; link->m_pException = (int)Module1.@new(8);
         Module1.s_exceptionLinkTop = (int)link;
-        Module1.dsa(link);
+        Module1.ExceptionLinkDestruct(link);
         Assert.Equal(12, Module1.s_exceptionLinkTop); Assert.Equal(0, link->m_pException);
         Module1.s_exceptionLinkTop = 0;
         var section = (ATL.CComCriticalSection*)Module1.@new(24);
@@ -130,7 +130,7 @@ public unsafe class StandInTests
     [Fact]
     public void PushingPastTheCapacityGrowsByHalfAndKeepsEveryElement()
     {
-        var v = (std.qj*)Module1.@new(16);
+        var v = (std.ControlVector*)Module1.@new(16);
         Module1.ControlVectorConstruct(v);
         var controls = (tagCONTROL*)Module1.@new(20 * 8);
         for (int i = 0; i < 7; i++) { tagCONTROL* c = controls + i; Module1.ControlVectorPushBack(v, &c); }
@@ -144,10 +144,10 @@ public unsafe class StandInTests
         Assert.Equal((int)(controls + 3), *(int*)Module1.ControlVectorAt(v, 7));
         Assert.Equal((int)(controls + 1), *(int*)Module1.ControlVectorAt(v, 8));
         Assert.Equal((int)(controls + 5), *(int*)Module1.ControlVectorAt(v, 9));
-        std.qk it = default, end = default;
+        std.ControlVectorConstIterator it = default, end = default;
         Module1.ControlVectorBegin(v, &it); Module1.ControlVectorEnd(v, &end);
         int n = 0;
-        for (; Module1.IteratorNotEquals((std.qi*)&it, (std.qi*)&end) && n < 10; Module1.ConstIteratorIncrement(&it))
+        for (; Module1.IteratorNotEquals((std.ControlVectorIterator*)&it, (std.ControlVectorIterator*)&end) && n < 10; Module1.ConstIteratorIncrement(&it))
             Assert.Equal((int)(controls + new[] { 0, 1, 2, 3, 4, 5, 6, 3, 1, 5 }[n++]), *(int*)Module1.ConstIteratorDereference(&it));
         Assert.Equal(10, n);
         Module1.ControlVectorTidy(v);
@@ -158,36 +158,36 @@ public unsafe class StandInTests
     public void AMenuIsBuiltCheckedRenamedAndReadBack()
     {
         var menu = (CMenu*)Module1.@new(8);
-        Assert.Equal(1, Module1.dtr(menu, 128));
-        var sub = Module1.eta(Module1.CreateMenu());
+        Assert.Equal(1, Module1.MenuLoadMenu(menu, 128));
+        var sub = Module1.MenuFromHandle(Module1.CreateMenu());
         fixed (char* open = "Open", save = "Save", popup = "File", renamed = "Save all")
         {
             Module1.MenuAppendMenu(menu, 0x10, (uint)*(int*)((byte*)sub + 4), popup);
             Module1.MenuAppendMenu(menu, 0, 100, open);
             Module1.MenuAppendMenu(menu, 0, 101, save);
-            Assert.Equal(0u, Module1.dkg(menu, 101, 8));
-            Assert.Equal(8u, Module1.dkg(menu, 101, 0));
-            Assert.Equal(0xFFFFFFFFu, Module1.dkg(menu, 999, 8));
-            Assert.Equal(1, Module1.dkh(menu, 2, 0x400, 102, renamed));
+            Assert.Equal(0u, Module1.MenuCheckMenuItem(menu, 101, 8));
+            Assert.Equal(8u, Module1.MenuCheckMenuItem(menu, 101, 0));
+            Assert.Equal(0xFFFFFFFFu, Module1.MenuCheckMenuItem(menu, 999, 8));
+            Assert.Equal(1, Module1.MenuModifyMenu(menu, 2, 0x400, 102, renamed));
         }
         char* text = stackalloc char[32];
         Assert.Equal(8, Module1.MenuGetMenuString(menu, 102, text, 32, 0));
         Assert.Equal("Save all", new string(text));
-        Assert.Equal(102u, Module1.dki(menu, 2)); Assert.Equal(0xFFFFFFFFu, Module1.dki(menu, 0));
-        Assert.Equal(*(int*)((byte*)sub + 4), *(int*)((byte*)Module1.dkf(menu, 0) + 4));
+        Assert.Equal(102u, Module1.MenuGetMenuItemID(menu, 2)); Assert.Equal(0xFFFFFFFFu, Module1.MenuGetMenuItemID(menu, 0));
+        Assert.Equal(*(int*)((byte*)sub + 4), *(int*)((byte*)Module1.MenuGetSubMenu(menu, 0) + 4));
         Assert.Equal(1, Module1.MenuRemoveMenu(menu, 100, 0));
-        Assert.Equal(2, Module1.dkj(menu));
-        var window = Module1.eql(Module1.HostCreateWindow(0, 0, 0).Handle);
-        Assert.Equal(0xF060u, Module1.dki(Module1.WndGetSystemMenu(window, 0), 0));
+        Assert.Equal(2, Module1.MenuGetMenuItemCount(menu));
+        var window = Module1.WndFromHandle(Module1.HostCreateWindow(0, 0, 0).Handle);
+        Assert.Equal(0xF060u, Module1.MenuGetMenuItemID(Module1.WndGetSystemMenu(window, 0), 0));
     }
 
     [Fact]
     public void CaptureActivationScrollAndPostedMessagesAreSeenBackThroughTheWindow()
     {
         var host = Module1.HostCreateWindow(0, 0, 0x20000000);
-        var window = Module1.eql(host.Handle);
+        var window = Module1.WndFromHandle(host.Handle);
         Module1.ReleaseCapture();
-        Assert.True(Module1.djr(window) == null);
+        Assert.True(Module1.WndSetCapture(window) == null);
         Assert.True(Module1.GetCaptureWindow() == window);
         Module1.OutputPreviewDlgOnLButtonUp((COutputPreviewDlg*)window, 0, default);
         Assert.True(Module1.GetCaptureWindow() == null);
@@ -210,16 +210,16 @@ public unsafe class StandInTests
         Assert.Equal(0, Module1.DcDrawIcon(dc, 0, 0, (HICON__*)12345));
         Assert.NotEqual(0L, (long)Module1.AfxGetInstanceHandle());
         var owner = Module1.HostCreateWindow(0, 0, 0);
-        Module1.dtv(window, Module1.eql(owner.Handle));
+        Module1.WndSetOwner(window, Module1.WndFromHandle(owner.Handle));
         Assert.Equal(owner.Handle, *(int*)((byte*)window + 84));
         var rect = new CRect { left = 5, top = 2, right = 1, bottom = 9 };
-        Assert.Equal(-4, Module1.czh(&rect)); Assert.Equal(7, Module1.czi(&rect));
+        Assert.Equal(-4, Module1.CRectWidth(&rect)); Assert.Equal(7, Module1.CRectHeight(&rect));
         CPoint p;
-        Module1.dbq(&p, 3, 4);
+        Module1.CPointConstruct(&p, 3, 4);
         Assert.Equal(4, p.y);
-        void* block = Module1.dip(4);
+        void* block = Module1.ObjectNew(4);
         Assert.True(Module1.@new(4, block) == block);
-        Module1.dio(block);
+        Module1.ObjectDelete(block);
         Assert.True(Module1.@new(4) == block);
     }
 }

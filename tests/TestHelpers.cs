@@ -20,7 +20,7 @@ static unsafe class H
     {
         Start();
         void* dialog = Module1.AfxNew(classId);
-        Assert.Equal(1, Module1.dlj((CDialog*)dialog, null, (CWnd*)parent));
+        Assert.Equal(1, Module1.DialogCreate((CDialog*)dialog, null, (CWnd*)parent));
         return dialog;
     }
 
@@ -28,7 +28,7 @@ static unsafe class H
     {
         Start();
         var dialog = Module1.NewWatermarkDlg();
-        Module1.dlj((CDialog*)dialog, null, null);
+        Module1.DialogCreate((CDialog*)dialog, null, null);
         return dialog;
     }
 
@@ -78,20 +78,20 @@ static unsafe class H
         return path;
     }
 
-    /// <summary>The bitmap's pixels, read back through LockBits (cwy, cwr).</summary>
+    /// <summary>The bitmap's pixels, read back through LockBits (BitmapLockBits, BitmapUnlockBits).</summary>
     public static uint[] Pixels(Gdiplus.Bitmap* bitmap)
     {
         int width, height;
         Module1.GdipGetImageWidth(bitmap->nativeImage, out width);
         Module1.GdipGetImageHeight(bitmap->nativeImage, out height);
         Gdiplus.Rect rect;
-        Module1.cun(&rect, 0, 0, width, height);
+        Module1.RectConstruct(&rect, 0, 0, width, height);
         Gdiplus.BitmapData data;
-        Assert.Equal(Gdiplus.Status.Ok, Module1.cwy(bitmap, &rect, 1, 0x26200A, &data));
+        Assert.Equal(Gdiplus.Status.Ok, Module1.BitmapLockBits(bitmap, &rect, 1, 0x26200A, &data));
         var pixels = new uint[width * height];
         for (int y = 0; y < height; y++)
             for (int x = 0; x < width; x++) pixels[y * width + x] = ((uint*)((byte*)data.Scan0 + y * data.Stride))[x];
-        Assert.Equal(Gdiplus.Status.Ok, Module1.cwr(bitmap, &data));
+        Assert.Equal(Gdiplus.Status.Ok, Module1.BitmapUnlockBits(bitmap, &data));
         return pixels;
     }
 
