@@ -216,54 +216,54 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Copies each button's ID and enabled flag into its 28-byte record at +124, then lays the bar out.</summary>
-    internal static void CoolButtonBarSetButtons(CCoolButtonBar* a, _COOLBUTTONBAR_DATA* pData)
+    internal static void CoolButtonBarSetButtons(CCoolButtonBar* bar, _COOLBUTTONBAR_DATA* pData)
     {
-        int count = *(int*)((byte*)a + 120);
+        int count = *(int*)((byte*)bar + 120);
         for (int i = 0; i < count; i++)
         {
-            byte* record = (byte*)a + 124 + i * 28;
+            byte* record = (byte*)bar + 124 + i * 28;
             *record = (byte)(pData[i].bEnabled != 0 ? 1 : 0);
             *(int*)(record + 4) = pData[i].nID;
         }
-        CoolButtonBarLayoutButtons(a);
+        CoolButtonBarLayoutButtons(bar);
     }
 
     /// <summary>Lays the buttons side by side: the bitmap holds one image per button, each its width over the count.</summary>
-    internal static void CoolButtonBarLayoutButtons(CCoolButtonBar* a)
+    internal static void CoolButtonBarLayoutButtons(CCoolButtonBar* bar)
     {
-        int count = *(int*)((byte*)a + 120);
+        int count = *(int*)((byte*)bar + 120);
         if (count <= 0) return;
         CSize size;
-        CoolButtonBarGetBitmapSize(a, &size);
+        CoolButtonBarGetBitmapSize(bar, &size);
         int width = size.cx / count;
         for (int i = 0; i < count; i++)
         {
-            int* rect = (int*)((byte*)a + 132 + i * 28);
+            int* rect = (int*)((byte*)bar + 132 + i * 28);
             rect[0] = i * width; rect[1] = 0; rect[2] = (i + 1) * width; rect[3] = size.cy;
         }
     }
 
     /// <summary>A click on an enabled button sends the notify window CoolButtonBarSetNotifyWindow's message with the button's ID.</summary>
-    internal static void CoolButtonBarOnLButtonUp(CCoolButtonBar* a, uint nFlags, CPoint point)
+    internal static void CoolButtonBarOnLButtonUp(CCoolButtonBar* bar, uint nFlags, CPoint point)
     {
-        int count = *(int*)((byte*)a + 120);
+        int count = *(int*)((byte*)bar + 120);
         for (int i = 0; i < count; i++)
         {
-            byte* record = (byte*)a + 124 + i * 28;
+            byte* record = (byte*)bar + 124 + i * 28;
             int* rect = (int*)(record + 8);
             if (point.x >= rect[0] && point.x < rect[2] && point.y >= rect[1] && point.y < rect[3])
             {
-                if (*record != 0) SendMessageW(*(int*)((byte*)a + 2988), (uint)*(int*)((byte*)a + 2992), (uint)*(int*)(record + 4), 0);
+                if (*record != 0) SendMessageW(*(int*)((byte*)bar + 2988), (uint)*(int*)((byte*)bar + 2992), (uint)*(int*)(record + 4), 0);
                 return;
             }
         }
     }
 
-    static string CoolButtonBarDescribe(CCoolButtonBar* a)
+    static string CoolButtonBarDescribe(CCoolButtonBar* bar)
     {
         var text = new System.Text.StringBuilder(" buttons");
-        for (int i = 0; i < *(int*)((byte*)a + 120); i++)
-            text.Append($" {*(int*)((byte*)a + 128 + i * 28)}:{(*((byte*)a + 124 + i * 28) != 0 ? "enabled" : "disabled")}");
+        for (int i = 0; i < *(int*)((byte*)bar + 120); i++)
+            text.Append($" {*(int*)((byte*)bar + 128 + i * 28)}:{(*((byte*)bar + 124 + i * 28) != 0 ? "enabled" : "disabled")}");
         return text.ToString();
     }
 

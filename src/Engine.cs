@@ -321,14 +321,14 @@ internal unsafe partial class Module1
     }
 
     /// <summary>The image page's preview drawn again with the current location and transparency.</summary>
-    internal static void EditTempImgDlgUpdatePreview(CEditTempImgDlg* a)
+    internal static void EditTempImgDlgUpdatePreview(CEditTempImgDlg* dialog)
     {
         DoWatermark(null, 0, 0, 0, 1);
-        InvalidateRect(*(int*)((byte*)a + 180), null, 0);
+        InvalidateRect(*(int*)((byte*)dialog + 180), null, 0);
     }
 
     /// <summary>The text page selects the text layer at that index (its combo 1086).</summary>
-    internal static void EditTempTextDlgSelectTextLayer(CEditTempTextDlg* a, int index) => ComboBoxSetCurSel((CComboBox*)((byte*)a + 148), index);
+    internal static void EditTempTextDlgSelectTextLayer(CEditTempTextDlg* dialog, int index) => ComboBoxSetCurSel((CComboBox*)((byte*)dialog + 148), index);
 
     static void FillTextLayers(CComboBox* combo)
     {
@@ -339,10 +339,10 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Before the text page shows: its combo lists the text layer.</summary>
-    internal static void EditTemplateDlgPrepareTextPage(CEditTemplateDlg* a) => FillTextLayers((CComboBox*)((byte*)g_CpTextEditTempDlg + 148));
+    internal static void EditTemplateDlgPrepareTextPage(CEditTemplateDlg* dialog) => FillTextLayers((CComboBox*)((byte*)g_CpTextEditTempDlg + 148));
 
     /// <summary>Before the image page shows: the nine locations, the transparency slider and the text layers, from the globals.</summary>
-    internal static void EditTemplateDlgPrepareImagePage(CEditTemplateDlg* a)
+    internal static void EditTemplateDlgPrepareImagePage(CEditTemplateDlg* dialog)
     {
         var page = (byte*)g_CpImgEditTempDlg;
         var location = (CComboBox*)(page + 1032);
@@ -358,21 +358,21 @@ internal unsafe partial class Module1
     }
 
     /// <summary>Before the general page shows: each edit box enabled as its check box says.</summary>
-    internal static void PreferenceDlgPrepareGeneralPage(CPreferenceDlg* a)
+    internal static void PreferenceDlgPrepareGeneralPage(CPreferenceDlg* dialog)
     {
-        var page = (CGeneralConfDlg*)((byte*)a + 268);
+        var page = (CGeneralConfDlg*)((byte*)dialog + 268);
         if (ButtonGetCheck((CButton*)((byte*)page + 380)) != 0) GeneralConfDlgEnable1021(page); else GeneralConfDlgDisable1021(page);
         if (ButtonGetCheck((CButton*)((byte*)page + 612)) != 0) GeneralConfDlgEnable1025(page); else GeneralConfDlgDisable1025(page);
     }
 
     /// <summary>Before the second and third pages show: they repaint with the current settings.</summary>
-    internal static void PreferenceDlgPrepareSecondPage(CPreferenceDlg* a) => InvalidateRect(*(int*)((byte*)a + 1112 + 32), null, 1);
-    internal static void PreferenceDlgPrepareThirdPage(CPreferenceDlg* a) => InvalidateRect(*(int*)((byte*)a + 1956 + 32), null, 1);
+    internal static void PreferenceDlgPrepareSecondPage(CPreferenceDlg* dialog) => InvalidateRect(*(int*)((byte*)dialog + 1112 + 32), null, 1);
+    internal static void PreferenceDlgPrepareThirdPage(CPreferenceDlg* dialog) => InvalidateRect(*(int*)((byte*)dialog + 1956 + 32), null, 1);
 
     /// <summary>Before the resizing page shows: its size boxes enabled for the checked choice.</summary>
-    internal static void PreferenceDlgPrepareResizingPage(CPreferenceDlg* a)
+    internal static void PreferenceDlgPrepareResizingPage(CPreferenceDlg* dialog)
     {
-        var page = (CImgResizingSettingDlg*)((byte*)a + 2464);
+        var page = (CImgResizingSettingDlg*)((byte*)dialog + 2464);
         if (ButtonGetCheck((CButton*)((byte*)page + 264)) != 0) ImgResizingSettingDlgEnable1171Only(page);
         else if (ButtonGetCheck((CButton*)((byte*)page + 148)) != 0) ImgResizingSettingDlgEnable1172Only(page);
         else ImgResizingSettingDlgEnableBoth(page);

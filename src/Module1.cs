@@ -181,9 +181,9 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsDrawPath(Gdiplus.Graphics* graphics, Gdiplus.Pen* pen, Gdiplus.GraphicsPath* path)
     {
         // A null pen or path reaches GdipDrawPath as a null handle.
-        Gdiplus.GpPath* xp = path == null ? null : path->nativeGraphicsPath /* @0x00 */;
-        Gdiplus.GpPen* pp = pen == null ? null : pen->nativePen /* @0x00 */;
-        var status = GdipDrawPath(graphics->nativeGraphics /* @0x00 */, pp, xp);
+        Gdiplus.GpPath* nativePath = path == null ? null : path->nativeGraphicsPath /* @0x00 */;
+        Gdiplus.GpPen* nativePen = pen == null ? null : pen->nativePen /* @0x00 */;
+        var status = GdipDrawPath(graphics->nativeGraphics /* @0x00 */, nativePen, nativePath);
         if (status != 0)
         {
             graphics->lastResult /* @0x04 */ = status;

@@ -343,7 +343,7 @@ internal unsafe partial class Module1
         return (tagCONTROL**)((byte*)memmove((void*)destination, (void*)first, byteCount) + byteCount);
     }
 
-    internal static void delete(void* a, void* b)
+    internal static void delete(void* pointer, void* _Where)
     {
     }
 
