@@ -16,7 +16,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe CArchive* ArchiveExtract(CArchive* ar, tagRECT* rect)
     {
-        if (ArchiveRead(ar, (void*)rect, (uint)sizeof(tagRECT)) != sizeof(tagRECT))
+        if (ArchiveRead(ar, rect, (uint)sizeof(tagRECT)) != sizeof(tagRECT))
         {
             AfxThrowArchiveException(3, null);
         }
@@ -54,7 +54,7 @@ internal partial class Module1
     
     internal static unsafe CArchive* ArchiveInsert(CArchive* ar, tagRECT* rect)
     {
-        ArchiveWrite(ar, (void*)rect, (uint)sizeof(tagRECT));
+        ArchiveWrite(ar, rect, (uint)sizeof(tagRECT));
         return ar;
     }
     
@@ -71,7 +71,7 @@ internal partial class Module1
             return (ushort*)(nIndex * 2 + *((int*)((byte*)array + 4)));
         }
         AfxThrowInvalidArgException();
-        return (ushort*)0;
+        return null;
     }
 
     /// <summary>
@@ -84,7 +84,7 @@ internal partial class Module1
             return (ushort*)(nIndex * 2 + *((int*)((byte*)array + 4)));
         }
         AfxThrowInvalidArgException();
-        return (ushort*)0;
+        return null;
     }
     
     internal static unsafe int WordArrayGetSize(CWordArray* array)
@@ -128,15 +128,15 @@ internal partial class Module1
         CBitmapLoadBitmap((CBitmap*)((byte*)bar + 2924), (uint)(*(nBitmapID + 1)));
         CBitmapLoadBitmap((CBitmap*)((byte*)bar + 2940), (uint)(*(nBitmapID + 2)));
         CBitmapLoadBitmap((CBitmap*)((byte*)bar + 2948), (uint)(*(nBitmapID + 3)));
-        *((int*)((byte*)bar + 3016)) = (int)(*nBitmapID);
-        *((int*)((byte*)bar + 3020)) = (int)(*(nBitmapID + 1));
-        *((int*)((byte*)bar + 3024)) = (int)(*(nBitmapID + 2));
-        *((int*)((byte*)bar + 3028)) = (int)(*(nBitmapID + 3));
+        *((int*)((byte*)bar + 3016)) = *nBitmapID;
+        *((int*)((byte*)bar + 3020)) = *(nBitmapID + 1);
+        *((int*)((byte*)bar + 3024)) = *(nBitmapID + 2);
+        *((int*)((byte*)bar + 3028)) = *(nBitmapID + 3);
         *((int*)((byte*)bar + 3032)) = 1;
         // Fills a BITMAP structure (24 bytes on 32-bit) at offset 2956 from the handle of the
         // bitmap at 2932, which sits at 2936. CoolButtonBarGetBitmapSize reads the width and height back from offsets
         // 2960 and 2964.
-        GetObjectW(*((int*)((byte*)bar + 2936)), 24, (void*)((byte*)bar + 2956));
+        GetObjectW(*((int*)((byte*)bar + 2936)), 24, (byte*)bar + 2956);
         *((int*)((byte*)bar + 2980)) = -1;
         *((int*)((byte*)bar + 2984)) = -1;
         *((int*)((byte*)bar + 120)) = nMaxButtons;
@@ -169,7 +169,7 @@ internal partial class Module1
                     *((byte*)bar + nCounter * 28 + 124) = 0;
                     if (bRedraw != 0)
                     {
-                        InvalidateRect(*((int*)((byte*)bar + 32)), (void*)0, 0);
+                        InvalidateRect(*((int*)((byte*)bar + 32)), null, 0);
                     }
                     break;
                 }
@@ -201,7 +201,7 @@ internal partial class Module1
                     *((byte*)bar + nCounter * 28 + 124) = 1;
                     if (bRedraw != 0)
                     {
-                        InvalidateRect(*((int*)((byte*)bar + 32)), (void*)0, 0);
+                        InvalidateRect(*((int*)((byte*)bar + 32)), null, 0);
                     }
                     break;
                 }
@@ -236,7 +236,7 @@ internal partial class Module1
         }
         if (bRedraw != 0)
         {
-            InvalidateRect(*((int*)((byte*)bar + 32)), (void*)0, 0);
+            InvalidateRect(*((int*)((byte*)bar + 32)), null, 0);
         }
     }
 
@@ -260,7 +260,7 @@ internal partial class Module1
         }
         if (bRedraw != 0)
         {
-            InvalidateRect(*((int*)((byte*)bar + 32)), (void*)0, 0);
+            InvalidateRect(*((int*)((byte*)bar + 32)), null, 0);
         }
     }
     
@@ -302,7 +302,7 @@ internal partial class Module1
         CBitmapLoadBitmap((CBitmap*)((byte*)bar + 2940), (uint)(*((int*)((byte*)bar + 3024))));
         CBitmapLoadBitmap((CBitmap*)((byte*)bar + 2948), (uint)(*((int*)((byte*)bar + 3028))));
         *((int*)((byte*)bar + 3032)) = 1;
-        GetObjectW(*((int*)((byte*)bar + 2936)), 24, (void*)((byte*)bar + 2956));
+        GetObjectW(*((int*)((byte*)bar + 2936)), 24, (byte*)bar + 2956);
         // A nonzero value at offset 3000 is passed to ToolTipCtrlAddTool once per button, with each button's ID
         // offset by 100.
         if (*((int*)((byte*)bar + 3000)) != 0)
@@ -323,7 +323,7 @@ internal partial class Module1
         CoolButtonBarLayoutButtons(bar);
         // The last argument here is 1, unlike the enable and disable helpers, so the background is
         // erased too, as the bitmaps may have changed.
-        InvalidateRect(*((int*)((byte*)bar + 32)), (void*)0, 1);
+        InvalidateRect(*((int*)((byte*)bar + 32)), null, 1);
         return 0;
     }
     
@@ -448,10 +448,8 @@ internal partial class Module1
     /// </summary>
     internal static unsafe HBRUSH__* AboutDlgOnCtlColor(CAboutDlg* dialog, CDC* pDC, CWnd* pWnd, uint nCtlColor)
     {
-        HBRUSH__* hbr;
-        int id;
-        hbr = WndOnCtlColor((CWnd*)dialog, pDC, pWnd, nCtlColor);
-        id = WndGetDlgCtrlID(pWnd);
+        HBRUSH__* hbr = WndOnCtlColor((CWnd*)dialog, pDC, pWnd, nCtlColor);
+        int id = WndGetDlgCtrlID(pWnd);
         if (*((int*)((byte*)dialog + 2160)) != 0)
         {
             switch (id)
@@ -517,8 +515,7 @@ internal partial class Module1
     
     internal static unsafe HBRUSH__* AddNewLayerDlgOnCtlColor(CAddNewLayerDlg* dialog, CDC* pDC, CWnd* pWnd, uint nCtlColor)
     {
-        HBRUSH__* hbr;
-        hbr = WndOnCtlColor((CWnd*)dialog, pDC, pWnd, nCtlColor);
+        HBRUSH__* hbr = WndOnCtlColor((CWnd*)dialog, pDC, pWnd, nCtlColor);
         WndGetDlgCtrlID(pWnd);
         return hbr;
     }
@@ -535,7 +532,7 @@ internal partial class Module1
             return (ATL.CString*)(nIndex * 4 + *((int*)((byte*)array + 4)));
         }
         AfxThrowInvalidArgException();
-        return (ATL.CString*)0;
+        return null;
     }
     
     internal static unsafe int StringArrayGetSize(CStringArray* array)
@@ -567,8 +564,7 @@ internal partial class Module1
     
     internal static unsafe HBRUSH__* AddNewTempDlgOnCtlColor(CAddNewTempDlg* dialog, CDC* pDC, CWnd* pWnd, uint nCtlColor)
     {
-        HBRUSH__* hbr;
-        hbr = WndOnCtlColor((CWnd*)dialog, pDC, pWnd, nCtlColor);
+        HBRUSH__* hbr = WndOnCtlColor((CWnd*)dialog, pDC, pWnd, nCtlColor);
         WndGetDlgCtrlID(pWnd);
         return hbr;
     }
@@ -586,7 +582,7 @@ internal partial class Module1
     {
         if (ch >= 0 & ch < 128)
         {
-            return isspace((int)ch) != 0;
+            return isspace(ch) != 0;
         }
         return false;
     }
@@ -655,8 +651,7 @@ internal partial class Module1
     
     internal static unsafe HBRUSH__* CustomMsgBoxDlgOnCtlColor(CCustomMsgBoxDlg* dialog, CDC* pDC, CWnd* pWnd, uint nCtlColor)
     {
-        HBRUSH__* hbr;
-        hbr = WndOnCtlColor((CWnd*)dialog, pDC, pWnd, nCtlColor);
+        HBRUSH__* hbr = WndOnCtlColor((CWnd*)dialog, pDC, pWnd, nCtlColor);
         WndGetDlgCtrlID(pWnd);
         return hbr;
     }
@@ -706,19 +701,19 @@ internal partial class Module1
     
     internal static unsafe void EditTempImgDlgOnCommand32774(CEditTempImgDlg* dialog)
     {
-        // Forwards a WM_COMMAND (273) with this command ID to the text template dialog. That
+        // Forwards a WM_COMMAND with this command ID to the text template dialog. That
         // dialog must already exist, because its HWND is read through the global.
-        SendMessageW(*((int*)((byte*)g_CpTextEditTempDlg + 32)), 273U, 32774U, 0);
+        SendMessageW(*((int*)((byte*)g_CpTextEditTempDlg + 32)), WM_COMMAND, 32774U, 0);
     }
     
     internal static unsafe void EditTempImgDlgOnCommand32775(CEditTempImgDlg* dialog)
     {
-        SendMessageW(*((int*)((byte*)g_CpTextEditTempDlg + 32)), 273U, 32775U, 0);
+        SendMessageW(*((int*)((byte*)g_CpTextEditTempDlg + 32)), WM_COMMAND, 32775U, 0);
     }
     
     internal static unsafe void EditTempImgDlgOnCommand32776(CEditTempImgDlg* dialog)
     {
-        SendMessageW(*((int*)((byte*)g_CpTextEditTempDlg + 32)), 273U, 32776U, 0);
+        SendMessageW(*((int*)((byte*)g_CpTextEditTempDlg + 32)), WM_COMMAND, 32776U, 0);
     }
     
     /// <summary>
@@ -728,8 +723,7 @@ internal partial class Module1
     internal static unsafe void EditTempImgDlgOnTextLayerChange(CEditTempImgDlg* dialog)
     {
         // The handle at 1180 is the HWND field (offset 32) of the control bound at offset 1148.
-        int j = SendMessageW(*((int*)((byte*)dialog + 1180)), 327U, 0U, 0);
-        EditTempTextDlgSelectTextLayer(g_CpTextEditTempDlg, j);
+        EditTempTextDlgSelectTextLayer(g_CpTextEditTempDlg, SendMessageW(*((int*)((byte*)dialog + 1180)), 327U, 0U, 0));
     }
     
     internal static unsafe void EditTempImgDlgOnLocationChange(CEditTempImgDlg* dialog)
@@ -746,7 +740,7 @@ internal partial class Module1
         // is called.
         g_nImageTransparencyVal = SendMessageW(*((int*)((byte*)dialog + 412)), 1024U, 0U, 0);
         EditTempImgDlgUpdatePreview(dialog);
-        *((int*)pResult) = 0;
+        *pResult = 0;
     }
     
     internal static unsafe int SliderCtrlGetPos(CSliderCtrl* sliderCtrl)
@@ -785,16 +779,7 @@ internal partial class Module1
     
     internal static unsafe void WndSetOwner(CWnd* window, CWnd* pOwnerWnd)
     {
-        HWND__* ptr;
-        if (pOwnerWnd != null)
-        {
-            ptr = (HWND__*)(*((int*)((byte*)pOwnerWnd + 32)));
-        }
-        else
-        {
-            ptr = null;
-        }
-        *((int*)((byte*)window + 84)) = (int)ptr;
+        *((int*)((byte*)window + 84)) = pOwnerWnd != null ? *((int*)((byte*)pOwnerWnd + 32)) : 0;
     }
     
     internal static unsafe void SpinButtonCtrlSetRange32(CSpinButtonCtrl* spinButtonCtrl, int nLower, int nUpper)
@@ -843,8 +828,7 @@ internal partial class Module1
     
     internal static unsafe HBRUSH__* EditTemplateDlgOnCtlColor(CEditTemplateDlg* dialog, CDC* pDC, CWnd* pWnd, uint nCtlColor)
     {
-        HBRUSH__* hbr;
-        hbr = WndOnCtlColor((CWnd*)dialog, pDC, pWnd, nCtlColor);
+        HBRUSH__* hbr = WndOnCtlColor((CWnd*)dialog, pDC, pWnd, nCtlColor);
         DoWatermark(null, 0, 0, 0, 1);
         return hbr;
     }
@@ -872,7 +856,7 @@ internal partial class Module1
             WndShowWindow((CWnd*)g_CpTextEditTempDlg, 5);
             WndShowWindow((CWnd*)g_CpImgEditTempDlg, 0);
         }
-        *((int*)pResult) = 0;
+        *pResult = 0;
     }
     
     internal static unsafe int TabCtrlGetCurSel(CTabCtrl* tabCtrl)
@@ -910,8 +894,7 @@ internal partial class Module1
     
     internal static unsafe HBRUSH__* EvaluationDlgOnCtlColor(CEvaluationDlg* dialog, CDC* pDC, CWnd* pWnd, uint nCtlColor)
     {
-        HBRUSH__* hbr;
-        hbr = WndOnCtlColor((CWnd*)dialog, pDC, pWnd, nCtlColor);
+        HBRUSH__* hbr = WndOnCtlColor((CWnd*)dialog, pDC, pWnd, nCtlColor);
         WndGetDlgCtrlID(pWnd);
         return hbr;
     }
@@ -928,7 +911,7 @@ internal partial class Module1
     
     internal static unsafe int CBrushCreateSolidBrush(CBrush* brush, uint crColor)
     {
-        return GdiObjectAttach((CGdiObject*)brush, (void*)CreateSolidBrush(crColor));
+        return GdiObjectAttach((CGdiObject*)brush, CreateSolidBrush(crColor));
     }
     
     internal static unsafe void GeneralConfDlgDoDataExchange(CGeneralConfDlg* dialog, CDataExchange* pDX)

@@ -34,7 +34,7 @@ internal unsafe partial class Module1
         }
         finally
         {
-            if (!mapsConstructed) delete((void*)newMaps);
+            if (!mapsConstructed) delete(newMaps);
         }
 
         markup->map /* @0x30 */ = maps;
@@ -60,7 +60,7 @@ internal unsafe partial class Module1
         }
         finally
         {
-            if (!treeConstructed) delete((void*)newTree);
+            if (!treeConstructed) delete(newTree);
         }
 
         markup->aPos /* @0x34 */ = tree;
@@ -68,7 +68,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// flags is 1 only when iPos is non-zero. Node type and offset are reset on every call.
+    /// nNodeFlags is 1 only when iPos is non-zero. Node type and offset are reset on every call.
     /// </summary>
     internal static void MarkupSetPos(CMarkup* markup, int iPosParent, int iPos, int iPosChild)
     {
@@ -78,8 +78,7 @@ internal unsafe partial class Module1
         markup->nNodeType /* @0x20 */ = 0;
         markup->nNodeOffset /* @0x24 */ = 0;
 
-        var flags = iPos != 0 ? 1 : 0;
-        markup->nNodeFlags /* @0x1c */ = flags;
+        markup->nNodeFlags /* @0x1c */ = iPos != 0 ? 1 : 0;
     }
 
     internal static void MarkupInsertReplace(CMarkup* markup, int nLeft, int nReplace, ATL.CString* strInsert)
@@ -131,7 +130,7 @@ internal unsafe partial class Module1
         // A failed status is kept in lastResult and returned. Success returns Ok without clearing
         // lastResult, so lastResult holds the most recent failure. The other status wrappers here
         // follow the same rule.
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             path->lastResult /* @0x04 */ = status;
             return status;
@@ -142,7 +141,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsFillPath(Gdiplus.Graphics* graphics, Gdiplus.Brush* brush, Gdiplus.GraphicsPath* path)
     {
         var status = GdipFillPath(graphics->nativeGraphics /* @0x00 */, brush->nativeData /* @0x04 */, path->nativeGraphicsPath /* @0x00 */);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -156,7 +155,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static Gdiplus.Status BrushSetStatus(Gdiplus.Brush* brush, Gdiplus.Status status)
     {
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             brush->lastResult /* @0x08 */ = status;
             return status;
@@ -170,7 +169,7 @@ internal unsafe partial class Module1
 
     internal static Gdiplus.Status GraphicsSetStatus(Gdiplus.Graphics* graphics, Gdiplus.Status status)
     {
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -184,7 +183,7 @@ internal unsafe partial class Module1
         Gdiplus.GpPath* nativePath = path == null ? null : path->nativeGraphicsPath /* @0x00 */;
         Gdiplus.GpPen* nativePen = pen == null ? null : pen->nativePen /* @0x00 */;
         var status = GdipDrawPath(graphics->nativeGraphics /* @0x00 */, nativePen, nativePath);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -194,7 +193,7 @@ internal unsafe partial class Module1
 
     internal static Gdiplus.Status PenSetStatus(Gdiplus.Pen* pen, Gdiplus.Status status)
     {
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             pen->lastResult /* @0x04 */ = status;
             return status;
@@ -205,7 +204,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status PenSetLineJoin(Gdiplus.Pen* pen, Gdiplus.LineJoin lineJoin)
     {
         var status = GdipSetPenLineJoin(pen->nativePen /* @0x00 */, lineJoin);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             pen->lastResult /* @0x04 */ = status;
             return status;
@@ -215,7 +214,7 @@ internal unsafe partial class Module1
 
     internal static void PenDestruct(Gdiplus.Pen* pen) => GdipDeletePen(pen->nativePen /* @0x00 */);
 
-    internal static uint ColorGetValue(Gdiplus.Color* color) => (uint)(color->Value /* @0x00 */);
+    internal static uint ColorGetValue(Gdiplus.Color* color) => color->Value /* @0x00 */;
 
     /// <summary>
     /// The native pen is nulled first so that a failed create leaves no stale handle. Here
@@ -239,7 +238,7 @@ internal unsafe partial class Module1
 
     internal static Gdiplus.Status GraphicsPathSetStatus(Gdiplus.GraphicsPath* path, Gdiplus.Status status)
     {
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             path->lastResult /* @0x04 */ = status;
             return status;
@@ -308,7 +307,7 @@ internal unsafe partial class Module1
                         if (figureStart != null)
                         {
                             var status = GdipClosePathFigure(pPath->nativeGraphicsPath /* @0x00 */);
-                            if (status != 0)
+                            if (status != Gdiplus.Status.Ok)
                             {
                                 pPath->lastResult /* @0x04 */ = status;
                             }
@@ -338,7 +337,7 @@ internal unsafe partial class Module1
                         if (figureStart != null)
                         {
                             var status = GdipClosePathFigure(pPath->nativeGraphicsPath /* @0x00 */);
-                            if (status != 0)
+                            if (status != Gdiplus.Status.Ok)
                             {
                                 pPath->lastResult /* @0x04 */ = status;
                             }
@@ -352,7 +351,7 @@ internal unsafe partial class Module1
                         if (figureStart != null && index > 0)
                         {
                             var status = GdipClosePathFigure(pPath->nativeGraphicsPath /* @0x00 */);
-                            if (status != 0)
+                            if (status != Gdiplus.Status.Ok)
                             {
                                 pPath->lastResult /* @0x04 */ = status;
                             }
@@ -404,7 +403,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsDrawBezier(Gdiplus.Graphics* graphics, Gdiplus.Pen* pen, float x1, float y1, float x2, float y2, float x3, float y3, float x4, float y4)
     {
         var status = GdipDrawBezier(graphics->nativeGraphics /* @0x00 */, pen->nativePen /* @0x00 */, x1, y1, x2, y2, x3, y3, x4, y4);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -425,7 +424,7 @@ internal unsafe partial class Module1
              , pt3->Y /* @0x04 */
              , pt4->X /* @0x00 */
              , pt4->Y /* @0x04 */);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -436,7 +435,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsDrawLine(Gdiplus.Graphics* graphics, Gdiplus.Pen* pen, float x1, float y1, float x2, float y2)
     {
         var status = GdipDrawLine(graphics->nativeGraphics /* @0x00 */, pen->nativePen /* @0x00 */, x1, y1, x2, y2);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -447,7 +446,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsDrawLine(Gdiplus.Graphics* graphics, Gdiplus.Pen* pen, Gdiplus.PointF* pt1, Gdiplus.PointF* pt2)
     {
         var status = GdipDrawLine(graphics->nativeGraphics /* @0x00 */, pen->nativePen /* @0x00 */, pt1->X /* @0x00 */, pt1->Y /* @0x04 */, pt2->X /* @0x00 */, pt2->Y /* @0x04 */);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -494,7 +493,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsPathAddBezier(Gdiplus.GraphicsPath* path, int x1, int y1, int x2, int y2, int x3, int y3, int x4, int y4)
     {
         var status = GdipAddPathBezierI(path->nativeGraphicsPath /* @0x00 */, x1, y1, x2, y2, x3, y3, x4, y4);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             path->lastResult /* @0x04 */ = status;
             return status;
@@ -505,7 +504,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsPathAddLine(Gdiplus.GraphicsPath* path, int x1, int y1, int x2, int y2)
     {
         var status = GdipAddPathLineI(path->nativeGraphicsPath /* @0x00 */, x1, y1, x2, y2);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             path->lastResult /* @0x04 */ = status;
             return status;
@@ -516,7 +515,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsPathCloseFigure(Gdiplus.GraphicsPath* path)
     {
         var status = GdipClosePathFigure(path->nativeGraphicsPath /* @0x00 */);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             path->lastResult /* @0x04 */ = status;
             return status;
@@ -530,7 +529,7 @@ internal unsafe partial class Module1
     internal static void GraphicsReleaseHDC(Gdiplus.Graphics* graphics, HDC__* hdc)
     {
         var status = GdipReleaseDC(graphics->nativeGraphics /* @0x00 */, hdc);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
         }
@@ -581,7 +580,7 @@ internal unsafe partial class Module1
     {
         var nativeImage = image == null ? null : image->nativeImage /* @0x04 */;
         var status = GdipDrawImageRectI(graphics->nativeGraphics /* @0x00 */, nativeImage, x, y, width, height);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -592,7 +591,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status BitmapUnlockBits(Gdiplus.Bitmap* bitmap, Gdiplus.BitmapData* lockedBitmapData)
     {
         var status = GdipBitmapUnlockBits(bitmap->nativeImage /* @0x04 */, lockedBitmapData);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             bitmap->lastResult /* @0x08 */ = status;
             return status;
@@ -615,7 +614,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status BitmapLockBits(Gdiplus.Bitmap* bitmap, Gdiplus.Rect* rect, uint flags, int format, Gdiplus.BitmapData* lockedBitmapData)
     {
         var status = GdipBitmapLockBits(bitmap->nativeImage /* @0x04 */, rect, flags, format, lockedBitmapData);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             bitmap->lastResult /* @0x08 */ = status;
             return status;
@@ -626,7 +625,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsSetPageScale(Gdiplus.Graphics* graphics, float scale)
     {
         var status = GdipSetPageScale(graphics->nativeGraphics /* @0x00 */, scale);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -637,7 +636,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsSetPageUnit(Gdiplus.Graphics* graphics, Gdiplus.Unit unit)
     {
         var status = GdipSetPageUnit(graphics->nativeGraphics /* @0x00 */, unit);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -648,7 +647,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsSetTextRenderingHint(Gdiplus.Graphics* graphics, Gdiplus.TextRenderingHint newMode)
     {
         var status = GdipSetTextRenderingHint(graphics->nativeGraphics /* @0x00 */, newMode);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -659,7 +658,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsSetSmoothingMode(Gdiplus.Graphics* graphics, Gdiplus.SmoothingMode smoothingMode)
     {
         var status = GdipSetSmoothingMode(graphics->nativeGraphics /* @0x00 */, smoothingMode);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -670,7 +669,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsSetInterpolationMode(Gdiplus.Graphics* graphics, Gdiplus.InterpolationMode interpolationMode)
     {
         var status = GdipSetInterpolationMode(graphics->nativeGraphics /* @0x00 */, interpolationMode);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -681,7 +680,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsSetCompositingQuality(Gdiplus.Graphics* graphics, Gdiplus.CompositingQuality compositingQuality)
     {
         var status = GdipSetCompositingQuality(graphics->nativeGraphics /* @0x00 */, compositingQuality);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -692,7 +691,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsSetCompositingMode(Gdiplus.Graphics* graphics, Gdiplus.CompositingMode compositingMode)
     {
         var status = GdipSetCompositingMode(graphics->nativeGraphics /* @0x00 */, compositingMode);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -703,7 +702,7 @@ internal unsafe partial class Module1
     internal static Gdiplus.Status GraphicsFillRectangle(Gdiplus.Graphics* graphics, Gdiplus.Brush* brush, int x, int y, int width, int height)
     {
         var status = GdipFillRectangleI(graphics->nativeGraphics /* @0x00 */, brush->nativeData /* @0x04 */, x, y, width, height);
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             graphics->lastResult /* @0x04 */ = status;
             return status;
@@ -719,7 +718,7 @@ internal unsafe partial class Module1
 
     internal static Gdiplus.Status ImageSetStatus(Gdiplus.Image* image, Gdiplus.Status status)
     {
-        if (status != 0)
+        if (status != Gdiplus.Status.Ok)
         {
             image->lastResult /* @0x08 */ = status;
             return status;

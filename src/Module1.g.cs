@@ -209,7 +209,7 @@ internal unsafe partial class Module1
 
     internal static void AllocatorDeallocate(std.ControlAllocator* allocator, tagCONTROL** pointer, uint count)
     {
-        delete((void*)pointer);
+        delete(pointer);
     }
 
     internal static std.ControlVectorIterator* IteratorConstruct(std.ControlVectorIterator* iterator, tagCONTROL** pointer, std._Container_base0* container)
@@ -262,7 +262,7 @@ internal unsafe partial class Module1
     internal static tagCONTROL** MoveControls(tagCONTROL** first, tagCONTROL** last, tagCONTROL** destination)
     {
         uint byteCount = (uint)((byte*)last - (byte*)first);
-        memmove((void*)destination, (void*)first, byteCount);
+        memmove(destination, first, byteCount);
         return (tagCONTROL**)((byte*)destination + byteCount);
     }
 
@@ -273,7 +273,7 @@ internal unsafe partial class Module1
     internal static tagCONTROL** ControlVectorMoveRange(std.ControlVector* vector, tagCONTROL** first, tagCONTROL** last, tagCONTROL** destination)
     {
         uint byteCount = (uint)((byte*)last - (byte*)first);
-        return (tagCONTROL**)((byte*)memmove((void*)destination, (void*)first, byteCount) + byteCount);
+        return (tagCONTROL**)((byte*)memmove(destination, first, byteCount) + byteCount);
     }
 
     internal static void AllocatorConstructValue(std.ControlAllocator* allocator, tagCONTROL** destination, tagCONTROL** value)
@@ -310,7 +310,7 @@ internal unsafe partial class Module1
     internal static tagCONTROL** MoveControls(tagCONTROL** first, tagCONTROL** last, tagCONTROL** destination, std._Scalar_ptr_iterator_tag category)
     {
         uint byteCount = (uint)((byte*)last - (byte*)first);
-        memmove((void*)destination, (void*)first, byteCount);
+        memmove(destination, first, byteCount);
         return (tagCONTROL**)((byte*)destination + byteCount);
     }
 
@@ -321,7 +321,7 @@ internal unsafe partial class Module1
     internal static tagCONTROL** UninitializedMoveControls(tagCONTROL** first, tagCONTROL** last, tagCONTROL** destination, std.ControlAllocator* allocator)
     {
         uint byteCount = (uint)((byte*)last - (byte*)first);
-        return (tagCONTROL**)((byte*)memmove((void*)destination, (void*)first, byteCount) + byteCount);
+        return (tagCONTROL**)((byte*)memmove(destination, first, byteCount) + byteCount);
     }
 
     internal static void ConstructControlPointer(tagCONTROL** destination, tagCONTROL** value)
@@ -340,7 +340,7 @@ internal unsafe partial class Module1
     internal static tagCONTROL** UninitializedCopyControls(tagCONTROL** first, tagCONTROL** last, tagCONTROL** destination, std.ControlAllocator* allocator, tagCONTROL** valueTag, std._Scalar_ptr_iterator_tag category)
     {
         uint byteCount = (uint)((byte*)last - (byte*)first);
-        return (tagCONTROL**)((byte*)memmove((void*)destination, (void*)first, byteCount) + byteCount);
+        return (tagCONTROL**)((byte*)memmove(destination, first, byteCount) + byteCount);
     }
 
     internal static void delete(void* pointer, void* _Where)
@@ -580,16 +580,16 @@ internal unsafe partial class Module1
     internal static uint DelayedStartupProc(void* pParameter)
     {
         Sleep(1000u);
-        PostMessageW(*(int*)((byte*)pParameter + 32), 5037u, 0u, 0);
+        PostMessageW(*(int*)((byte*)pParameter + 32), WM_STARTUP_COMPLETE, 0u, 0);
         return 0u;
     }
 
     internal static int WatermarkDlgOnStartupComplete(CZenlaRoWatermarkDlg* dialog, uint wp, int lp)
     {
         CCoolButtonBar* buttonBar = (CCoolButtonBar*)((byte*)dialog + 7104);
-        CoolButtonBarEnableButton(buttonBar, 11, 1);
-        CoolButtonBarEnableButton(buttonBar, 12, 1);
-        CoolButtonBarEnableButton(buttonBar, 13, 1);
+        CoolButtonBarEnableButton(buttonBar, ButtonOpenEditor, 1);
+        CoolButtonBarEnableButton(buttonBar, ButtonOpenPreferences, 1);
+        CoolButtonBarEnableButton(buttonBar, ButtonProcess, 1);
         WndFromHandle(SetActiveWindow(*(int*)((byte*)dialog + 32)));
         return 0;
     }
