@@ -1,13 +1,3 @@
-using Microsoft.Win32;
-using Microsoft.VisualC;
-
-using PdfSharp.Drawing;
-using PdfSharp.Drawing.Layout;
-using PdfSharp.Pdf;
-using PdfSharp.Pdf.IO;
-
-#pragma warning disable 219, 162
-
 internal partial class Module1
 {
     /// <summary>

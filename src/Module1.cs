@@ -1,6 +1,4 @@
 using System.Runtime.InteropServices;
-using System.Drawing;
-using System.Drawing.Imaging;
 
 
 internal unsafe partial class Module1
