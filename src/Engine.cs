@@ -65,7 +65,7 @@ internal unsafe partial class Module1
         GdipDeleteBrush(solid.nativeData);
     }
 
-    /// <summary>A solid brush of the colour in the first commit's Brush wrapper; the caller deletes its nativeData.</summary>
+    /// <summary>A solid brush of the colour in the Brush wrapper; the caller deletes its nativeData.</summary>
     static void SolidBrush(Gdiplus.Brush* brush, Gdiplus.Color color)
     {
         *brush = default;
@@ -74,7 +74,7 @@ internal unsafe partial class Module1
         BrushSetNativeBrush(brush, native);
     }
 
-    /// <summary>The graphics that draw on an image, in the first commit's Graphics wrapper; the caller deletes it (GraphicsDestruct).</summary>
+    /// <summary>The graphics that draw on an image, in the Graphics wrapper; the caller deletes it (GraphicsDestruct).</summary>
     static Gdiplus.Status GraphicsFromImage(Gdiplus.Graphics* graphics, Gdiplus.GpImage* image)
     {
         *graphics = default;

@@ -135,14 +135,14 @@ internal unsafe partial class Module1
     {
         var c = AfxClassOf(obj);
         uint code = 0, id = 0, mapMessage = message;
-        if (message == 0x0111) { code = wParam >> 16; id = wParam & 0xFFFF; }                       // WM_COMMAND
-        else if (message == 0x004E) { code = (uint)((tagNMHDR*)lParam)->code; id = (uint)((tagNMHDR*)lParam)->idFrom; } // WM_NOTIFY
-        else if (message >= 0x0132 && message <= 0x0138) mapMessage = 0x0019;                        // WM_CTLCOLORxxx
+        if (message == WM_COMMAND) { code = wParam >> 16; id = wParam & 0xFFFF; }
+        else if (message == WM_NOTIFY) { code = (uint)((tagNMHDR*)lParam)->code; id = (uint)((tagNMHDR*)lParam)->idFrom; }
+        else if (message >= 0x0132 && message <= 0x0138) mapMessage = WM_CTLCOLOR;                   // WM_CTLCOLORxxx
         var e = AfxFindEntry(((delegate*<void*, AFX_MSGMAP*>)c.GetMessageMap)(obj), mapMessage, code, id);
         if (e == null)
         {
             if (message == 0x0110) return c.OnInitDialog != null ? ((delegate*<void*, int>)c.OnInitDialog)(obj) : DialogOnInitDialog((CDialog*)obj); // WM_INITDIALOG
-            if (message == 0x0111 && code == 0 && (id == 1 || id == 2) && c.Style != 0) { DialogEndDialog((CDialog*)obj, (int)id); return 0; } // IDOK, IDCANCEL
+            if (message == WM_COMMAND && code == 0 && (id == 1 || id == 2) && c.Style != 0) { DialogEndDialog((CDialog*)obj, (int)id); return 0; } // IDOK, IDCANCEL
             return DefWindowProcW(hWnd, message, wParam, lParam);
         }
         void* f = e->pfn;
@@ -262,7 +262,7 @@ internal unsafe partial class Module1
     {
         if (pMsg->message == 0x0100 && (pMsg->wParam == 27 || pMsg->wParam == 13))
         {
-            HostSend(Hwnd(dialog), 0x0111, pMsg->wParam == 27 ? 2u : 1u, 0);
+            HostSend(Hwnd(dialog), WM_COMMAND, pMsg->wParam == 27 ? 2u : 1u, 0);
             return 1;
         }
         return 0;
@@ -494,7 +494,7 @@ internal unsafe partial class Module1
         AfxAttach(dialog, w.Handle);
         int* create = stackalloc int[12];
         create[3] = w.Parent; create[8] = w.Style;
-        if (HostSend(w.Handle, 0x0001, 0, (long)create) == -1) { HostDestroyWindow(w.Handle); return 0; } // WM_CREATE
+        if (HostSend(w.Handle, WM_CREATE, 0, (long)create) == -1) { HostDestroyWindow(w.Handle); return 0; }
         HostSend(w.Handle, 0x0110, 0, 0);                                                                     // WM_INITDIALOG
         return 1;
     }
@@ -504,8 +504,8 @@ internal unsafe partial class Module1
     {
         int hWnd = Hwnd(window);
         if (HostFind(hWnd) == null) return;
-        HostSend(hWnd, 0x0002, 0, 0);
-        foreach (var child in HostChildren(hWnd)) if (child.Object != 0) WndDestroyWindow((CWnd*)child.Object); else HostSend(child.Handle, 0x0002, 0, 0);
+        HostSend(hWnd, WM_DESTROY, 0, 0);
+        foreach (var child in HostChildren(hWnd)) if (child.Object != 0) WndDestroyWindow((CWnd*)child.Object); else HostSend(child.Handle, WM_DESTROY, 0, 0);
         HostDestroyWindow(hWnd);
         *(int*)((byte*)window + 32) = 0;
     }

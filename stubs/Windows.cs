@@ -94,7 +94,7 @@ internal unsafe partial class Module1
     static void HostNotify(HostWindow w, int code)
     {
         var header = new tagNMHDR { hwndFrom = w.Handle, idFrom = w.Id, code = code };
-        HostSend(w.Parent, 0x004E, (uint)w.Id, (long)&header);
+        HostSend(w.Parent, WM_NOTIFY, (uint)w.Id, (long)&header);
     }
 
     static string HostString(long text) => text == 0 ? "" : new string((char*)text);
