@@ -1,6 +1,6 @@
-// Stand-in for MFC: the members the program calls (under the names it gives them), dialog creation,
-// the modal loop, threads, and message dispatch through each class's message map. A C++ object's
-// vtable becomes its class table: a small number at offset 0 that names an AfxClass.
+// Stand-in for MFC: the members the program calls (CWnd::Default as WndDefault, and so on), dialog
+// creation, the modal loop, threads, and message dispatch through each class's message map. A C++
+// object's vtable becomes its class table: a small number at offset 0 that names an AfxClass.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
