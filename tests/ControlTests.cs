@@ -6,7 +6,7 @@ public unsafe class ControlTests
     [Fact]
     public void TheBarNotifiesClicksOnEnabledButtonsOnlyAndRebuildsItsBitmaps()
     {
-        var dialog = H.MainDialog();
+        var dialog = TestHelpers.MainDialog();
         var bar = (CCoolButtonBar*)((byte*)dialog + 7104);
         var clicked = new List<uint>();
         var notify = Module1.HostCreateWindow(0, 0, 0);
@@ -16,30 +16,30 @@ public unsafe class ControlTests
         Module1.CoolButtonBarGetBitmapSize(bar, &size);
         Assert.Equal(32, size.cx);
         int width = size.cx / 3;
-        H.Send(bar, 0x0202, 0, width + 1);
+        TestHelpers.Send(bar, 0x0202, 0, width + 1);
         Assert.Empty(clicked);
         Module1.CoolButtonBarEnableButton(bar, 12, 1);
-        int repaints = H.Window(bar).Repaints;
-        H.Send(bar, 0x0202, 0, width + 1);
-        H.Send(bar, 0x0202, 0, 2 * width + 1);
+        int repaints = TestHelpers.Window(bar).Repaints;
+        TestHelpers.Send(bar, 0x0202, 0, width + 1);
+        TestHelpers.Send(bar, 0x0202, 0, 2 * width + 1);
         Assert.Equal(new uint[] { 12 }, clicked);
         Module1.CoolButtonBarEnableAll(bar, 1);
-        H.Send(bar, 0x0202, 0, 2 * width + 1);
+        TestHelpers.Send(bar, 0x0202, 0, 2 * width + 1);
         Assert.Equal(new uint[] { 12, 13 }, clicked);
         Module1.CoolButtonBarDisableButton(bar, 13, 0);
         Module1.CoolButtonBarDisableAll(bar, 1);
-        Assert.Equal(repaints + 2, H.Window(bar).Repaints);
+        Assert.Equal(repaints + 2, TestHelpers.Window(bar).Repaints);
 
         var tip = (CToolTipCtrl*)Module1.@new((uint)sizeof(CToolTipCtrl));
         *(int*)((byte*)tip + 32) = Module1.HostCreateWindow(0, 0, 0).Handle;
         *(int*)((byte*)bar + 3000) = (int)tip;
         int oldBitmap = *(int*)((byte*)bar + 2936);
-        H.Send(bar, 0x0015);
+        TestHelpers.Send(bar, 0x0015);
         Assert.False(Module1.GdiObjectExists(oldBitmap));
         Assert.True(Module1.GdiObjectExists(*(int*)((byte*)bar + 2936)));
-        Assert.Equal(new uint[] { 111, 112, 113 }, H.Window(tip).Tools);
+        Assert.Equal(new uint[] { 111, 112, 113 }, TestHelpers.Window(tip).Tools);
         Module1.ToolTipCtrlActivate(tip, 0);
-        Assert.False(H.Window(tip).TipActive);
+        Assert.False(TestHelpers.Window(tip).TipActive);
         Module1.WndDestroyWindow((CWnd*)dialog);
     }
 
@@ -61,17 +61,17 @@ public unsafe class ControlTests
         Module1.BmpButtonSetBorderWidths(button, 1, 2, 3, 4);
         Assert.Equal(4, *(int*)((byte*)button + 180));
 
-        H.Send(button, 0x0200);
-        H.Send(button, 0x0200);
+        TestHelpers.Send(button, 0x0200);
+        TestHelpers.Send(button, 0x0200);
         Assert.Equal(1, *(int*)((byte*)button + 148));
         Assert.Equal(1, window.Repaints);
-        H.Send(button, 0x0201);
+        TestHelpers.Send(button, 0x0201);
         Assert.Equal(2, *(int*)((byte*)button + 148));
-        H.Send(button, 0x02A3);
-        H.Send(button, 0x02A3);
+        TestHelpers.Send(button, 0x02A3);
+        TestHelpers.Send(button, 0x02A3);
         Assert.Equal(0, *(int*)((byte*)button + 148));
         Assert.Equal(3, window.Repaints);
-        Assert.Equal(1, H.Send(button, 0x0014));
+        Assert.Equal(1, TestHelpers.Send(button, 0x0014));
     }
 
     struct BITMAP { public int type, width, height, widthBytes, planesBits, bits; }

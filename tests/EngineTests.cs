@@ -8,9 +8,9 @@ public unsafe class EngineTests
 {
     static uint[] Watermarked(int location, int transparency, string image = "", int effect = 2, string text = "WM")
     {
-        H.Settings(text, effect, image, location, transparency);
+        TestHelpers.Settings(text, effect, image, location, transparency);
         var bitmap = Module1.DoWatermark(null, 120, 90, 0, 0);
-        var pixels = H.Pixels(bitmap);
+        var pixels = TestHelpers.Pixels(bitmap);
         Module1.BitmapDelete(bitmap);
         return pixels;
     }
@@ -18,16 +18,16 @@ public unsafe class EngineTests
     [Fact]
     public void DoubleClickingAnItemPreviewsItWatermarked()
     {
-        H.Settings();
-        string file = H.Png("photo.png", 200, 100, Color.SteelBlue);
-        var dialog = H.MainDialog();
-        var list = H.Child(dialog, 1003);
-        H.AddItem(list, file);
+        TestHelpers.Settings();
+        string file = TestHelpers.Png("photo.png", 200, 100, Color.SteelBlue);
+        var dialog = TestHelpers.MainDialog();
+        var list = TestHelpers.Child(dialog, 1003);
+        TestHelpers.AddItem(list, file);
         Module1.ListCtrlSetItemState((CListCtrl*)((byte*)dialog + 6224), 0, 2, 2);
-        H.Notify(dialog, 1003, -3, 0);
+        TestHelpers.Notify(dialog, 1003, -3, 0);
         Assert.Equal(200, *(int*)((byte*)dialog + 15184));
         Assert.Equal(100, *(int*)((byte*)dialog + 15188));
-        var pixels = H.Pixels(Module1.s_previewBitmap);
+        var pixels = TestHelpers.Pixels(Module1.s_previewBitmap);
         uint blue = (uint)Color.SteelBlue.ToArgb();
         Assert.Contains(pixels, p => p != blue);
         Assert.Equal(blue, pixels[0]);
@@ -37,18 +37,18 @@ public unsafe class EngineTests
     [Fact]
     public void TheProcessButtonWritesEachReadableImageWatermarkedToTheOutputFolder()
     {
-        H.Settings();
+        TestHelpers.Settings();
         Module1.s_outputFolder = Path.Combine(Path.GetTempPath(), "wm-out-" + Guid.NewGuid().ToString("N"));
-        string file = H.Png("photo.png", 160, 120, Color.White);
+        string file = TestHelpers.Png("photo.png", 160, 120, Color.White);
         string broken = Path.Combine(Path.GetTempPath(), "broken.png");
         File.WriteAllText(broken, "not an image");
-        var dialog = H.MainDialog();
-        var list = H.Child(dialog, 1003);
-        H.AddItem(list, broken); H.AddItem(list, file);
+        var dialog = TestHelpers.MainDialog();
+        var list = TestHelpers.Child(dialog, 1003);
+        TestHelpers.AddItem(list, broken); TestHelpers.AddItem(list, file);
         var bar = (byte*)dialog + 7104;
         Module1.CoolButtonBarEnableAll((CCoolButtonBar*)bar, 0);
-        H.Send(bar, 0x0202, 0, 2 * 32 / 3 + 1);
-        H.Send(bar, 0x0202, 0, 2 * 32 / 3 + 1);
+        TestHelpers.Send(bar, 0x0202, 0, 2 * 32 / 3 + 1);
+        TestHelpers.Send(bar, 0x0202, 0, 2 * 32 / 3 + 1);
         while (System.Threading.Volatile.Read(ref Module1.s_programThreads) > 0) System.Threading.Thread.Sleep(20);
         Assert.Equal(new[] { Path.GetFileName(file) }, Directory.GetFiles(Module1.s_outputFolder).Select(Path.GetFileName));
         using (var before = new Bitmap(file))
@@ -66,31 +66,31 @@ public unsafe class EngineTests
     [Fact]
     public void TheImagePageLocationAndTransparencyRedrawThePreview()
     {
-        H.Settings(image: H.Png("logo.png", 20, 20, Color.Red), location: 0, transparency: 0);
-        var editor = H.Dialog(Module1.Classes.EditTemplateDlg);
+        TestHelpers.Settings(image: TestHelpers.Png("logo.png", 20, 20, Color.Red), location: 0, transparency: 0);
+        var editor = TestHelpers.Dialog(Module1.Classes.EditTemplateDlg);
         Module1.TabCtrlSetCurFocus((CTabCtrl*)((byte*)editor + 264), 1);
         var page = Module1.g_CpImgEditTempDlg;
-        H.Send(editor, 0x0138, 5, H.Hwnd((byte*)editor + 148));
-        var first = H.Pixels(Module1.s_previewBitmap);
+        TestHelpers.Send(editor, 0x0138, 5, TestHelpers.Hwnd((byte*)editor + 148));
+        var first = TestHelpers.Pixels(Module1.s_previewBitmap);
         Module1.ComboBoxSetCurSel((CComboBox*)((byte*)page + 1032), 4);
-        H.Command(page, 1088, 1);
+        TestHelpers.Command(page, 1088, 1);
         Assert.Equal(4, Module1.g_nImageLocationVal);
-        var moved = H.Pixels(Module1.s_previewBitmap);
+        var moved = TestHelpers.Pixels(Module1.s_previewBitmap);
         Assert.NotEqual(first, moved);
         Module1.SliderCtrlSetPos((CSliderCtrl*)((byte*)page + 380), 80);
-        H.Notify(page, 1094, -16);
+        TestHelpers.Notify(page, 1094, -16);
         Assert.Equal(80, Module1.g_nImageTransparencyVal);
-        Assert.NotEqual(moved, H.Pixels(Module1.s_previewBitmap));
+        Assert.NotEqual(moved, TestHelpers.Pixels(Module1.s_previewBitmap));
         Module1.ComboBoxSetCurSel((CComboBox*)((byte*)page + 1148), 0);
-        H.Command(page, 1086, 1);
-        Assert.Equal(0, H.Child(Module1.g_CpTextEditTempDlg, 1086).Selection);
+        TestHelpers.Command(page, 1086, 1);
+        Assert.Equal(0, TestHelpers.Child(Module1.g_CpTextEditTempDlg, 1086).Selection);
         Module1.WndDestroyWindow((CWnd*)editor);
     }
 
     [Fact]
     public void TransparencyChangesHowTheImageLayerBlends()
     {
-        string red = H.Png("red.png", 30, 30, Color.Red);
+        string red = TestHelpers.Png("red.png", 30, 30, Color.Red);
         var opaque = Watermarked(0, 0, red, text: "");
         var half = Watermarked(0, 50, red, text: "");
         var hidden = Watermarked(0, 100, red, text: "");

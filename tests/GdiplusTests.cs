@@ -5,7 +5,7 @@ public unsafe class GdiplusTests
     [Fact]
     public void PointsAndTypesBecomeAPathOfLinesCurvesAndClosedFigures()
     {
-        H.Start();
+        TestHelpers.Start();
         var path = (Gdiplus.GraphicsPath*)Module1.GdiplusBaseNew((uint)sizeof(Gdiplus.GraphicsPath));
         Module1.GraphicsPathConstruct(path, Gdiplus.FillMode.FillModeAlternate);
         var points = stackalloc tagPOINT[9];
@@ -64,7 +64,7 @@ public unsafe class GdiplusTests
         Assert.Equal(Gdiplus.Status.Ok, Module1.GraphicsDrawImage(&g, (Gdiplus.Image*)source, 0, 0));
         Module1.GraphicsRotateTransform(&g, 90, 0);
         Module1.ImageAttributesDestruct(&attributes);
-        var pixels = H.Pixels(canvas);
+        var pixels = TestHelpers.Pixels(canvas);
         Assert.Equal(0xFFFF0000u, pixels[0]);
         Assert.Equal(0xFF0000FFu, pixels[7]);
         uint blend = pixels[5 * 8 + 5];

@@ -53,15 +53,15 @@ public unsafe class StandInTests
     [Fact]
     public void StringsCompareByTheirCharacters()
     {
-        var abc = H.Str("abc");
+        var abc = TestHelpers.Str("abc");
         fixed (char* same = "abc", other = "abd")
         {
             Assert.True(Module1.CStringEquals(abc, same)); Assert.False(Module1.CStringEquals(abc, other));
             Assert.False(Module1.CStringNotEquals(abc, same)); Assert.True(Module1.CStringNotEquals(abc, other));
         }
-        Assert.True(Module1.CStringEquals(abc, H.Str("abc"))); Assert.True(Module1.CStringNotEquals(abc, H.Str("ab")));
-        Assert.False(Module1.CStringNotEquals(abc, H.Str("abc")));
-        Assert.False(Module1.CStringNotEquals(H.Str("x"), 'x')); Assert.True(Module1.CStringNotEquals(H.Str("xx"), 'x')); Assert.True(Module1.CStringNotEquals(H.Str(""), 'x'));
+        Assert.True(Module1.CStringEquals(abc, TestHelpers.Str("abc"))); Assert.True(Module1.CStringNotEquals(abc, TestHelpers.Str("ab")));
+        Assert.False(Module1.CStringNotEquals(abc, TestHelpers.Str("abc")));
+        Assert.False(Module1.CStringNotEquals(TestHelpers.Str("x"), 'x')); Assert.True(Module1.CStringNotEquals(TestHelpers.Str("xx"), 'x')); Assert.True(Module1.CStringNotEquals(TestHelpers.Str(""), 'x'));
         Assert.True(Module1.Str_IsSpace((sbyte)'\t')); Assert.False(Module1.Str_IsSpace((sbyte)'a')); Assert.False(Module1.Str_IsSpace(-96));
     }
 
@@ -92,7 +92,7 @@ public unsafe class StandInTests
         Module1.ARRegistrySPConstruct(sp, 1, 9);
         Assert.Equal(9, ((int*)sp)[1]); Assert.Equal(1, ((int*)sp)[2]);
         var folder = (CFolderDlg*)Module1.@new(16);
-        Module1.FolderDlgSetTitle(folder, H.Str("Pick"));
+        Module1.FolderDlgSetTitle(folder, TestHelpers.Str("Pick"));
         Assert.Equal("Pick", Module1.CStringText((ATL.CString*)((byte*)folder + 12)));
         var file = (CFileDialog*)Module1.@new((uint)sizeof(CFileDialog));
         *(int*)((byte*)Module1.FileDialogGetOFN(file) + 28) = 0x1234;

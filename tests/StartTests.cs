@@ -7,7 +7,7 @@ public unsafe class StartTests
     [Fact]
     public void TheStartEnablesTheBarButtonsAfterStartUpAndPrintsTheScreen()
     {
-        H.Start();
+        TestHelpers.Start();
         var output = new StringWriter();
         var console = Console.Out;
         Console.SetOut(output);
@@ -21,29 +21,29 @@ public unsafe class StartTests
     [Fact]
     public void ButtonsStayDisabledUntilTheStartupMessageThenTheDialogIsActive()
     {
-        var dialog = H.MainDialog();
+        var dialog = TestHelpers.MainDialog();
         var bar = (byte*)dialog + 7104;
         for (int i = 0; i < 3; i++) Assert.Equal(0, bar[124 + i * 28]);
         Assert.NotEqual(0, (long)Module1.WatermarkDlgGetIcon(dialog));
-        Assert.Equal(0x10, (int)Module1.GetMenuItemID(Module1.GetSystemMenu(H.Hwnd(dialog), 0), 2));
+        Assert.Equal(0x10, (int)Module1.GetMenuItemID(Module1.GetSystemMenu(TestHelpers.Hwnd(dialog), 0), 2));
         Module1.SetActiveWindow(0);
-        H.Send(dialog, 5037);
+        TestHelpers.Send(dialog, 5037);
         for (int i = 0; i < 3; i++) Assert.Equal(1, bar[124 + i * 28]);
-        Assert.Equal(H.Hwnd(dialog), Module1.GetActiveWindow());
+        Assert.Equal(TestHelpers.Hwnd(dialog), Module1.GetActiveWindow());
         Module1.WndDestroyWindow((CWnd*)dialog);
     }
 
     [Fact]
     public void AClickRemembersTheItemAndAClickOnEmptySpaceSelectsItAgain()
     {
-        var dialog = H.MainDialog();
-        var list = H.Child(dialog, 1003);
-        H.AddItem(list, "a.png"); H.AddItem(list, "b.png"); H.AddItem(list, "c.png");
-        H.Notify(dialog, 1003, -2, 1);
+        var dialog = TestHelpers.MainDialog();
+        var list = TestHelpers.Child(dialog, 1003);
+        TestHelpers.AddItem(list, "a.png"); TestHelpers.AddItem(list, "b.png"); TestHelpers.AddItem(list, "c.png");
+        TestHelpers.Notify(dialog, 1003, -2, 1);
         Assert.Equal(1, *(int*)((byte*)dialog + 15096));
         var listCtrl = (CListCtrl*)((byte*)dialog + 6224);
         Assert.Equal(-1, Module1.ListCtrlGetNextItem(listCtrl, -1, 2));
-        H.Notify(dialog, 1003, -2, -1);
+        TestHelpers.Notify(dialog, 1003, -2, -1);
         Assert.Equal(1, Module1.ListCtrlGetNextItem(listCtrl, -1, 2));
         Assert.Equal(1, Module1.ListCtrlDeleteItem(listCtrl, 0));
         Assert.Equal(0, Module1.ListCtrlGetNextItem(listCtrl, -1, 2));

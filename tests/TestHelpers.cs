@@ -6,9 +6,9 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>What the tests share: GDI+ started, dialogs made as the program makes them, messages as Windows sends them.</summary>
-static unsafe class H
+static unsafe class TestHelpers
 {
-    static H()
+    static TestHelpers()
     {
         var input = new Gdiplus.GdiplusStartupInput { GdiplusVersion = 1 };
         Module1.GdiplusStartup(out _, &input, null);
