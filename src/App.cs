@@ -65,7 +65,9 @@ internal unsafe partial class Module1
         internal static readonly int PreferencePage = Dialog(844, (delegate*<void*, AFX_MSGMAP*>)&AfxDialogMessageMap, null, null, null, PageStyle);
     }
 
-    static AFX_MSGMAP* s_bmpButtonMap, s_coolButtonBarMap, s_aboutDlgMap, s_addNewLayerDlgMap, s_addNewTempDlgMap, s_customMsgBoxDlgMap, s_editTempImgDlgMap, s_editTemplateDlgMap, s_evaluationDlgMap, s_generalConfDlgMap, s_imgResizingSettingDlgMap, s_outputPreviewDlgMap, s_preferenceDlgMap, s_quickStartDlgMap, s_registerDlgMap, s_watermarkAppMap, s_watermarkDlgMap;
+    static AFX_MSGMAP* s_bmpButtonMap, s_coolButtonBarMap, s_aboutDlgMap, s_addNewLayerDlgMap, s_addNewTempDlgMap, s_customMsgBoxDlgMap,
+        s_editTempImgDlgMap, s_editTemplateDlgMap, s_evaluationDlgMap, s_generalConfDlgMap, s_imgResizingSettingDlgMap, s_outputPreviewDlgMap,
+        s_preferenceDlgMap, s_quickStartDlgMap, s_registerDlgMap, s_watermarkAppMap, s_watermarkDlgMap;
 
     internal static AFX_MSGMAP* BmpButtonGetThisMessageMap() => s_bmpButtonMap != null ? s_bmpButtonMap : s_bmpButtonMap = AfxMessageMap(null,
         AfxEntry(WM_LBUTTONDOWN, 0, 0, AfxSig.vwp, (delegate*<CBmpButton*, uint, CPoint, void>)&BmpButtonOnLButtonDown),

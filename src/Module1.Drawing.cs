@@ -15,18 +15,12 @@ internal unsafe partial class Module1
         // The flag is set only after set-up, so the finally frees the block only if set-up did not
         // finish.
         bool mapsConstructed = false;
-        SavedPosMapArray* maps;
 
         try
         {
             if (newMaps != null)
             {
                 newMaps->pMaps /* @0x00 */ = null;
-                maps = newMaps;
-            }
-            else
-            {
-                maps = null;
             }
             mapsConstructed = true;
         }
@@ -35,11 +29,10 @@ internal unsafe partial class Module1
             if (!mapsConstructed) delete(newMaps);
         }
 
-        markup->map /* @0x30 */ = maps;
+        markup->map /* @0x30 */ = newMaps;
 
         ElemPosTree* newTree = (ElemPosTree*)@new(12u);
         bool treeConstructed = false;
-        ElemPosTree* tree;
 
         try
         {
@@ -48,11 +41,6 @@ internal unsafe partial class Module1
                 newTree->iPosParent /* @0x08 */ = 0;
                 newTree->iElemChild /* @0x04 */ = 0;
                 newTree->iElemParent /* @0x00 */ = 0;
-                tree = newTree;
-            }
-            else
-            {
-                tree = null;
             }
             treeConstructed = true;
         }
@@ -61,7 +49,7 @@ internal unsafe partial class Module1
             if (!treeConstructed) delete(newTree);
         }
 
-        markup->aPos /* @0x34 */ = tree;
+        markup->aPos /* @0x34 */ = newTree;
         markup->posFree /* @0x28 */ = 0;
     }
 
